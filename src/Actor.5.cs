@@ -877,7 +877,7 @@ public partial class Actor : Photon.MonoBehaviour
 	[PunRPC]
 	private void moveCommandRPC(Vector3 newTargetLocation)
 	{
-		if (this.myState == ActorState.autoAction || this.myState == ActorState.offline)
+		if (this.myState == ActorState.autoAction || this.myState == ActorState.idle)
 		{
 			this.myState = ActorState.idle;
 			this.targetLocation = newTargetLocation;

@@ -103,7 +103,7 @@ public class Effect : MonoBehaviour
 				endEffect ();
 		}
 
-		if(cancelIfIdle && myOwner!=null && myOwner.myState==currentState.idle)
+		if(cancelIfIdle && myOwner!=null && myOwner.myState==ActorState.idle)
 		{
 			endEffect();
 		}
@@ -308,7 +308,7 @@ public class Effect : MonoBehaviour
 			new Vector3(projectileRotate.localScale.x, stretch, projectileRotate.localScale.z);   
 	}
 
-	public void Play(Vector3 triggerLocation, Transform newParent, float facing)
+	public void Play(Vector3 triggerLocation, Transform newParent = null, float facing = 1f)
 	{	
 		//make sure there's no left-over data from effects that logged a hit, but lacked OnTriggerExit.
 		if(victims != null)

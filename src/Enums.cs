@@ -260,3 +260,28 @@ public enum questReward
     xp,
     boss
 }
+
+/// <summary>
+/// Indices into a hero's equipment, as HeroDB's comment on it gives them.
+/// </summary>
+public enum ItemSlot
+{
+    weapon
+}
+
+/// <summary>
+/// Indices into Actor.auras and AuraDB.auras for the auras the code names. The index is fixed by
+/// the aura table's order, not by this enum.
+/// </summary>
+public enum auraID
+{
+    /// <summary>
+    /// While a hero has this aura, mbrain's activateSpecial only queues a special and
+    /// activateQueuedSpecials holds it until the aura is gone: the aura stops a hero casting. The
+    /// only aura the scripts show with that role is 40, silence: Actor.2.cs names it ("Silence
+    /// (aura 40) stops enemy recharge", "AP is set when silence (aura 40) should also stop auto
+    /// attacks"), and hero recharge ignores it, so this check is where silence stops a hero's
+    /// specials. No other file names an aura for this.
+    /// </summary>
+    oneMoreSpell = 40
+}

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class MainMenu : Photon.MonoBehaviour
+public partial class MainMenu : Photon.MonoBehaviour
 {
 	private void playerInput()
 	{

@@ -3,15 +3,6 @@ using UnityEngine.SceneManagement;
 
 public partial class MainMenu : Photon.MonoBehaviour
 {
-    public class PartyDisplay
-    {
-        public GameObject gameObject;
-        public SpriteRenderer[] portraits;
-        public TextMesh playerName;
-        public TextMesh playerLevel;
-        public SpriteRenderer readyMark;
-    }
-
     public virtual void OnConnectedToMaster()
     {
         if (!PhotonNetwork.offlineMode)
@@ -19,7 +10,7 @@ public partial class MainMenu : Photon.MonoBehaviour
             // On mobile the room name comes from the on-screen keyboard, so joining is deferred
             // until it is entered. Other platforms join the fixed test room at once.
             if (Application.platform == RuntimePlatform.Android || 
-                Application.platform == RuntimePlatform.IOS)
+                Application.platform == RuntimePlatform.IPhonePlayer)
             {
                 keyboard = TouchScreenKeyboard.Open("", TouchScreenKeyboardType.Default, false, false, false, false, "Enter Room Name");
                 noticeText.text = "Select a Room Name";

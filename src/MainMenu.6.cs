@@ -14,7 +14,7 @@ public partial class MainMenu : Photon.MonoBehaviour {
 		descriptionTitle.text = DB.heroes.heroes [theHero].heroName;
 		heroClassDisplay.text = DB.heroes.heroes [theHero].heroTitle;
 		descriptionIcons [0].enabled = true;
-		if (DB.heroes.heroes [theHero].heroClass == HeroClass.caster) {
+		if (DB.heroes.heroes [theHero].heroClass == HeroClass.tank) {
 			descriptionIcons [0].sprite = statDefinitions [1].mySprite;
 		} else if (DB.heroes.heroes [theHero].heroClass == HeroClass.support) {
 			descriptionIcons [0].sprite = statDefinitions [2].mySprite;

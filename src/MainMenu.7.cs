@@ -6,6 +6,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 	[System.Serializable]
 	public class PartyDisplay
 	{
+		public GameObject gameObject;
 		public SpriteRenderer[] portraits;
 		public SpriteRenderer readyMark;
 		public TextMesh playerName;
