@@ -19,6 +19,11 @@ namespace Player
 		public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>
 		{
 			{ "title", TitleScene.Build },
+			{ "tutorialCheck", TutorialCheckScene.Build },
+			{ "transfer", TransferScene.Build },
+			{ "thanks", ThanksScene.Build },
+			{ "mainmenu", MainMenuScene.Build },
+			{ "main", BattleScene.Build },
 		};
 
 		public readonly List<string> Output = new List<string>();

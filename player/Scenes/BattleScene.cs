@@ -1,0 +1,9 @@
+namespace Player
+{
+	public static class BattleScene
+	{
+		public static void Build()
+		{
+		}
+	}
+}

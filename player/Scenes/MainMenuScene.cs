@@ -1,0 +1,9 @@
+namespace Player
+{
+	public static class MainMenuScene
+	{
+		public static void Build()
+		{
+		}
+	}
+}

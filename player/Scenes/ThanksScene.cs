@@ -1,0 +1,9 @@
+namespace Player
+{
+	public static class ThanksScene
+	{
+		public static void Build()
+		{
+		}
+	}
+}

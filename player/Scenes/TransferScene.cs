@@ -1,0 +1,9 @@
+namespace Player
+{
+	public static class TransferScene
+	{
+		public static void Build()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Player
+{
+	public static class TutorialCheckScene
+	{
+		public static void Build()
+		{
+		}
+	}
+}
