@@ -38,9 +38,9 @@ namespace Player
 			Application.persistentDataPath = saveFolder;
 			SceneManager.sceneLoaded -= OnSceneLoaded;
 			SceneManager.sceneLoaded += OnSceneLoaded;
-			Prefabs.RegisterAll();
 			string json = File.ReadAllText(dataFile ?? Path.Combine(AppContext.BaseDirectory, "data", "DATABASE.json"));
 			Engine.Build(() => DB = MakeDatabase(json));
+			Prefabs.RegisterAll();
 			Engine.LoadScene("title");
 		}
 
