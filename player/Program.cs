@@ -17,6 +17,7 @@ namespace Player
 			string line;
 			while ((line = Console.ReadLine()) != null)
 				if (!session.Execute(line)) break;
+			session.End();
 			return 0;
 		}
 	}

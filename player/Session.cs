@@ -36,8 +36,8 @@ namespace Player
 			StandIn.PhotonServer.Reset();
 			Directory.CreateDirectory(saveFolder);
 			Application.persistentDataPath = saveFolder;
-			SceneManager.sceneLoaded -= OnSceneLoaded;
-			SceneManager.sceneLoaded += OnSceneLoaded;
+			if (current == null) SceneManager.sceneLoaded += (scene, mode) => current.OnSceneLoaded(scene);
+			current = this;
 			string json = File.ReadAllText(dataFile ?? Path.Combine(AppContext.BaseDirectory, "data", "DATABASE.json"));
 			Engine.Build(() => DB = MakeDatabase(json));
 			Prefabs.RegisterAll();
@@ -60,7 +60,10 @@ namespace Player
 			return db;
 		}
 
-		void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+		/// <summary>The session that builds the scenes: the engine runs one game at a time.</summary>
+		static Session current;
+
+		void OnSceneLoaded(Scene scene)
 		{
 			Say("scene: " + scene.name);
 			if (Scenes.TryGetValue(scene.name, out Action build)) build();
@@ -78,7 +81,7 @@ namespace Player
 			for (float t = 0f; t < seconds - 0.0001f && !Quit; t += FrameTime)
 			{
 				Engine.RunFrame(FrameTime);
-				if (Application.isQuitting) { Quit = true; Say("the game quit"); }
+				if (Application.isQuitting) { End(); Say("the game quit"); }
 			}
 		}
 
@@ -112,10 +115,18 @@ namespace Player
 				case "key": Device.Key(arg); Run(FrameTime); break;
 				case "wait": Run(Number(arg)); break;
 				case "look": Look(); break;
-				case "quit": Quit = true; break;
+				case "quit": End(); break;
 				default: Say("commands: tap NAME, hold NAME SECONDS, drag NAME NAME, type TEXT, key KEY, wait SECONDS, look, quit"); break;
 			}
 			return !Quit;
+		}
+
+		/// <summary>Closes the game as the engine does at quit.</summary>
+		public void End()
+		{
+			if (Quit) return;
+			Quit = true;
+			Engine.Shutdown();
 		}
 
 		static float Number(string s)

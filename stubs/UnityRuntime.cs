@@ -180,6 +180,9 @@ namespace StandIn
 			Application.isQuitting = false;
 		}
 
+		/// <summary>The player closing: as Unity does at quit, PlayerPrefs are written to disk.</summary>
+		public static void Shutdown() { PlayerPrefs.Save(); }
+
 		public static void LoadScene(string name)
 		{
 			SceneManager.LoadScene(name);

@@ -23,6 +23,20 @@ namespace Tests
 			return new Session(folder ?? NewFolder());
 		}
 
+		/// <summary>Writes SlotN.txt with the game's own generateSaveString, from the DATABASE as set.</summary>
+		public static void WriteSave(this Session s, int slot, string name, Action<Database> set)
+		{
+			set(s.DB);
+			s.DB.writeSave("Slot" + slot, s.DB.generateSaveString(name));
+		}
+
+		public static bool Shows(this Session s, string line)
+		{
+			s.Output.Clear();
+			s.Execute("look");
+			return s.Output.Contains("  " + line);
+		}
+
 		public static void Do(this Session s, params string[] commands)
 		{
 			foreach (string c in commands) s.Execute(c);
