@@ -55,10 +55,10 @@ namespace Tests
 			s.DB.transferLevel = "thanks";
 			SceneManager.LoadScene("transfer");
 			s.Do("wait 3", "look");
-			Assert.Equal(new[] { "scene: transfer", "scene: thanks", "on screen in thanks:", "  thanksLine0: Thank you for playing!", "  thanksLine1: You have beaten the story's last boss." }, s.Output.Skip(1).Take(5));
+			Assert.Equal(new[] { "scene: transfer", "scene: thanks", "on screen in thanks:", "  thanksLine0: Thank-you line 1", "  thanksLine1: Thank-you line 2" }, s.Output.Skip(1).Take(5));
 			s.Output.Clear();
 			s.Do("wait 7", "look");
-			Assert.Equal(new[] { "on screen in thanks:", "  thanksLine2: Your heroes can go on questing" }, s.Output);
+			Assert.Equal(new[] { "on screen in thanks:", "  thanksLine2: Thank-you line 3" }, s.Output);
 			s.Do("wait 24");
 			Assert.Equal("thanks", StandIn.Engine.ActiveScene);
 			s.Do("wait 1.5");

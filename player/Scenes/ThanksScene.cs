@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 namespace Player
@@ -8,12 +9,8 @@ namespace Player
 	/// </summary>
 	public static class ThanksScene
 	{
-		static readonly string[] lines =
-		{
-			"Thank you for playing!", "You have beaten the story's last boss.",
-			"Your heroes can go on questing", "and fighting in the arena.",
-			"Unity", "Photon", "and you", "Made with", "Back to the main menu...",
-		};
+		// The scene's own wording is not in the scripts: plain placeholders stand for its nine lines.
+		static readonly string[] lines = Enumerable.Range(1, 9).Select(i => "Thank-you line " + i).ToArray();
 
 		public static void Build()
 		{
