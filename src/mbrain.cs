@@ -97,7 +97,7 @@ public float bloomPercentage;
 bool hideXPBar;
 bool fadeWaveCounter;
 float pullTimeBuffer;
-int arenaWave;
+int arenaWave = 1;
 int victoryRewardType;
 int victoryRewardAmount;
 int victoryEnchant;
@@ -225,6 +225,7 @@ if(DB.tutorialMode) {
 }
 
 PhotonNetwork.isMessageQueueRunning = true;
+readyBroadcastDelay = 1f;
 
 float refWidth = Screen.width;
 draggingThreshold = refWidth*0.03f;
