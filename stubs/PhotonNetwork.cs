@@ -108,16 +108,7 @@ public static class PhotonNetwork
 
 	public static bool CreateRoom(string roomName)
 	{
-		if (isOfflineMode)
-		{
-			if (currentRoom != null)
-			{
-				Debug.Log("CreateRoom failed. In offline mode you still have to leave a room to enter another.");
-				return false;
-			}
-			EnterRoom(new Room(roomName, null, true), true);
-			return true;
-		}
+		if (isOfflineMode) return EnterOfflineRoom("CreateRoom", roomName, null);
 		if (!ReadyForRoom("CreateRoom")) return false;
 		if (roomName == null) roomName = Guid.NewGuid().ToString();
 		if (serverRooms.ContainsKey(roomName))
@@ -133,16 +124,7 @@ public static class PhotonNetwork
 
 	public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
 	{
-		if (isOfflineMode)
-		{
-			if (currentRoom != null)
-			{
-				Debug.Log("JoinOrCreateRoom failed. In offline mode you still have to leave a room to enter another.");
-				return false;
-			}
-			EnterRoom(new Room(roomName, roomOptions, true), true);
-			return true;
-		}
+		if (isOfflineMode) return EnterOfflineRoom("JoinOrCreateRoom", roomName, roomOptions);
 		if (!ReadyForRoom("JoinOrCreateRoom")) return false;
 		if (string.IsNullOrEmpty(roomName))
 		{
@@ -225,6 +207,17 @@ public static class PhotonNetwork
 		if (serverConnected && currentRoom == null) return true;
 		Debug.Log(operation + " failed. Client is not on Master Server or not yet ready to call operations. Wait for callback: OnJoinedLobby or OnConnectedToMaster.");
 		return false;
+	}
+
+	static bool EnterOfflineRoom(string operation, string roomName, RoomOptions roomOptions)
+	{
+		if (currentRoom != null)
+		{
+			Debug.Log(operation + " failed. In offline mode you still have to leave a room to enter another.");
+			return false;
+		}
+		EnterRoom(new Room(roomName, roomOptions, true), true);
+		return true;
 	}
 
 	static void EnterRoom(Room target, bool created)
