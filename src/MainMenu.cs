@@ -56,7 +56,7 @@ public partial class MainMenu : Photon.MonoBehaviour {
     public TextMesh priceDisplayText;
     public UISlider priceDisplay;
 
-	private string menuState;
+	private string menuState = "main";
 
 	public SpriteRenderer[] merchantArrows;
 	public LayerMask merchantMask;
@@ -126,10 +126,10 @@ public partial class MainMenu : Photon.MonoBehaviour {
 	private float timedFade;
 	private int latestPing;
 	private bool allPlayersLoaded;
-	private float shortCountdown;
+	private float shortCountdown = 0.5f;
 	private bool fingerAlreadyDown;
 	private float timedInputUnlock;
-	private float readyBroadcastDelay;
+	private float readyBroadcastDelay = 1f;
 	private int loadedPlayers;
 	private bool fade;
 	public Renderer fader;
@@ -150,15 +150,15 @@ public partial class MainMenu : Photon.MonoBehaviour {
 	public LayerMask layerMask;
 	public LayerMask itemMask;
 	public Camera cameraLens;
-	private int draggingStats;
-	private int draggingParty;
+	private int draggingStats = -1;
+	private int draggingParty = -1;
 	private int draggingMap;
 	private int menuMode;
 	private Vector3 statsStartPosition;
 	private Vector3 partyStartPosition;
 	private bool multiButtonOff;
 	private Vector3 mapStartPosition;
-	private bool partyTutorialComplete;
+	private bool partyTutorialComplete = true;
 	public bool topCurrencyAlwaysShown;
 	private float draggingThreshold;
 	private bool dragMode;
@@ -178,7 +178,7 @@ public partial class MainMenu : Photon.MonoBehaviour {
 	public Sprite[] portraits;
 	public AudioSource theSpeaker;
 	public AudioClip[] audioClips;
-	private int selectedHeroSlot;
+	private int selectedHeroSlot = -1;
 	private StatPack cachedStats;
 
 	public SpriteRenderer[] merchantIcons;
@@ -194,16 +194,16 @@ public partial class MainMenu : Photon.MonoBehaviour {
 	public Transform upgradeCrystalTran;
 	public Renderer notEnoughCrystals;
 
-	private string descriptionBodyTarget;
+	private string descriptionBodyTarget = string.Empty;
 	private int descriptionBodyHead;
 	private float internalTimer;
 	private float textSpeed;
-	private float descriptionMaxWidth;
+	private float descriptionMaxWidth = 6f;
 	private int mostRecentDescription;
 	private int mostRecentDescriptionRank;
 
 	private int trinketDetailsHead;
-	private string trinketDetailsTarget;
+	private string trinketDetailsTarget = string.Empty;
 
 	private int destinationGear;
 	private int destinationInv;
