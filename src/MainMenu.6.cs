@@ -643,9 +643,8 @@ public partial class MainMenu : Photon.MonoBehaviour {
 		if (selectedBagSlot > -1) {
 			id = DB.inventory [selectedBagSlot].id;
 			currentRank = DB.inventory [selectedBagSlot].rank;
-			// This adds the upgrade price to DB.crystals rather than subtracting it. The price is
-			// read at the current rank, before the rank is raised.
-			DB.crystals += calculateUpgradePrice ((int)id, currentRank);
+			// The price is read at the current rank, before the rank is raised.
+			DB.crystals -= calculateUpgradePrice ((int)id, currentRank);
 			DB.inventory [selectedBagSlot].rank++;
 			updateInventory ();
 			upgradeParticleTran.position = inventoryIcons [selectedBagSlot].transform.position + new Vector3 (0, 0, -1);
@@ -654,7 +653,7 @@ public partial class MainMenu : Photon.MonoBehaviour {
 			int heroID = (int)DB.activeParty [selectedHeroSlot];
 			id = DB.heroes.heroes [heroID].equipment [selectedGearSlot].id;
 			currentRank = DB.heroes.heroes [heroID].equipment [selectedGearSlot].rank;
-			DB.crystals += calculateUpgradePrice ((int)id, currentRank);
+			DB.crystals -= calculateUpgradePrice ((int)id, currentRank);
 			DB.heroes.heroes [heroID].equipment [selectedGearSlot].rank++;
 			// Compare is false, so the new stats are shown without better/worse glows.
 			updateStats (DB.compileStats (DB.activeParty [selectedHeroSlot]), false);

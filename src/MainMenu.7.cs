@@ -50,7 +50,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 		int whichHero = (int)DB.activeParty[selectedHeroSlot];
 		PlaySound(4);
 		int talentPrice = calculateSkillPrice(whichHero);
-		DB.skillPoints += talentPrice;
+		DB.skillPoints -= talentPrice;
 		DB.heroes.heroes[whichHero].talentPoints++;
 		DB.heroes.heroes[whichHero].talents[selectedPassive].active = true;
 
