@@ -38,8 +38,12 @@ namespace UnityEngine
 				TextMesh text = GetComponent<TextMesh>();
 				Vector3 size = transform.lossyScale;
 				if (text == null) return new Bounds(transform.position, new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)));
-				float width = text.text.Length * TextMesh.CharacterWidth * text.characterSize * Mathf.Abs(size.x);
-				float height = TextMesh.CharacterWidth * 2f * text.characterSize * Mathf.Abs(size.y);
+				// As wide as its longest line, as tall as its lines.
+				string[] lines = text.text.Split('\n');
+				int longest = 0;
+				foreach (string line in lines) longest = System.Math.Max(longest, line.Length);
+				float width = longest * TextMesh.CharacterWidth * text.characterSize * Mathf.Abs(size.x);
+				float height = TextMesh.CharacterWidth * 2f * lines.Length * text.characterSize * Mathf.Abs(size.y);
 				float left = text.anchor == TextAnchor.UpperLeft || text.anchor == TextAnchor.MiddleLeft || text.anchor == TextAnchor.LowerLeft ? 0f
 					: text.anchor == TextAnchor.UpperRight || text.anchor == TextAnchor.MiddleRight || text.anchor == TextAnchor.LowerRight ? -width : -width * 0.5f;
 				return new Bounds(transform.position + new Vector3(left + width * 0.5f, 0f, 0f), new Vector3(width, height, 0f));
