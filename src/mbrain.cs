@@ -85,7 +85,7 @@ bool centerCamera;
 float battleEndDelay;
 bool killInput;
 bool defeatStarted;
-float readyBroadcastDelay;
+float readyBroadcastDelay = 1f;
 bool fingerAlreadyDown;
 float tutorialTimer;
 bool selectionDisabled;
@@ -225,7 +225,6 @@ if(DB.tutorialMode) {
 }
 
 PhotonNetwork.isMessageQueueRunning = true;
-readyBroadcastDelay = 1f;
 
 float refWidth = Screen.width;
 draggingThreshold = refWidth*0.03f;
