@@ -12,17 +12,14 @@ namespace Player
 		/// <summary>Action indices every actor prefab shares; heroes add three specials after them.</summary>
 		public const int SpawnAction = 0, AutoAction = 1, ContactAction = 2, DeathAction = 3, FirstSpecial = 4;
 
-		public static void RegisterAll()
+		public static void RegisterAll(Database db)
 		{
 			// A weapon or handle prefab is spawned only to read its sprite (Actor, MainMenu).
-			foreach (ItemDB.item item in ItemsWithPrefabs())
+			foreach (ItemDB.item item in db.items.items)
 			{
-				Sprite(("Weapons/" + item.prefab));
+				Sprite("Weapons/" + item.prefab);
 				if (item.hasHandle) Sprite("Handles/" + item.prefab);
 			}
-			GameObject dbObject = GameObject.Find("DATABASE");
-			if (dbObject == null) return;
-			Database db = dbObject.GetComponent<Database>();
 			// The battle (MotherBrain, Actor, Effect) loads these by path.
 			Effect("Effects/Hit", 0.4f, false);
 			Effect("Effects/Heal", 0.6f, false);
@@ -42,12 +39,6 @@ namespace Player
 			Resources.Load<AudioClip>("Music/VICTORY2");
 			Healthbar();
 			TutorialPrefabs();
-		}
-
-		static ItemDB.item[] ItemsWithPrefabs()
-		{
-			GameObject db = GameObject.Find("DATABASE");
-			return db == null ? new ItemDB.item[0] : db.GetComponent<ItemDB>().items;
 		}
 
 		static void Sprite(string path)

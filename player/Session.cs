@@ -40,7 +40,7 @@ namespace Player
 			current = this;
 			string json = File.ReadAllText(dataFile ?? Path.Combine(AppContext.BaseDirectory, "data", "DATABASE.json"));
 			Engine.Build(() => DB = MakeDatabase(json));
-			Prefabs.RegisterAll();
+			Prefabs.RegisterAll(DB);
 			Engine.LoadScene("title");
 		}
 

@@ -44,9 +44,7 @@ namespace UnityEngine
 				foreach (string line in lines) longest = System.Math.Max(longest, line.Length);
 				float width = longest * TextMesh.CharacterWidth * text.characterSize * Mathf.Abs(size.x);
 				float height = TextMesh.CharacterWidth * 2f * lines.Length * text.characterSize * Mathf.Abs(size.y);
-				float left = text.anchor == TextAnchor.UpperLeft || text.anchor == TextAnchor.MiddleLeft || text.anchor == TextAnchor.LowerLeft ? 0f
-					: text.anchor == TextAnchor.UpperRight || text.anchor == TextAnchor.MiddleRight || text.anchor == TextAnchor.LowerRight ? -width : -width * 0.5f;
-				return new Bounds(transform.position + new Vector3(left + width * 0.5f, 0f, 0f), new Vector3(width, height, 0f));
+				return new Bounds(transform.position + new Vector3(width * 0.5f, 0f, 0f), new Vector3(width, height, 0f));
 			}
 		}
 	}
@@ -59,8 +57,6 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer { }
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
 	public class TextMesh : Component
 	{
 		/// <summary>The width of one character at characterSize 1, in world units.</summary>
@@ -68,7 +64,6 @@ namespace UnityEngine
 		public string text { get; set; } = string.Empty;
 		public Color color { get; set; } = Color.white;
 		public float characterSize { get; set; } = 1f;
-		public TextAnchor anchor { get; set; } = TextAnchor.UpperLeft;
 	}
 
 	public class Animator : Behaviour
@@ -87,11 +82,9 @@ namespace UnityEngine
 		public bool loop { get; set; }
 		public float time { get; set; }
 		public bool isPlaying { get; private set; }
-		public AudioClip lastPlayed { get; private set; }
-		public void Play() { isPlaying = clip != null; lastPlayed = clip; }
+		public void Play() { isPlaying = clip != null; }
 		public void Stop() { isPlaying = false; }
-		public void PlayOneShot(AudioClip clip) { lastPlayed = clip; }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { lastPlayed = clip; }
+		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
 	public class ParticleSystem : Component

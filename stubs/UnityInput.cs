@@ -112,7 +112,6 @@ namespace StandIn
 		public static void TouchMove(Vector2 screenPosition) { Input.Move(screenPosition); }
 		public static void TouchUp() { Input.Release(); }
 		public static void Key(string name) { Input.Key(name); }
-		public static bool Touching { get { return Input.touches.Count > 0; } }
 
 		/// <summary>The placeholder of the open on-screen keyboard, or null when none is open.</summary>
 		public static string KeyboardPrompt { get { TouchScreenKeyboard k = TouchScreenKeyboard.current; return k != null && !k.done ? k.placeholder : null; } }

@@ -122,14 +122,6 @@ namespace UnityEngine
 			get { return activeSelf && !destroyed && !isAsset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
 
-		public void SetActive(bool value)
-		{
-			if (activeSelf == value) return;
-			activeSelf = value;
-			if (value && activeInHierarchy)
-				foreach (Component c in GetComponentsInChildren<Component>(false)) StandIn.Engine.Awaken(c);
-		}
-
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{

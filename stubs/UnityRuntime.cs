@@ -162,7 +162,6 @@ namespace StandIn
 
 		internal static void Register(GameObject go) { objects.Add(go); }
 		internal static List<GameObject> SceneObjects() { return objects.Where(o => !o.destroyed).ToList(); }
-		public static IEnumerable<GameObject> AllObjects() { return SceneObjects(); }
 
 		/// <summary>Forgets every object and scene, for a fresh start in the same process.</summary>
 		public static void Reset()
@@ -324,7 +323,6 @@ namespace StandIn
 			return go;
 		}
 
-		public static void Register(string path, Object asset) { registered[path] = asset; }
 		public static bool Has(string path) { return registered.ContainsKey(path); }
 
 		internal static Object Find(string path, Type type)
