@@ -15,10 +15,7 @@ namespace Tests
 		static Session Menu(Action<Database> setup = null, int seed = 1)
 		{
 			string folder = TestKit.NewFolder();
-			Database db = TestKit.Start(folder, seed).DB;
-			db.tutorialProgress = -1;
-			setup?.Invoke(db);
-			File.WriteAllText(Path.Combine(folder, "Slot1.txt"), db.generateSaveString("Ada"));
+			TestKit.Start(folder, seed).WriteSave(1, "Ada", db => { db.tutorialProgress = -1; setup?.Invoke(db); });
 			Session s = TestKit.Start(folder, seed);
 			s.Do("wait 6", "tap SaveSlot1", "wait 3");
 			Assert.Equal("mainmenu", Engine.ActiveScene);
