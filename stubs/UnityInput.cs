@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-	public enum KeyCode { None = 0, Escape = 27, Space = 32, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, E = 101, Q = 113, W = 119 }
+	public enum KeyCode { Escape = 27 }
 
 	public struct Touch
 	{
