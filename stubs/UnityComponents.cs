@@ -23,7 +23,7 @@ namespace UnityEngine
 		Material materialValue;
 		public bool enabled { get; set; } = true;
 		public int sortingOrder { get; set; }
-		public Material sharedMaterial { get { return materialValue ?? (materialValue = new Material()); } set { materialValue = value; } }
+		Material sharedMaterial { get { return materialValue ?? (materialValue = new Material()); } set { materialValue = value; } }
 		public Material material
 		{
 			get { if (!ownMaterial) { materialValue = new Material(sharedMaterial); ownMaterial = true; } return materialValue; }

@@ -13,7 +13,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -43,7 +42,6 @@ namespace UnityEngine
 		{
 			if (touches.Count == 0) return;
 			Touch t = touches[0];
-			t.deltaPosition = position - t.position;
 			t.position = position;
 			t.phase = t.phase == TouchPhase.Began ? TouchPhase.Began : TouchPhase.Moved;
 			touches[0] = t;
@@ -68,7 +66,6 @@ namespace UnityEngine
 				Touch t = touches[i];
 				if (t.phase == TouchPhase.Ended) { touches.RemoveAt(i); continue; }
 				t.phase = TouchPhase.Stationary;
-				t.deltaPosition = Vector2.zero;
 				touches[i] = t;
 			}
 		}
