@@ -237,7 +237,7 @@ public partial class Actor : Photon.MonoBehaviour
         {
             for (int q = 0; q < 4; q++)
             {
-                if (motherBrain.actorList.Length > 0)
+                if (motherBrain.actorList.Length > q)
                 {
                     if (motherBrain.actorList[q] != null)
                     {

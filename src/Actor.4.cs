@@ -1669,9 +1669,8 @@ public partial class Actor : Photon.MonoBehaviour
                     {
                         for (int x = 0; x < 4; x++)
                         {
-                            // The Length check keeps an empty actor list from being indexed. The
-                            // loop still reads slots 0 to 3 directly.
-                            if (motherBrain.actorList.Length > 0 && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
+                            // The Length check stops the loop at the end of a shorter actor list.
+                            if (motherBrain.actorList.Length > x && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
                                 motherBrain.actorList[x].health > 0f &&
                                 Vector3.Distance(myTransform.position, motherBrain.actorList[x].myTransform.position) <= healRadius)
                             {
@@ -1784,7 +1783,7 @@ public partial class Actor : Photon.MonoBehaviour
                 case StepType.groupEffect:
                     for (int x = 0; x < 4; x++)
                     {
-                        if (motherBrain.actorList.Length > 0 && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
+                        if (motherBrain.actorList.Length > x && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
                             motherBrain.actorList[x].health > 0f)
                         {
                             whichEffectNum = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
@@ -1797,7 +1796,7 @@ public partial class Actor : Photon.MonoBehaviour
                     healString = string.Empty;
 						  for (int x = 0; x < 4; x++)
 						  {
-                        if (motherBrain.actorList.Length > 0 && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
+                        if (motherBrain.actorList.Length > x && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
                             motherBrain.actorList[x].health > 0f)
                         {
 							      if (actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x != -1f)
@@ -1825,7 +1824,7 @@ public partial class Actor : Photon.MonoBehaviour
 						    healString = photonView.viewID.ToString();
                         for (int x = 0; x < 4; x++)
                         {
-                            if (motherBrain.actorList.Length > 0 && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
+                            if (motherBrain.actorList.Length > x && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
                                 motherBrain.actorList[x].health > 0f)
                             {
                                 int peanut = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
@@ -1860,7 +1859,7 @@ public partial class Actor : Photon.MonoBehaviour
 				        float arcRange = actionList.actionList[currentAction].steps[currentActionStep].stepArgument.z;
 						for (int x = 0; x < 4; x++)
 						{
-							if (motherBrain.actorList.Length > 0 && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
+							if (motherBrain.actorList.Length > x && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
 								motherBrain.actorList[x].health > 0f && Vector3.Distance (myTransform.position, motherBrain.actorList[x].myTransform.position) <= arcRange)
 							{
                                 int peanut = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
@@ -1952,7 +1951,7 @@ public partial class Actor : Photon.MonoBehaviour
 						    Actor lowestHeroActor = null;
 						    for (int x = 0; x < 4; x++)
 						    {
-                                if (motherBrain.actorList.Length > 0 && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
+                                if (motherBrain.actorList.Length > x && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
                                     motherBrain.actorList[x].health > 0f)
                                 {
 							        // Drain projectiles head for the hero with the lowest health
@@ -1980,7 +1979,7 @@ public partial class Actor : Photon.MonoBehaviour
 								    Actor secondHeroActor = null;
 								    for (int x = 0; x < 4; x++)
 								    {
-                                        if (motherBrain.actorList.Length > 0 && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
+                                        if (motherBrain.actorList.Length > x && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
                                             motherBrain.actorList[x].health > 0f && motherBrain.actorList[x] != lowestHeroActor)
                                         {
 									        if (secondHeroActor == null || (secondHeroActor != null && secondHeroActor.health / secondHeroActor.stats.maxHealth > motherBrain.actorList[x].health / motherBrain.actorList[x].stats.maxHealth))

@@ -38,7 +38,7 @@ public partial class Actor : Photon.MonoBehaviour
 		{
 			for (int i = 0; i < 4; i++)
 			{
-				if (motherBrain.actorList.Length > 0 && motherBrain.actorList[i] != null && motherBrain.actorList[i].isHero && motherBrain.actorList[i] != this && motherBrain.actorList[i].permanentAura == PermanentAura.leech)
+				if (motherBrain.actorList.Length > i && motherBrain.actorList[i] != null && motherBrain.actorList[i].isHero && motherBrain.actorList[i] != this && motherBrain.actorList[i].permanentAura == PermanentAura.leech)
 				{
 					num += motherBrain.actorList[i].stats.lifeDrain * 0.5f;
 				}
@@ -83,7 +83,7 @@ public partial class Actor : Photon.MonoBehaviour
 		{
 			for (int i = 0; i < 4; i++)
 			{
-				if (motherBrain.actorList.Length > 0 && motherBrain.actorList[i] != null && motherBrain.actorList[i].isHero && motherBrain.actorList[i].auras[8].stacks > 0)
+				if (motherBrain.actorList.Length > i && motherBrain.actorList[i] != null && motherBrain.actorList[i].isHero && motherBrain.actorList[i].auras[8].stacks > 0)
 				{
 					num += motherBrain.actorList[i].auras[8].magnitude;
 				}

@@ -679,7 +679,7 @@ void Update () {
 			if(PhotonNetwork.isMasterClient) {
 				bool invaded = true;
 				for(int i=0;i<4;i++) {
-					if(actorList[i] != null && actorList[i].isHero && actorList[i].health > 0) {
+					if(actorList.Length > i && actorList[i] != null && actorList[i].isHero && actorList[i].health > 0) {
 						invaded = false;
 					}
 				}
@@ -1216,7 +1216,7 @@ void VictorySequence() {
 			currencyGainTitle[1].text = currencyGainTitle[0].text;
 			float goldBonus = 1f;
 			for(int i=0;i<4;i++) {
-				if(actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusGold > 0) {
+				if(actorList.Length > i && actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusGold > 0) {
 					goldBonus += actorList[i].stats.bonusGold;
 				}
 			}
@@ -1238,7 +1238,7 @@ void VictorySequence() {
 
 		float xpBonus = 1f;
 		for(int i=0;i<4;i++) {
-			if(actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusXP > 0) {
+			if(actorList.Length > i && actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusXP > 0) {
 				xpBonus += actorList[i].stats.bonusXP;
 			}
 		}
@@ -1371,7 +1371,7 @@ void VictorySequence() {
 
 			float goldBonus = 1f;
 			for(int i=0;i<4;i++) {
-				if(actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusGold > 0) {
+				if(actorList.Length > i && actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusGold > 0) {
 					goldBonus += actorList[i].stats.bonusGold;
 				}
 			}
@@ -1426,7 +1426,7 @@ void VictorySequence() {
 
 			float xpBonus = 1f;
 			for(int i=0;i<4;i++) {
-				if(actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusXP > 0) {
+				if(actorList.Length > i && actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusXP > 0) {
 					xpBonus += actorList[i].stats.bonusXP;
 				}
 			}
@@ -1451,7 +1451,7 @@ void VictorySequence() {
 
 			float goldBonus = 1f;
 			for(int i=0;i<4;i++) {
-				if(actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusGold > 0) {
+				if(actorList.Length > i && actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusGold > 0) {
 					goldBonus += actorList[i].stats.bonusGold;
 				}
 			}
@@ -1469,7 +1469,7 @@ void VictorySequence() {
 		else if(victoryRewardType == 4) {
 			float xpBonus = 1f;
 			for(int i=0;i<4;i++) {
-				if(actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusXP > 0) {
+				if(actorList.Length > i && actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusXP > 0) {
 					xpBonus += actorList[i].stats.bonusXP;
 				}
 			}
@@ -2419,7 +2419,7 @@ else  {
 
 void activateQueuedSpecials() {
 	for(int i=0;i<4;i++) {
-		if(actorList[i] != null && actorList[i].isHero && actorList[i].controllable && actorList[i].queuedSpecial != -1 && actorList[i].queuedTarget == null && actorList[i].actionList.actionList[actorList[i].specials[actorList[i].queuedSpecial]].charges > 0) {
+		if(actorList.Length > i && actorList[i] != null && actorList[i].isHero && actorList[i].controllable && actorList[i].queuedSpecial != -1 && actorList[i].queuedTarget == null && actorList[i].actionList.actionList[actorList[i].specials[actorList[i].queuedSpecial]].charges > 0) {
 
 			if(actorList[i].auras[(int)auraID.oneMoreSpell].stacks <= 0
 			&& actorList[i].myState != ActorState.specialAction
@@ -2517,7 +2517,7 @@ void WaveRewardSequence() {
 
 			float xpBonus = 1f;
 			for(int i=0;i<4;i++) {
-				if(actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusXP > 0) {
+				if(actorList.Length > i && actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusXP > 0) {
 					xpBonus += actorList[i].stats.bonusXP;
 				}
 			}
@@ -2536,7 +2536,7 @@ void WaveRewardSequence() {
 
 				float goldBonus = 1f;
 				for(int i=0;i<4;i++) {
-					if(actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusGold > 0) {
+					if(actorList.Length > i && actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusGold > 0) {
 						goldBonus += actorList[i].stats.bonusGold;
 					}
 				}
@@ -2564,7 +2564,7 @@ void WaveRewardSequence() {
 
 				xpBonus = 1f;
 				for(int i=0;i<4;i++) {
-					if(actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusXP > 0) {
+					if(actorList.Length > i && actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusXP > 0) {
 						xpBonus += actorList[i].stats.bonusXP;
 					}
 				}
@@ -2590,7 +2590,7 @@ void WaveRewardSequence() {
 
 				float goldBonus = 1f;
 				for(int i=0;i<4;i++) {
-					if(actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusGold > 0) {
+					if(actorList.Length > i && actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusGold > 0) {
 						goldBonus += actorList[i].stats.bonusGold;
 					}
 				}
