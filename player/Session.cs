@@ -108,15 +108,36 @@ namespace Player
 						Drag(names[0], names[1]);
 						break;
 					}
+				case "press":
+					{
+						Vector2? at = ScreenPoint(arg);
+						if (at != null) Press(at.Value);
+						break;
+					}
+				case "move":
+					{
+						Vector2? at = ScreenPoint(arg);
+						if (at == null) break;
+						if (Input.touchCount == 0) Say("no touch is held");
+						else MoveTo(at.Value);
+						break;
+					}
+				case "release": Release(); break;
 				case "type":
-					if (!Device.Type(arg)) Say("no keyboard is open");
+				case "cancel":
+					if (!Device.Type(arg, words[0] == "cancel")) Say("no keyboard is open");
+					Run(FrameTime * 2);
+					break;
+				case "background": Background(Number(arg)); break;
+				case "drop":
+					if (!StandIn.PhotonServer.Drop()) Say("not connected");
 					Run(FrameTime * 2);
 					break;
 				case "key": Device.Key(arg); Run(FrameTime); break;
 				case "wait": Run(Number(arg)); break;
 				case "look": Look(); break;
 				case "quit": End(); break;
-				default: Say("commands: tap NAME, hold NAME SECONDS, drag NAME NAME, type TEXT, key KEY, wait SECONDS, look, quit"); break;
+				default: Say("commands: tap NAME, hold NAME SECONDS, drag NAME NAME, press NAME, move NAME, release, type TEXT, cancel, key KEY, wait SECONDS, background SECONDS, drop, look, quit"); break;
 			}
 			return !Quit;
 		}
@@ -140,24 +161,49 @@ namespace Player
 			if (at == null) return;
 			Device.TouchDown(at.Value);
 			Run(Math.Max(seconds, FrameTime));
-			Device.TouchUp();
-			Run(FrameTime * 2);
+			Release();
 		}
 
 		void Drag(string from, string to)
 		{
 			Vector2? a = ScreenPoint(from), b = ScreenPoint(to);
 			if (a == null || b == null) return;
-			Device.TouchDown(a.Value);
+			Press(a.Value);
+			MoveTo(b.Value);
+			Release();
+		}
+
+		void Press(Vector2 at)
+		{
+			Device.TouchDown(at);
 			Run(FrameTime * 3);
+		}
+
+		/// <summary>Slides the held touch to the point over ten frames.</summary>
+		void MoveTo(Vector2 b)
+		{
+			Vector2 a = Input.GetTouch(0).position;
 			for (int i = 1; i <= 10; i++)
 			{
-				Device.TouchMove(new Vector2(a.Value.x + (b.Value.x - a.Value.x) * i / 10f, a.Value.y + (b.Value.y - a.Value.y) * i / 10f));
+				Device.TouchMove(new Vector2(a.x + (b.x - a.x) * i / 10f, a.y + (b.y - a.y) * i / 10f));
 				Run(FrameTime);
 			}
 			Run(FrameTime * 3);
+		}
+
+		void Release()
+		{
 			Device.TouchUp();
 			Run(FrameTime * 2);
+		}
+
+		/// <summary>The app sent to the background for a while and back: OnApplicationPause to every active script, as the engine sends it.</summary>
+		void Background(float seconds)
+		{
+			foreach (MonoBehaviour b in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()) Engine.Send(b, "OnApplicationPause", true);
+			Run(seconds);
+			foreach (MonoBehaviour b in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()) Engine.Send(b, "OnApplicationPause", false);
+			Run(FrameTime);
 		}
 
 		/// <summary>Where on the screen the named button is: "Name", or "Parent/Name".</summary>
@@ -171,20 +217,25 @@ namespace Player
 				if (parts.Length > 1 && (c.transform.parent == null || c.transform.parent.gameObject.name != parts[0])) continue;
 				if (cam == null) break;
 				Vector3 s = cam.WorldToScreenPoint(c.bounds.center);
-				if (s.z > 0f && s.x >= 0f && s.y >= 0f && s.x <= Screen.width && s.y <= Screen.height)
-					return new Vector2(s.x, s.y);
+				if (OnScreen(s)) return new Vector2(s.x, s.y);
 			}
 			Say(name + " is not on screen");
 			return null;
 		}
 
+		static bool OnScreen(Vector3 s)
+		{
+			return s.z > 0f && s.x >= 0f && s.y >= 0f && s.x <= Screen.width && s.y <= Screen.height;
+		}
+
+		/// <summary>The texts the camera shows: shown, not transparent, and with their middle on the screen.</summary>
 		void Look()
 		{
 			Say("on screen in " + Engine.ActiveScene + ":");
 			foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>())
 			{
 				MeshRenderer r = t.GetComponent<MeshRenderer>();
-				if (t.text.Trim().Length > 0 && t.color.a > 0.05f && (r == null || r.enabled))
+				if (t.text.Trim().Length > 0 && t.color.a > 0.05f && (r == null || r.enabled) && Camera.main != null && OnScreen(Camera.main.WorldToScreenPoint(r != null ? r.bounds.center : t.transform.position)))
 					Say("  " + t.gameObject.name + ": " + t.text.Replace("\n", " / "));
 			}
 			if (Device.KeyboardPrompt != null) Say("  keyboard open: " + Device.KeyboardPrompt);

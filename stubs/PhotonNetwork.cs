@@ -156,7 +156,11 @@ public static class PhotonNetwork
 			SendMonoMessage("OnDisconnectedFromPhoton");
 			return;
 		}
-		if (!serverConnected) return;
+		if (serverConnected) LoseConnection();
+	}
+
+	static void LoseConnection()
+	{
 		LeaveRoom();
 		serverConnected = false;
 		connectedRegion = CloudRegionCode.none;
@@ -337,6 +341,13 @@ public static class PhotonNetwork
 		return last;
 	}
 
+	internal static bool Drop()
+	{
+		if (!serverConnected) return false;
+		Receive(() => { if (serverConnected) LoseConnection(); });
+		return true;
+	}
+
 	internal static void Reset()
 	{
 		DropIncoming();
@@ -379,6 +390,13 @@ namespace StandIn
 		public static void RemoveRemotePlayer()
 		{
 			PhotonNetwork.RemoveRemotePlayer(PhotonNetwork.LastRemotePlayer());
+		}
+
+		// The connection to the server is lost, as on a network loss: the room is gone and
+		// OnDisconnectedFromPhoton follows. False when there is no connection to lose.
+		public static bool Drop()
+		{
+			return PhotonNetwork.Drop();
 		}
 
 		// PhotonNetwork back to its start state: disconnected, not offline, in no room, no rooms on

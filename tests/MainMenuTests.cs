@@ -135,20 +135,27 @@ namespace Tests
 			Assert.Equal("11", M.statSlots[0].myText.text);
 
 			// Sword 2 held over the weapon slot: the preview, nothing committed yet.
-			Vector2 from = s.ScreenPoint("Bag1").Value, to = s.ScreenPoint("Gear0").Value;
-			Device.TouchDown(from);
-			s.Run(0.05f);
-			for (int i = 1; i <= 10; i++) { Device.TouchMove(new Vector2(from.x + (to.x - from.x) * i / 10f, from.y + (to.y - from.y) * i / 10f)); s.Run(Session.FrameTime); }
+			s.Do("press Bag1", "move Gear0");
 			Assert.Equal(("14", true), (M.statSlots[0].myText.text, M.statSlots[0].underGlowActive));
 			Assert.Equal(itemID.sword1, gear[0].id);
-			Device.TouchUp();
-			s.Run(0.05f);
+			s.Do("release");
 			Assert.Equal((itemID.sword2, itemID.sword1), (gear[0].id, db.inventory[1].id));
 
 			s.Do("drag Bag0 Gear0");
 			Assert.Equal((itemID.sword2, itemID.weaponPower), (gear[0].id, db.inventory[0].id));
 			s.Do("drag Bag0 Gear2", "drag Gear0 Bag1");
 			Assert.Equal((itemID.sword1, itemID.weaponPower, itemID.sword2, itemID.empty), (gear[0].id, gear[2].id, db.inventory[1].id, db.inventory[0].id));
+		}
+
+		[Fact]
+		public void SentToTheBackgroundTheMenuSavesUnlessAnItemIsHeld()
+		{
+			Session s = Menu();
+			s.DB.gold = 777;
+			s.Do("tap buttonSkill", "wait 1", "press Bag1", "move Gear1", "background 1");
+			Assert.Equal("300", Saved(s.DB).Item1.Split('|')[0]);
+			s.Do("release", "background 1");
+			Assert.Equal("777", Saved(s.DB).Item1.Split('|')[0]);
 		}
 
 		[Fact]
@@ -234,7 +241,7 @@ namespace Tests
 			Assert.StartsWith("Cannot field more than 4 heroes.", M.errorText.text);
 
 			// The connection drops: the menu goes on in the offline room.
-			PhotonNetwork.Disconnect();
+			s.Do("drop");
 			Assert.Equal((true, true, 1), (PhotonNetwork.offlineMode, PhotonNetwork.inRoom, PhotonNetwork.room.PlayerCount));
 			// Back from a battle whose connection dropped, the menu says so.
 			db.announceDisconnect = true;

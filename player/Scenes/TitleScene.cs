@@ -73,8 +73,7 @@ namespace Player
 			title.bottomText[3].text = "Delete";
 			title.bottomText[6].text = "Back";
 			// What fades in starts transparent, as the scene holds it.
-			foreach (TextMesh t in title.GetComponentsInChildren<TextMesh>(true))
-				if (t.transform.parent == null || t.transform.parent.GetComponent<SaveSlotDisplay>() == null) t.color = new Color(1f, 1f, 1f, 0f);
+			foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>()) t.color = new Color(1f, 1f, 1f, 0f);
 			foreach (SpriteRenderer r in title.optionsSprites) r.color = new Color(1f, 1f, 1f, 0f);
 		}
 
