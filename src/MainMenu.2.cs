@@ -490,7 +490,8 @@ public partial class MainMenu : Photon.MonoBehaviour
 						rewardPlaqueTextTop.text = "Boss";
 					}
 					
-					// The arena case overrides the level and the boss text set just above.
+					// The arena case overrides the level and the boss text set just above; other
+					// quests but the boss's show their reward.
 					if(closestPin.arena)
 					{
 						levelPlaqueText.text = "Arena";
@@ -498,7 +499,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 						rewardPlaqueTextTop.text = "Survival Mode";
 						rewardPlaqueText.text = "Record: Wave " + DB.arenaRecord;
 					}
-					else
+					else if(!closestPin.boss)
 					{
 						rewardPlaqueTextTop.text = "Reward";
 						if(DB.zones.zones[closestPin.zone].generatedQuests[closestPin.quest].reward == questReward.gold)

@@ -37,6 +37,7 @@ public partial class MainMenu : Photon.MonoBehaviour
         PhotonNetwork.CreateRoom("offline");
         multiButtonOff = false;
         joinedRoom = false;
+        DB.multiplayer = false;
 
         updatePortraits(0, (int)DB.activeParty[0], (int)DB.activeParty[1], (int)DB.activeParty[2], (int)DB.activeParty[3], DB.playerName, DB.level, PhotonNetwork.isMasterClient, ready);
     }

@@ -172,9 +172,12 @@ namespace Tests
 			// The refund is what was paid; sword 2 (tier 2) sells for a quarter of 100.
 			Assert.Equal((1525, itemID.empty, itemID.empty), (db.gold, db.inventory[2].id, db.inventory[1].id));
 
-			s.Do("drag Merchant14 Bag3", "wait 1");
+			// The legendary box takes the gold price it shows.
+			s.Do("press Merchant14", "move Bag3");
+			int shown = int.Parse(Shown(s, "price"));
+			s.Do("release", "wait 1");
 			Assert.Contains(db.inventory[3].id, db.items.lootTables[7].weapons);
-			Assert.Equal((525, 2, 1), (db.gold, db.crystals, db.skillPoints));
+			Assert.Equal((1525 - shown, 2, 1), (db.gold, db.crystals, db.skillPoints));
 
 			// Upgrades: a trinket by its rank, other items by tier and rank.
 			s.Do("tap enchantbutton", "wait 1", "tap Bag0", "wait 1");
@@ -242,7 +245,7 @@ namespace Tests
 
 			// The connection drops: the menu goes on in the offline room.
 			s.Do("drop");
-			Assert.Equal((true, true, 1), (PhotonNetwork.offlineMode, PhotonNetwork.inRoom, PhotonNetwork.room.PlayerCount));
+			Assert.Equal((true, true, 1, false), (PhotonNetwork.offlineMode, PhotonNetwork.inRoom, PhotonNetwork.room.PlayerCount, db.multiplayer));
 			// Back from a battle whose connection dropped, the menu says so.
 			db.announceDisconnect = true;
 			Engine.LoadScene("mainmenu");
