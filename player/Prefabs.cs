@@ -27,11 +27,11 @@ namespace Player
 			Sound("Sounds/Hit");
 			Sound("Sounds/Heal");
 			foreach (HeroDB.hero hero in db.heroes.heroes)
-				Actor(hero.prefabPath, true, hero.heroClass == HeroClass.support, enemyID.empty, (heroID)System.Array.IndexOf(db.heroes.heroes, hero), false);
+				Actor(hero.prefabPath, true, hero.heroClass == HeroClass.support, enemyID.empty, (heroID)System.Array.IndexOf(db.heroes.heroes, hero), false, new enemyID[0]);
 			foreach (EnemyDB.enemy enemy in db.enemies.enemies)
 			{
 				string name = enemy.prefabPath.Substring(enemy.prefabPath.LastIndexOf('/') + 1);
-				Actor(enemy.prefabPath, false, name.Contains("Archer") || name.Contains("Mage") || name.Contains("Shaman"), enemy.enemyType, heroID.empty, enemy.boss);
+				Actor(enemy.prefabPath, false, name.Contains("Archer") || name.Contains("Mage") || name.Contains("Shaman"), enemy.enemyType, heroID.empty, enemy.boss, enemy.adds);
 			}
 			foreach (ZoneDB.zone zone in db.zones.zones)
 				foreach (ZoneDB.map map in zone.maps) Map(map.mapPath);
@@ -69,14 +69,17 @@ namespace Player
 		/// A plain actor: Actor, ActionList, PhotonView, a collider on the layer the battle's masks
 		/// cast against, three sprite groups (idle, walk, action) under a wiggle root, and a shadow.
 		/// Heroes fight in melee (tanks, damage) or heal from range (supports); enemies with a bow
-		/// or a spell in their name shoot.
+		/// or a spell in their name shoot. A boss with adds calls them with a special, and the
+		/// Ratmancer, once under half health, calls three at once (its enrage). Cyrus raises
+		/// CyrusMinions, which fight on the heroes' side, and orders them to strike.
 		/// </summary>
-		static void Actor(string path, bool hero, bool ranged, enemyID enemyType, heroID heroType, bool boss)
+		static void Actor(string path, bool hero, bool ranged, enemyID enemyType, heroID heroType, bool boss, enemyID[] adds)
 		{
 			StandIn.Assets.Prefab(path, go =>
 			{
+				bool minion = enemyType == enemyID.CyrusMinion, enrages = enemyType == enemyID.Ratmancer;
 				go.tag = "Actor";
-				go.layer = hero ? HeroLayer : EnemyLayer;
+				go.layer = hero || minion ? HeroLayer : EnemyLayer;
 				go.AddComponent<PhotonView>();
 				ActionList list = go.AddComponent<ActionList>();
 				BoxCollider box = go.AddComponent<BoxCollider>();
@@ -86,6 +89,7 @@ namespace Player
 				a.myTransform = go.transform;
 				a.actionList = list;
 				a.isHero = hero;
+				a.isHeroMinion = minion;
 				a.AI = !hero;
 				a.tauntable = !hero;
 				a.inUse = hero;
@@ -101,7 +105,8 @@ namespace Player
 				a.spawnSwingTimer = 0.5f;
 				a.deathAction = DeathAction;
 				a.autoAttacks = enemyType == enemyID.Dummy ? new int[0] : new[] { AutoAction };
-				a.specials = hero ? new[] { FirstSpecial, FirstSpecial + 1, FirstSpecial + 2 } : new int[0];
+				a.specials = hero ? new[] { FirstSpecial, FirstSpecial + 1, FirstSpecial + 2 } : enrages ? new[] { FirstSpecial, FirstSpecial + 1 } : adds.Length > 0 ? new[] { FirstSpecial } : new int[0];
+				if (enrages) a.enrageAction = new Vector2(FirstSpecial + 1, 0.5f);
 				string name = path.Substring(path.LastIndexOf('/') + 1);
 				a.myPartyFramePortrait = Resources.Load<UnityEngine.Sprite>("Portraits/" + name);
 				a.abilityIcons = new UnityEngine.Sprite[3];
@@ -126,6 +131,14 @@ namespace Player
 					new Action { steps = hero ? new[] { S(0f, StepType.die) } : new[] { S(0f, StepType.die), S(1f, StepType.flicker), S(2f, StepType.despawn) } },
 				};
 				for (int i = 0; hero && i < 3; i++) actions.Add(ranged ? GroupHeal(sound) : Strike(sound, true));
+				if (heroType == heroID.Cyrus)
+				{
+					a.myMinions = new[] { new global::Actor.MinionDef { minionPrefab = "Enemies/" + enemyID.CyrusMinion, pool = new global::Actor[3], powerRatio = 0.5f, healthRatio = 0.5f, maxMinions = 2 } };
+					actions[FirstSpecial] = Minions(StepType.summonMinion, 0f);
+					actions[FirstSpecial + 1] = Minions(StepType.forceActionOnMinions, AutoAction);
+				}
+				if (adds.Length > 0) actions.Add(CallAdds(adds, 1, new Vector2(3f, 5f), new Vector2(10f, 14f)));
+				if (enrages) actions.Add(CallAdds(adds, 3, Vector2.zero, Vector2.zero));
 				list.actionList = actions.ToArray();
 			});
 		}
@@ -203,6 +216,38 @@ namespace Player
 				steps = new[] { S(0f, StepType.playAnimation, 2f, 0f, 0f, "cast"), heal, S(0.3f, StepType.playSound), S(0.6f, StepType.end) },
 			};
 			return WithArt(action, "Effects/Heal", 4, sound);
+		}
+
+		/// <summary>
+		/// An AI special: the boss calls each of its adds, times over, 3 units beside it. Its charge
+		/// is ready a roll within initialCooldown after the boss spawns, then a roll within cooldown
+		/// after each use. The enrage special has no cooldown: it is held until health first falls
+		/// below the mark, and used only then.
+		/// </summary>
+		static Action CallAdds(enemyID[] adds, int times, Vector2 initialCooldown, Vector2 cooldown)
+		{
+			List<Step> steps = new List<Step> { S(0f, StepType.playAnimation, 2f, 0f, 0f, "cast") };
+			for (int i = 0; i < times; i++)
+				foreach (enemyID add in adds) steps.Add(S(0.3f, StepType.spawnEnemy, (float)add, 0f, 0f, "infront"));
+			steps.Add(S(0.6f, StepType.end));
+			return new Action { special = true, maxCharges = 1, cooldown = cooldown, initialCooldown = initialCooldown, steps = steps.ToArray() };
+		}
+
+		/// <summary>
+		/// Cyrus's first two specials work his one minion pool (0): summonMinion raises a minion in
+		/// front of him (spawn type y 0, no kill needed), and forceActionOnMinions makes every living
+		/// one start action y.
+		/// </summary>
+		static Action Minions(StepType type, float y)
+		{
+			return new Action
+			{
+				special = true,
+				charges = 1,
+				maxCharges = 1,
+				cooldown = new Vector2(8f, 8f),
+				steps = new[] { S(0f, StepType.playAnimation, 2f, 0f, 0f, "cast"), S(0.3f, type, 0f, y), S(0.6f, StepType.end) },
+			};
 		}
 
 		static void Map(string path)
