@@ -38,6 +38,8 @@ public partial class MainMenu : Photon.MonoBehaviour
         multiButtonOff = false;
         joinedRoom = false;
         DB.multiplayer = false;
+        UISliders[26].show = false;
+        multiButton.sprite = multiButtons[0];
 
         updatePortraits(0, (int)DB.activeParty[0], (int)DB.activeParty[1], (int)DB.activeParty[2], (int)DB.activeParty[3], DB.playerName, DB.level, PhotonNetwork.isMasterClient, ready);
     }

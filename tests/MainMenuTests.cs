@@ -246,6 +246,7 @@ namespace Tests
 			// The connection drops: the menu goes on in the offline room.
 			s.Do("drop");
 			Assert.Equal((true, true, 1, false), (PhotonNetwork.offlineMode, PhotonNetwork.inRoom, PhotonNetwork.room.PlayerCount, db.multiplayer));
+			Assert.Equal((false, M.multiButtons[0]), (M.UISliders[26].show, M.multiButton.sprite));
 			// Back from a battle whose connection dropped, the menu says so.
 			db.announceDisconnect = true;
 			Engine.LoadScene("mainmenu");
