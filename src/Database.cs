@@ -267,10 +267,9 @@ public class Database : MonoBehaviour {
 		xp = int.Parse (spl2 [8]);
 
 		bool altSave = false;
-		// A header exactly 12 characters long is treated as the other save layout. That layout has
-		// no tutorial or arena fields and no zone section, so those fields are zeroed and
-		// bossDefeated is left as it was.
-		if (spl[0].Length == 12)
+		// A header of nine fields is the older save layout. That layout has no tutorial or arena
+		// fields and no zone section, so those fields are zeroed and bossDefeated is left as it was.
+		if (spl2.Length == 9)
 		{
 			altSave = true;
 		}

@@ -595,7 +595,7 @@ public class TitleSequence : MonoBehaviour
 				// volume. The parent name decides which setting it drives.
 				if (Physics.Raycast(ray, out hit, 60.0f, sliderMask) && hit.transform.parent.name == "Music")
 				{
-					DB.musicVolume = float.Parse(hit.transform.name);
+					DB.musicVolume = float.Parse(hit.transform.name, System.Globalization.CultureInfo.InvariantCulture);
 				}
 			}
 			else if (menuMode == MenuMode.filemanage)
@@ -918,11 +918,11 @@ public class TitleSequence : MonoBehaviour
 
 				if (Physics.Raycast(ray, out hit, 60.0f, sliderMask) && hit.transform.parent.name == "Music")
 				{
-					DB.musicVolume = float.Parse(hit.transform.name);
+					DB.musicVolume = float.Parse(hit.transform.name, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				if (Physics.Raycast(ray, out hit, 60.0f, sliderMask) && hit.transform.parent.name == "SFX")
 				{
-					DB.SFXVolume = float.Parse(hit.transform.name);
+					DB.SFXVolume = float.Parse(hit.transform.name, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				if (Physics.Raycast(ray, out hit, 60.0f, sliderMask) && hit.transform.parent.name == "Difficulty")
 				{
@@ -1021,6 +1021,8 @@ public class TitleSequence : MonoBehaviour
 	{
 		//MUSIC
 		float musicPosition = (-1.56f + (DB.musicVolume * 10 * 0.312f));
+		// The playing music follows the setting, at the level startMusic gives it.
+		music.volume = DB.masterVolume * DB.musicVolume * 0.5f;
 
 		float sfxPosition = (-1.56f + (DB.SFXVolume * 12.5f * 0.312f));
 		

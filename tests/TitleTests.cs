@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -46,6 +47,10 @@ namespace Tests
 			var writer = TestKit.Start(folder);
 			writer.WriteSave(1, "Done", db => { db.gold = 777; db.tutorialProgress = -1; });
 			writer.WriteSave(2, "Fresh", db => { db.gold = 5; db.tutorialProgress = 0; });
+			// Slot 2 in the older layout: a nine-field header (no tutorial or arena fields), no zone section.
+			string[] old = File.ReadAllText(Path.Combine(folder, "Slot2.txt")).Split('*');
+			old[0] = string.Join("|", old[0].Split('|').Take(9));
+			File.WriteAllText(Path.Combine(folder, "Slot2.txt"), string.Join("*", old.Take(6)));
 
 			var s = TestKit.Start(folder);
 			s.Do("wait 6", "tap SaveSlot1", "wait 2");
@@ -85,8 +90,15 @@ namespace Tests
 		{
 			string folder = TestKit.NewFolder();
 			var s = TestKit.Start(folder);
-			s.Do("wait 6", "tap Options", "wait 1", "tap Music/0.3", "hold SFX/0.5 0.3", "hold Difficulty/2 0.3",
-				"tap regionButton", "tap textSpeedButton", "tap UIbutton", "tap Back", "quit");
+			// On a device whose decimal separator is a comma, as the stops' names are not.
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				s.Do("wait 6", "tap Options", "wait 1", "tap Music/0.3", "hold SFX/0.5 0.3", "hold Difficulty/2 0.3",
+					"tap regionButton", "tap textSpeedButton", "tap UIbutton", "tap Back", "quit");
+			}
+			finally { CultureInfo.CurrentCulture = culture; }
 			Assert.Equal((0.3f, 0.5f, 2, 1, 1, 1), (s.DB.musicVolume, s.DB.SFXVolume, s.DB.difficulty, s.DB.region, s.DB.textSpeed, s.DB.UIstyle));
 
 			s = TestKit.Start(folder);
