@@ -536,6 +536,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 											// This shifts the slider by the pin's world position,
 											// which brings the chosen pin toward the origin.
 											mapSlider.position = mapSlider.position + new Vector3(-closestPin.myTransform.position.x, -closestPin.myTransform.position.y, 0);
+											i = 999;
 										}
 									}
 									
@@ -1448,6 +1449,7 @@ public partial class MainMenu : Photon.MonoBehaviour
                                     //add it to inventory
                                     DB.inventory[destinationInv].id = legendaryID;
 									DB.inventory[destinationInv].rank = 0;
+									DB.inventory[destinationInv].returnPrice = -1;
 									
 									//charge corresponding currencies
 									DB.gold -= DB.items.legendaryGoldPrice;

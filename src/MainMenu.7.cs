@@ -134,7 +134,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 			UISliders[3].show = false;
 			UISliders[4].show = true;
 			UISliders[4].show2 = true;
-			UISliders[4].myTransform.position = new Vector3(UISliders[4].showPosition2.x, UISliders[4].myTransform.position.y, UISliders[4].myTransform.position.z);
+			UISliders[4].myTransform.localPosition = new Vector3(UISliders[4].showPosition2.x, UISliders[4].myTransform.localPosition.y, UISliders[4].myTransform.localPosition.z);
 			UISliders[12].show = true;
 			UISliders[22].show = true;
 			// When the target slot is empty, the slider starts at the first hero instead of

@@ -615,7 +615,8 @@ public partial class MainMenu : Photon.MonoBehaviour {
 
 		capCurrencies();
 
-		if(Input.GetKeyDown("l")){
+		// A developer key, kept to the editor as the battle's debug keys are.
+		if(Input.GetKeyDown("l") && Application.platform == RuntimePlatform.WindowsEditor){
 					int zone = 6;
                     int quest = 0;
                     int mapSpot = 0;

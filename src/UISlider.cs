@@ -24,8 +24,8 @@ public class UISlider:MonoBehaviour {
 					if (yHide){//if we need to take into consideration y positioning when determining whether or not we are still sliding towards target...
 						// While still near the hidden height, jump straight to the target x so the
 						// rest of the move runs along y.
-						if (Mathf.Abs(myTransform.position.y-hidePosition.y)<0.1){
-							myTransform.position=new Vector3(showPosition2.x,myTransform.position.y,myTransform.position.z);
+						if (Mathf.Abs(myTransform.localPosition.y-hidePosition.y)<0.1){
+							myTransform.localPosition=new Vector3(showPosition2.x,myTransform.localPosition.y,myTransform.localPosition.z);
 						}
 					}
 					myTransform.localPosition=Vector3.Lerp(myTransform.localPosition,showPosition2,Time.deltaTime*mySpeed);
@@ -51,7 +51,7 @@ public class UISlider:MonoBehaviour {
 				if (yHide){//if we need to take into consideration y positioning when determining whether or not we are still returning towards target...
 					// Until y is within 0.1 of the hidden height, keep the current x so the panel
 					// retracts along y before moving sideways.
-					if (Mathf.Abs(hidePosition.y-myTransform.position.y)>0.1){
+					if (Mathf.Abs(hidePosition.y-myTransform.localPosition.y)>0.1){
 						target=new Vector3(myTransform.localPosition.x,hidePosition.y,hidePosition.z);
 					}
 				}

@@ -184,9 +184,11 @@ namespace Tests
 			Assert.Equal("1", M.upgradePrice.text);
 			s.Do("tap upgradeButton", "wait 1");
 			Assert.Equal((1, 1), (db.crystals, db.inventory[0].rank));
+			s.Do("tap Gear0", "wait 1", "tap upgradeButton", "wait 1");
+			Assert.Equal((0, 1), (db.crystals, db.heroes.heroes[0].equipment[0].rank));
 			s.Do("tap Bag3", "wait 1", "tap upgradeButton", "wait 1");
 			Assert.Equal(("10", "Not enough crystals"), (M.upgradePrice.text, Shown(s, "notEnoughCrystals")));
-			Assert.Equal((1, 0), (db.crystals, db.inventory[3].rank));
+			Assert.Equal((0, 0), (db.crystals, db.inventory[3].rank));
 		}
 
 		[Fact]
@@ -196,7 +198,10 @@ namespace Tests
 			Database db = s.DB;
 			generatedQuest quest = db.zones.zones[0].generatedQuests[0];
 			string pin = "Pin" + db.zones.zones[0].maps[quest.map].questPin;
-			s.Do("tap buttonBattle", "wait 1", "tap " + pin, "wait 1");
+			// A keyboard's L starts no quest outside the editor.
+			s.Do("key l", "tap buttonBattle", "wait 1", "tap Pin" + db.zones.zones[0].maps[db.zones.zones[0].generatedQuests[3].map].questPin, "wait 1");
+			Assert.Equal(("Boss", db.zones.zones[0].bossName), (Shown(s, "rewardPlaqueTop"), Shown(s, "rewardPlaque")));
+			s.Do("tap " + pin, "wait 1");
 			Assert.Equal("Level " + quest.level, Shown(s, "levelPlaque"));
 			Assert.Equal(-1, db.activeZone);
 			s.Do("tap " + pin, "wait 3");
