@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public partial class Actor : Photon.MonoBehaviour
@@ -342,9 +343,11 @@ public partial class Actor : Photon.MonoBehaviour
                     {
                         // If the target is lost mid-charge, chargeAction + 1 is started instead,
                         // so the fallback action must sit right after the charge action in the
-                        // list. Unlike the branch above, this RPC is not limited to the
-                        // controllable copy.
-                        photonView.RPC("startAction", PhotonTargets.All, chargeAction + 1);
+                        // list. As in the branch above, only the controllable copy sends it.
+                        if (controllable == true)
+                        {
+                            photonView.RPC("startAction", PhotonTargets.All, chargeAction + 1);
+                        }
 
                         chargeAction = -1;
                     }
@@ -1084,7 +1087,7 @@ public partial class Actor : Photon.MonoBehaviour
     {
         string holder = string.Empty;
 
-        holder += "1" + "|" + whichActor + "|" + whichAura + "|" + auraMagnitude + "|" + auraDuration;
+        holder += "1" + "|" + whichActor + "|" + whichAura + "|" + auraMagnitude.ToString(CultureInfo.InvariantCulture) + "|" + auraDuration.ToString(CultureInfo.InvariantCulture);
 
         return holder;
     }

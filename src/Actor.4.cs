@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public partial class Actor : Photon.MonoBehaviour
@@ -313,7 +314,10 @@ public partial class Actor : Photon.MonoBehaviour
                                 // them again.
                                 for (int y = 0; y < motherBrain.actorList.Length; y++)
                                 {
-                                    motherBrain.actorList[y].auras[54].stacks = 0;
+                                    if (motherBrain.actorList[y] != null)
+                                    {
+                                        motherBrain.actorList[y].auras[54].stacks = 0;
+                                    }
                                 }
 
                                 // With talent 13, the caster heals itself for heal power of 1 per
@@ -339,7 +343,7 @@ public partial class Actor : Photon.MonoBehaviour
             			// cursor.
             			myTransform.position = randomPoints[0];
 
-                        if (myTarget.myTransform.position.x < myTransform.position.x && myTransform.localScale.x > 0f || myTarget.myTransform.position.x > myTransform.position.x && myTransform.localScale.x < 0f)
+                        if (myTarget != null && (myTarget.myTransform.position.x < myTransform.position.x && myTransform.localScale.x > 0f || myTarget.myTransform.position.x > myTransform.position.x && myTransform.localScale.x < 0f))
                         {
                             myTransform.localScale = new Vector3(-myTransform.localScale.x, myTransform.localScale.y, myTransform.localScale.z);
                         }
@@ -398,7 +402,7 @@ public partial class Actor : Photon.MonoBehaviour
                                 // "anywhere" picks inside the arena, inset 2.5 from the side
                                 // border (borders[2], mirrored around x = 0) and 2 from the top
                                 // and bottom borders (borders[0] and borders[1]).
-                                pointsToGenerate += Random.Range(-motherBrain.borders[2].position.x + 2.5f, motherBrain.borders[2].position.x - 2.5f).ToString() + "|" + Random.Range(motherBrain.borders[1].position.z + 2f, motherBrain.borders[0].position.z - 2f).ToString();
+                                pointsToGenerate += Random.Range(-motherBrain.borders[2].position.x + 2.5f, motherBrain.borders[2].position.x - 2.5f).ToString(CultureInfo.InvariantCulture) + "|" + Random.Range(motherBrain.borders[1].position.z + 2f, motherBrain.borders[0].position.z - 2f).ToString(CultureInfo.InvariantCulture);
                             }
                             else if (actionList.actionList[currentAction].steps[currentActionStep].stringArgument == "nearme")
                             {
@@ -410,7 +414,7 @@ public partial class Actor : Photon.MonoBehaviour
                                     pickedPos = new Vector3(Random.Range(-motherBrain.borders[2].position.x + 2.5f, motherBrain.borders[2].position.x - 2.5f), 0f, Random.Range(motherBrain.borders[1].position.z + 2f, motherBrain.borders[0].position.z - 2f));
                                 }
 
-                                pointsToGenerate += pickedPos.x.ToString() + "|" + pickedPos.z.ToString();
+                                pointsToGenerate += pickedPos.x.ToString(CultureInfo.InvariantCulture) + "|" + pickedPos.z.ToString(CultureInfo.InvariantCulture);
                             }
                             else if (actionList.actionList[currentAction].steps[currentActionStep].stringArgument == "targetrandomplayer")
                             {
@@ -440,13 +444,13 @@ public partial class Actor : Photon.MonoBehaviour
                                             foundPlayer = true;
 
                                             Vector3 pickedPos = new Vector3(motherBrain.actorList[targetWho].myTransform.position.x + Random.Range(-arcX, arcX), 0f, motherBrain.actorList[targetWho].myTransform.position.z + Random.Range(-arcY, arcY));
-                                            pointsToGenerate += pickedPos.x.ToString() + "|" + pickedPos.z.ToString();
+                                            pointsToGenerate += pickedPos.x.ToString(CultureInfo.InvariantCulture) + "|" + pickedPos.z.ToString(CultureInfo.InvariantCulture);
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    pointsToGenerate += (myTransform.position.x + Random.Range(-arcX, arcX)).ToString() + "|" + (myTransform.position.z + Random.Range(-arcY, arcY)).ToString();
+                                    pointsToGenerate += (myTransform.position.x + Random.Range(-arcX, arcX)).ToString(CultureInfo.InvariantCulture) + "|" + (myTransform.position.z + Random.Range(-arcY, arcY)).ToString(CultureInfo.InvariantCulture);
                                 }
                             }
                             else if (actionList.actionList[currentAction].steps[currentActionStep].stringArgument == "screenedge")
@@ -461,7 +465,7 @@ public partial class Actor : Photon.MonoBehaviour
                                     pickedX *= -1f;
                                 }
 
-                                pointsToGenerate += pickedX.ToString() + "|" + pickedY.ToString();
+                                pointsToGenerate += pickedX.ToString(CultureInfo.InvariantCulture) + "|" + pickedY.ToString(CultureInfo.InvariantCulture);
                             }
                             else if (actionList.actionList[currentAction].steps[currentActionStep].stringArgument == "lightningline")
                             {
@@ -493,13 +497,13 @@ public partial class Actor : Photon.MonoBehaviour
                                         {
                                             foundPlayer = true;
 
-                                            pointsToGenerate += pickedX.ToString() + "|" + (motherBrain.actorList[targetWho].myTransform.position.z + Random.Range(-arcY, arcY)).ToString();
+                                            pointsToGenerate += pickedX.ToString(CultureInfo.InvariantCulture) + "|" + (motherBrain.actorList[targetWho].myTransform.position.z + Random.Range(-arcY, arcY)).ToString(CultureInfo.InvariantCulture);
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    pointsToGenerate += (myTransform.position.x + Random.Range(-arcX, arcX)).ToString() + "|" + (myTransform.position.z + Random.Range(-arcY, arcY)).ToString();
+                                    pointsToGenerate += (myTransform.position.x + Random.Range(-arcX, arcX)).ToString(CultureInfo.InvariantCulture) + "|" + (myTransform.position.z + Random.Range(-arcY, arcY)).ToString(CultureInfo.InvariantCulture);
                                 }
                             }
                             else
@@ -509,7 +513,7 @@ public partial class Actor : Photon.MonoBehaviour
                                 // requested can be sent.
                                 if (myTarget != null)
                                 {
-                                    pointsToGenerate += (myTarget.myTransform.position.x + Random.Range(-arcX, arcX)).ToString() + "|" + (myTarget.myTransform.position.z + Random.Range(-arcY, arcY)).ToString();
+                                    pointsToGenerate += (myTarget.myTransform.position.x + Random.Range(-arcX, arcX)).ToString(CultureInfo.InvariantCulture) + "|" + (myTarget.myTransform.position.z + Random.Range(-arcY, arcY)).ToString(CultureInfo.InvariantCulture);
                                 }
                             }
                         }

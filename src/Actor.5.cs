@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
@@ -333,7 +334,7 @@ public partial class Actor : Photon.MonoBehaviour
 		{
 			text = "1";
 		}
-		return "0|" + whichActor.ToString() + "|" + howMuch.ToString() + "|" + pushVector.x.ToString() + "|" + pushVector.z.ToString() + "|" + text + "|" + lifeDrain.ToString();
+		return "0|" + whichActor.ToString() + "|" + howMuch.ToString(CultureInfo.InvariantCulture) + "|" + pushVector.x.ToString(CultureInfo.InvariantCulture) + "|" + pushVector.z.ToString(CultureInfo.InvariantCulture) + "|" + text + "|" + lifeDrain.ToString(CultureInfo.InvariantCulture);
 	}
 
 	private string prepareHealString(int whichActor, float howMuch, bool critRoll)
@@ -343,7 +344,7 @@ public partial class Actor : Photon.MonoBehaviour
 		{
 			text = "1";
 		}
-		return "2|" + whichActor.ToString() + "|" + howMuch.ToString() + "|" + text;
+		return "2|" + whichActor.ToString() + "|" + howMuch.ToString(CultureInfo.InvariantCulture) + "|" + text;
 	}
 
 	[PunRPC]
@@ -427,8 +428,8 @@ public partial class Actor : Photon.MonoBehaviour
 		string[] array = theString.Split("|"[0]);
 		for (int i = 0; i < array.Length; i += 2)
 		{
-			randomPoints[currentRandomPoint].x = float.Parse(array[i]);
-			randomPoints[currentRandomPoint].z = float.Parse(array[i + 1]);
+			randomPoints[currentRandomPoint].x = float.Parse(array[i], CultureInfo.InvariantCulture);
+			randomPoints[currentRandomPoint].z = float.Parse(array[i + 1], CultureInfo.InvariantCulture);
 			currentRandomPoint++;
 		}
 		currentRandomPoint = 0;
@@ -445,14 +446,14 @@ public partial class Actor : Photon.MonoBehaviour
 			if (array[i] == "0")
 			{
 				int num2 = int.Parse(array[i + 1]);
-				float num3 = float.Parse(array[i + 2]);
-				Vector3 pushVector = new Vector3(float.Parse(array[i + 3]), 0f, float.Parse(array[i + 4]));
+				float num3 = float.Parse(array[i + 2], CultureInfo.InvariantCulture);
+				Vector3 pushVector = new Vector3(float.Parse(array[i + 3], CultureInfo.InvariantCulture), 0f, float.Parse(array[i + 4], CultureInfo.InvariantCulture));
 				bool critRoll = false;
 				if (array[i + 5] == "1")
 				{
 					critRoll = true;
 				}
-				float num4 = float.Parse(array[i + 6]);
+				float num4 = float.Parse(array[i + 6], CultureInfo.InvariantCulture);
 				for (int j = 0; j < motherBrain.actorList.Length; j++)
 				{
 					if (motherBrain.actorList[j] != null && motherBrain.actorList[j].photonView.viewID == num2)
@@ -472,7 +473,7 @@ public partial class Actor : Photon.MonoBehaviour
 				}
 				if (num4 > 0f)
 				{
-					this.heal(num4, false, true);
+					this.heal(num4 * (1f + this.stats.bonusHealing), false, true);
 				}
 				i += 7;
 			}
@@ -480,8 +481,8 @@ public partial class Actor : Photon.MonoBehaviour
 			{
 				int num2 = int.Parse(array[i + 1]);
 				int whichAura = int.Parse(array[i + 2]);
-				float auraMagnitude = float.Parse(array[i + 3]);
-				float auraDuration = float.Parse(array[i + 4]);
+				float auraMagnitude = float.Parse(array[i + 3], CultureInfo.InvariantCulture);
+				float auraDuration = float.Parse(array[i + 4], CultureInfo.InvariantCulture);
 				for (int j = 0; j < motherBrain.actorList.Length; j++)
 				{
 					if (motherBrain.actorList[j] != null && motherBrain.actorList[j].photonView.viewID == num2)
@@ -494,7 +495,7 @@ public partial class Actor : Photon.MonoBehaviour
 			else if (array[i] == "2")
 			{
 				int num5 = int.Parse(array[i + 1]);
-				float num6 = float.Parse(array[i + 2]);
+				float num6 = float.Parse(array[i + 2], CultureInfo.InvariantCulture);
 				bool critRoll2 = false;
 				if (array[i + 3] == "1")
 				{
@@ -710,8 +711,6 @@ public partial class Actor : Photon.MonoBehaviour
 			{
 				this.actualColor = targetColor + new Color(0f, 0.24f, 0f);
 			}
-			float num = 1f + this.stats.bonusHealing;
-			howMuch *= num;
 			this.health += howMuch;
 			if (this.health > this.stats.maxHealth)
 			{

@@ -502,7 +502,7 @@ public partial class Actor : Photon.MonoBehaviour {
 			if (theTarget.sizeModifier > sizeModifier) {
 				newLocation = new Vector3(newLocation.x * theTarget.sizeModifier, newLocation.y, newLocation.z);
 			}
-			else if (sizeModifier > theTarget.sizeModifier) {
+			else if (sizeModifier >= theTarget.sizeModifier) {
 				newLocation = new Vector3(newLocation.x * sizeModifier, newLocation.y, newLocation.z);
 			}
 

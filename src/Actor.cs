@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 
@@ -265,22 +266,22 @@ public partial class Actor : Photon.MonoBehaviour {
 			if(talentString != string.Empty && talentString.Split("|"[0]).Length < 21){
 				return;
 			}
-			stats.weaponPower = float.Parse(statentry[0]);
-			stats.abilityPower = float.Parse(statentry[1]);
-			stats.armor = float.Parse(statentry[2]);
-			stats.deflection = float.Parse(statentry[3]);
-			stats.critChance = float.Parse(statentry[4]);
-			stats.critPower = float.Parse(statentry[5]);
-			stats.haste = float.Parse(statentry[6]);
-			stats.skillHaste = float.Parse(statentry[7]);
-			stats.regen = float.Parse(statentry[8]);
-			stats.bonusHealing = float.Parse(statentry[9]);
-			stats.noCooldownChance = float.Parse(statentry[10]);
-			stats.lifeDrain = float.Parse(statentry[11]);
-			stats.moveSpeed = float.Parse(statentry[12]);
-			stats.bonusXP = float.Parse(statentry[13]);
-			stats.bonusGold = float.Parse(statentry[14]);
-			stats.maxHealth = float.Parse(statentry[15]);
+			stats.weaponPower = float.Parse(statentry[0], CultureInfo.InvariantCulture);
+			stats.abilityPower = float.Parse(statentry[1], CultureInfo.InvariantCulture);
+			stats.armor = float.Parse(statentry[2], CultureInfo.InvariantCulture);
+			stats.deflection = float.Parse(statentry[3], CultureInfo.InvariantCulture);
+			stats.critChance = float.Parse(statentry[4], CultureInfo.InvariantCulture);
+			stats.critPower = float.Parse(statentry[5], CultureInfo.InvariantCulture);
+			stats.haste = float.Parse(statentry[6], CultureInfo.InvariantCulture);
+			stats.skillHaste = float.Parse(statentry[7], CultureInfo.InvariantCulture);
+			stats.regen = float.Parse(statentry[8], CultureInfo.InvariantCulture);
+			stats.bonusHealing = float.Parse(statentry[9], CultureInfo.InvariantCulture);
+			stats.noCooldownChance = float.Parse(statentry[10], CultureInfo.InvariantCulture);
+			stats.lifeDrain = float.Parse(statentry[11], CultureInfo.InvariantCulture);
+			stats.moveSpeed = float.Parse(statentry[12], CultureInfo.InvariantCulture);
+			stats.bonusXP = float.Parse(statentry[13], CultureInfo.InvariantCulture);
+			stats.bonusGold = float.Parse(statentry[14], CultureInfo.InvariantCulture);
+			stats.maxHealth = float.Parse(statentry[15], CultureInfo.InvariantCulture);
 			health = stats.maxHealth;
 			level = newlevel;
 			mainhand = newmainhand;

@@ -269,7 +269,7 @@ public class Effect : MonoBehaviour
 					myParticles[i].Stop();
 			}
 
-			if(currentLife <= 0)
+			if(currentLife <= 0 && this.enabled)
 				endEffect();
 
 		}
@@ -346,6 +346,7 @@ public class Effect : MonoBehaviour
 			myTransform.localScale = new Vector3(-myTransform.localScale.x, myTransform.localScale.y, myTransform.localScale.z);
 		
 		//optional parent linkage
+		parentActor = null;
 		if(newParent != null)
 		{
 			pseudoParent = newParent;

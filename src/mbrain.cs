@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class MotherBrain : Photon.MonoBehaviour {
@@ -232,7 +233,7 @@ draggingThreshold = refWidth*0.03f;
 for(int i=0;i<DB.activeParty.Length;i++) {
 	if(DB.activeParty[i] != heroID.empty) {
 		StatPack stats = DB.compileStats(DB.activeParty[i]);
-		string theStats = stats.weaponPower + "|" + stats.abilityPower + "|" + stats.armor + "|" + stats.deflection + "|" + stats.critChance + "|" + stats.critPower + "|" + stats.haste + "|" + stats.skillHaste + "|" + stats.regen + "|" + stats.bonusHealing + "|" + stats.noCooldownChance + "|" + stats.lifeDrain + "|" + stats.moveSpeed + "|" + stats.bonusXP + "|" + stats.bonusGold + "|" + stats.maxHealth;
+		string theStats = stats.weaponPower.ToString(CultureInfo.InvariantCulture) + "|" + stats.abilityPower.ToString(CultureInfo.InvariantCulture) + "|" + stats.armor.ToString(CultureInfo.InvariantCulture) + "|" + stats.deflection.ToString(CultureInfo.InvariantCulture) + "|" + stats.critChance.ToString(CultureInfo.InvariantCulture) + "|" + stats.critPower.ToString(CultureInfo.InvariantCulture) + "|" + stats.haste.ToString(CultureInfo.InvariantCulture) + "|" + stats.skillHaste.ToString(CultureInfo.InvariantCulture) + "|" + stats.regen.ToString(CultureInfo.InvariantCulture) + "|" + stats.bonusHealing.ToString(CultureInfo.InvariantCulture) + "|" + stats.noCooldownChance.ToString(CultureInfo.InvariantCulture) + "|" + stats.lifeDrain.ToString(CultureInfo.InvariantCulture) + "|" + stats.moveSpeed.ToString(CultureInfo.InvariantCulture) + "|" + stats.bonusXP.ToString(CultureInfo.InvariantCulture) + "|" + stats.bonusGold.ToString(CultureInfo.InvariantCulture) + "|" + stats.maxHealth.ToString(CultureInfo.InvariantCulture);
 		int whoIAmInt = (int)DB.activeParty[i];
 		string whoIAm = DB.heroes.heroes[whoIAmInt].prefabPath;
 		string talents = buildTalentString(whoIAmInt);
@@ -252,7 +253,7 @@ for(int i=0;i<DB.activeParty.Length;i++) {
 				if(wetware.heroType == heroID.Cyrus && DB.heroes.heroes[11].talents[2].active) {
 					myPowerRatio *= 1.25f;
 				}
-				theStats = (stats.weaponPower*myPowerRatio) + "|" + stats.abilityPower + "|" + stats.armor + "|" + stats.deflection + "|" + stats.critChance + "|" + stats.critPower + "|" + stats.haste + "|" + stats.skillHaste + "|" + stats.regen + "|" + stats.bonusHealing + "|" + stats.noCooldownChance + "|" + stats.lifeDrain + "|" + stats.moveSpeed + "|" + stats.bonusXP + "|" + stats.bonusGold + "|" + (stats.maxHealth*myHealthRatio);
+				theStats = (stats.weaponPower*myPowerRatio).ToString(CultureInfo.InvariantCulture) + "|" + stats.abilityPower.ToString(CultureInfo.InvariantCulture) + "|" + stats.armor.ToString(CultureInfo.InvariantCulture) + "|" + stats.deflection.ToString(CultureInfo.InvariantCulture) + "|" + stats.critChance.ToString(CultureInfo.InvariantCulture) + "|" + stats.critPower.ToString(CultureInfo.InvariantCulture) + "|" + stats.haste.ToString(CultureInfo.InvariantCulture) + "|" + stats.skillHaste.ToString(CultureInfo.InvariantCulture) + "|" + stats.regen.ToString(CultureInfo.InvariantCulture) + "|" + stats.bonusHealing.ToString(CultureInfo.InvariantCulture) + "|" + stats.noCooldownChance.ToString(CultureInfo.InvariantCulture) + "|" + stats.lifeDrain.ToString(CultureInfo.InvariantCulture) + "|" + stats.moveSpeed.ToString(CultureInfo.InvariantCulture) + "|" + stats.bonusXP.ToString(CultureInfo.InvariantCulture) + "|" + stats.bonusGold.ToString(CultureInfo.InvariantCulture) + "|" + (stats.maxHealth*myHealthRatio).ToString(CultureInfo.InvariantCulture);
 				for(int k=0;k<wetware.myMinions[j].pool.Length;k++) {
 					heroBeingBuilt = PhotonNetwork.Instantiate(whoIAm, new Vector3(-15.0f,0,0), Quaternion.identity, 0);
 					Actor brain = heroBeingBuilt.GetComponent<Actor>();
@@ -287,7 +288,7 @@ if(PhotonNetwork.isMasterClient) {
 		if(DB.enemies.enemies[i].inCurrentQuest) {
 			for(int j=0;j<8;j++) {
 				StatPack stats = DB.compileEnemyStats(i);
-				string theStats = stats.weaponPower + "|" + stats.abilityPower + "|" + stats.armor + "|" + stats.deflection + "|" + stats.critChance + "|" + stats.critPower + "|" + stats.haste + "|" + stats.skillHaste + "|" + stats.regen + "|" + stats.bonusHealing + "|" + stats.noCooldownChance + "|" + stats.lifeDrain + "|" + stats.moveSpeed + "|" + stats.bonusXP + "|" + stats.bonusGold + "|" + stats.maxHealth;
+				string theStats = stats.weaponPower.ToString(CultureInfo.InvariantCulture) + "|" + stats.abilityPower.ToString(CultureInfo.InvariantCulture) + "|" + stats.armor.ToString(CultureInfo.InvariantCulture) + "|" + stats.deflection.ToString(CultureInfo.InvariantCulture) + "|" + stats.critChance.ToString(CultureInfo.InvariantCulture) + "|" + stats.critPower.ToString(CultureInfo.InvariantCulture) + "|" + stats.haste.ToString(CultureInfo.InvariantCulture) + "|" + stats.skillHaste.ToString(CultureInfo.InvariantCulture) + "|" + stats.regen.ToString(CultureInfo.InvariantCulture) + "|" + stats.bonusHealing.ToString(CultureInfo.InvariantCulture) + "|" + stats.noCooldownChance.ToString(CultureInfo.InvariantCulture) + "|" + stats.lifeDrain.ToString(CultureInfo.InvariantCulture) + "|" + stats.moveSpeed.ToString(CultureInfo.InvariantCulture) + "|" + stats.bonusXP.ToString(CultureInfo.InvariantCulture) + "|" + stats.bonusGold.ToString(CultureInfo.InvariantCulture) + "|" + stats.maxHealth.ToString(CultureInfo.InvariantCulture);
 				string whoIAm = DB.enemies.enemies[i].prefabPath;
 				heroBeingBuilt = PhotonNetwork.Instantiate(whoIAm, new Vector3(-100.0f,0,0), Quaternion.identity, 0, null);
 				Actor brain = heroBeingBuilt.GetComponent<Actor>();
