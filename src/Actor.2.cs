@@ -223,11 +223,11 @@ public partial class Actor : Photon.MonoBehaviour
                 if (activeSpriteGroup != statusAnimations[2].spriteGroup)
                 {
                     animate(statusAnimations[2].spriteGroup, statusAnimations[2].clip);
-
-                    // This sets speed 1 on purpose, undoing the freeze the aura 48 branch may have
-                    // left on the same sprite group.
-                    mySpriteGroups[statusAnimations[2].spriteGroup].myAnimator.speed = 1f;
                 }
+
+                // This sets speed 1 on purpose, undoing the freeze the aura 48 branch may have
+                // left on the same sprite group.
+                mySpriteGroups[statusAnimations[2].spriteGroup].myAnimator.speed = 1f;
 
                 if (myTarget != null && melee == true && controllable == true)
                 {

@@ -328,6 +328,10 @@ public partial class Actor : Photon.MonoBehaviour
                                   float totalHeal = calculateHealPower(1f * totalTargetsHit, this, false, true);
 
                                   healString = prepareHealString(photonView.viewID, totalHeal, false);
+                                  if (savedHarmString == string.Empty)
+                                  {
+                                      savedHarmString = photonView.viewID.ToString();
+                                  }
                                   savedHarmString += "|" + healString;
                                 }
 
@@ -1017,16 +1021,16 @@ public partial class Actor : Photon.MonoBehaviour
 											 }
 											 else
 											 {
-												// The splash overwrites crit and identification. Any
-												// subAction after this one in the list sees the last
-												// splashed enemy's crit and view ID.
-												crit = calculateCrit(motherBrain.actorList[y]);
-												damage = calculateWeaponDamage(magnitude, motherBrain.actorList[y], crit, false, specialHarmString);
+												// The splash keeps its own crit and view ID, so any
+												// subAction after this one in the list still sees the
+												// main target's.
+												bool splashCrit = calculateCrit(motherBrain.actorList[y]);
+												damage = calculateWeaponDamage(magnitude, motherBrain.actorList[y], splashCrit, false, specialHarmString);
 												      lifedrain = calculateLifedrain(damage, motherBrain.actorList[y]);
 												offset = (motherBrain.actorList[y].myTransform.position - myTarget.myTransform.position).normalized * force;
 
-												     identification = motherBrain.actorList[y].photonView.viewID;
-												string savedString = prepareHarmString(identification, damage, offset, crit, lifedrain);
+												     int splashID = motherBrain.actorList[y].photonView.viewID;
+												string savedString = prepareHarmString(splashID, damage, offset, splashCrit, lifedrain);
 												if (preppedString == string.Empty)
 												{
 													  preppedString = photonView.viewID.ToString() + "|" + savedString;
@@ -1449,9 +1453,8 @@ public partial class Actor : Photon.MonoBehaviour
                         }
                         else if (actionList.actionList[currentAction].steps[currentActionStep].stringArgument == "infront")
                         {
-                            // Front is +3 only when scale.x is above 1. Any smaller scale,
-                            // including exactly 1, spawns at -3.
-                            if (myTransform.localScale.x > 1f)
+                            // Front is +3 when scale.x is positive (facing right), else -3.
+                            if (myTransform.localScale.x > 0f)
                             {
                                 motherBrain.addSpawn(whichEnemy, true, myTransform.position + new Vector3(3f, 0f, 0f));
                             }
