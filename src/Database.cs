@@ -128,8 +128,7 @@ public class Database : MonoBehaviour {
 
 	public void writeSave(string slotName, string theData)
 	{
-		string tempS = Application.persistentDataPath + "/" + slotName + ".txt";
-		File.WriteAllText(tempS,theData);
+		File.WriteAllText(Application.persistentDataPath + "/" + slotName + ".txt",theData);
 	}
 
 	/// <summary>
@@ -165,16 +164,16 @@ public class Database : MonoBehaviour {
 		tempDataString = string.Empty;
 		for (int i = 0; i < heroes.heroes.Length; i++)
 		{
-			string s = "0";
+			string unlockedFlag = "0";
 			if (heroes.heroes [i].unlocked)
 			{
-				s = "1";
+				unlockedFlag = "1";
 			}
 			if (tempDataString != string.Empty)
 			{
 				tempDataString += "|";
 			}
-			tempDataString += heroes.heroes [i].talentPoints.ToString () + "|" + s;
+			tempDataString += heroes.heroes [i].talentPoints.ToString () + "|" + unlockedFlag;
 		}
 
 		tempString += "*" + tempDataString;
@@ -194,23 +193,23 @@ public class Database : MonoBehaviour {
 		tempDataString = string.Empty;
 		for (int i = 0; i < heroes.heroes.Length; i++)
 		{
-			string tempActive = string.Empty;
+			string talentFlags = string.Empty;
 			for (int j = 0; j < heroes.heroes [i].talents.Length; j++)
 			{
 				if (heroes.heroes [i].talents [j].active)
 				{
-					tempActive += "1";
+					talentFlags += "1";
 				}
 				else
 				{
-					tempActive += "0";
+					talentFlags += "0";
 				}
 			}
 			if (tempDataString != string.Empty)
 			{
 				tempDataString += "|";
 			}
-			tempDataString += tempActive;
+			tempDataString += talentFlags;
 		}
 		tempString += "*" + tempDataString;
 
