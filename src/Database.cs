@@ -254,32 +254,32 @@ public class Database : MonoBehaviour {
 	{
 		// Any '*' or '|' inside a field would shift every later section or field, which is why
 		// generateSaveString strips both from the save name.
-		string[] spl = theString.Split ("*" [0]);
-		string[] spl2 = spl [0].Split ("|" [0]);
+		string[] sections = theString.Split ("*" [0]);
+		string[] fields = sections [0].Split ("|" [0]);
 
-		timePlayed = new Vector3(float.Parse(spl2[0]),float.Parse(spl2[1]),float.Parse(spl2[2]));
-		gold = int.Parse (spl2 [3]);
-		crystals = int.Parse (spl2 [4]);
-		// spl2[5] is the save name and is not read back here.
-		skillPoints = int.Parse (spl2 [6]);
-		level = int.Parse (spl2 [7]);
-		xp = int.Parse (spl2 [8]);
+		timePlayed = new Vector3(float.Parse(fields[0]),float.Parse(fields[1]),float.Parse(fields[2]));
+		gold = int.Parse (fields [3]);
+		crystals = int.Parse (fields [4]);
+		// fields[5] is the save name and is not read back here.
+		skillPoints = int.Parse (fields [6]);
+		level = int.Parse (fields [7]);
+		xp = int.Parse (fields [8]);
 
 		bool altSave = false;
 		// A header of nine fields is the older save layout. That layout has no tutorial or arena
 		// fields and no zone section, so those fields are zeroed and bossDefeated is left as it was.
-		if (spl2.Length == 9)
+		if (fields.Length == 9)
 		{
 			altSave = true;
 		}
 
 		if (!altSave)
 		{
-			tutorialProgress = int.Parse (spl2 [9]);
-			thanksForPlaying = int.Parse (spl2 [10]);
+			tutorialProgress = int.Parse (fields [9]);
+			thanksForPlaying = int.Parse (fields [10]);
 
-			arenaRecord = int.Parse (spl2 [11]);
-			arenaTutorial = int.Parse (spl2 [12]);
+			arenaRecord = int.Parse (fields [11]);
+			arenaTutorial = int.Parse (fields [12]);
 		}
 		else
 		{
@@ -289,15 +289,15 @@ public class Database : MonoBehaviour {
 			arenaTutorial = 0;
 		}
 
-		spl2 = spl [1].Split ("|" [0]);
+		fields = sections [1].Split ("|" [0]);
 		int counter = 0;
 		// Each hero takes two fields, talent points then unlock flag, so an odd field count would
 		// read past the end. Heroes are matched by position, so the heroes array must keep the
 		// order it had when the save was written.
-		for (int i = 0; i < spl2.Length; i += 2)
+		for (int i = 0; i < fields.Length; i += 2)
 		{
-			heroes.heroes [counter].talentPoints = int.Parse (spl2 [i]);
-			if (spl2 [i + 1] == "1")
+			heroes.heroes [counter].talentPoints = int.Parse (fields [i]);
+			if (fields [i + 1] == "1")
 			{
 				heroes.heroes [counter].unlocked = true;
 			}
@@ -308,35 +308,35 @@ public class Database : MonoBehaviour {
 			counter++;
 		}
 
-		spl2 = spl [2].Split ("|" [0]);
+		fields = sections [2].Split ("|" [0]);
 		counter = 0;
 		// Each hero takes eight fields: item id and rank for each of four equipment slots, in slot
 		// order.
-		for (int i = 0; i < spl2.Length; i += 8)
+		for (int i = 0; i < fields.Length; i += 8)
 		{
-			heroes.heroes [counter].equipment [0].id = (itemID)int.Parse (spl2 [i]);
-			heroes.heroes [counter].equipment [0].rank = int.Parse (spl2 [i + 1]);
+			heroes.heroes [counter].equipment [0].id = (itemID)int.Parse (fields [i]);
+			heroes.heroes [counter].equipment [0].rank = int.Parse (fields [i + 1]);
 
-			heroes.heroes [counter].equipment [1].id = (itemID)int.Parse (spl2 [i + 2]);
-			heroes.heroes [counter].equipment [1].rank = int.Parse (spl2 [i + 3]);
+			heroes.heroes [counter].equipment [1].id = (itemID)int.Parse (fields [i + 2]);
+			heroes.heroes [counter].equipment [1].rank = int.Parse (fields [i + 3]);
 
-			heroes.heroes [counter].equipment [2].id = (itemID)int.Parse (spl2 [i + 4]);
-			heroes.heroes [counter].equipment [2].rank = int.Parse (spl2 [i + 5]);
+			heroes.heroes [counter].equipment [2].id = (itemID)int.Parse (fields [i + 4]);
+			heroes.heroes [counter].equipment [2].rank = int.Parse (fields [i + 5]);
 
-			heroes.heroes [counter].equipment [3].id = (itemID)int.Parse (spl2 [i + 6]);
-			heroes.heroes [counter].equipment [3].rank = int.Parse (spl2 [i + 7]);
+			heroes.heroes [counter].equipment [3].id = (itemID)int.Parse (fields [i + 6]);
+			heroes.heroes [counter].equipment [3].rank = int.Parse (fields [i + 7]);
 
 			counter++;
 		}
 
-		spl2 = spl [3].Split ("|" [0]);
-		for (int i = 0; i < spl2.Length; i++)
+		fields = sections [3].Split ("|" [0]);
+		for (int i = 0; i < fields.Length; i++)
 		{
 			// Exactly 20 flag characters are read for each hero. A shorter string throws, and
 			// talents beyond index 19 are never restored.
 			for (int j = 0; j < 20; j++)
 			{
-				if (spl2 [i] [j].ToString () == "1")
+				if (fields [i] [j].ToString () == "1")
 				{
 					heroes.heroes [i].talents [j].active = true;
 				}
@@ -347,27 +347,27 @@ public class Database : MonoBehaviour {
 			}
 		}
 
-		spl2 = spl [4].Split ("|" [0]);
-		activeParty[0] = (heroID)int.Parse(spl2[0]);
-		activeParty[1] = (heroID)int.Parse(spl2[1]);
-		activeParty[2] = (heroID)int.Parse(spl2[2]);
-		activeParty[3] = (heroID)int.Parse(spl2[3]);
-		spl2 = spl [5].Split ("|" [0]);
+		fields = sections [4].Split ("|" [0]);
+		activeParty[0] = (heroID)int.Parse(fields[0]);
+		activeParty[1] = (heroID)int.Parse(fields[1]);
+		activeParty[2] = (heroID)int.Parse(fields[2]);
+		activeParty[3] = (heroID)int.Parse(fields[3]);
+		fields = sections [5].Split ("|" [0]);
 		counter = 0;
 		// Inventory is filled from slot 0 as id/rank pairs. Slots past the saved count keep
 		// whatever they held before the load.
-		for (int i = 0; i < spl2.Length; i+= 2)
+		for (int i = 0; i < fields.Length; i+= 2)
 		{
-			inventory [counter].id = (itemID)int.Parse (spl2 [i]);
-			inventory [counter].rank = int.Parse (spl2 [i + 1]);
+			inventory [counter].id = (itemID)int.Parse (fields [i]);
+			inventory [counter].rank = int.Parse (fields [i + 1]);
 			counter++;
 		}
 
 		if (!altSave)
 		{
-			for (int i = 0; i < spl [6].Length; i++)
+			for (int i = 0; i < sections [6].Length; i++)
 			{
-				if (spl [6] [i].ToString () == "1")
+				if (sections [6] [i].ToString () == "1")
 				{
 					zones.zones [i].bossDefeated = true;
 				}
