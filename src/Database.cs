@@ -424,24 +424,24 @@ public class Database : MonoBehaviour {
 		for (int i = 0; i < heroes.heroes[whichHero].equipment.Length; i++) {
 			if (heroes.heroes [whichHero].equipment [i].id != itemID.empty)
 			{
-				int itemID = (int)heroes.heroes [whichHero].equipment [i].id;
+				int itemIndex = (int)heroes.heroes [whichHero].equipment [i].id;
 				int itemRank = heroes.heroes [whichHero].equipment [i].rank;
-				tempPack.weaponPower += items.items [itemID].baseStats.weaponPower + (itemRank * items.items [itemID].bonusPerRank.weaponPower);
-				tempPack.abilityPower += items.items [itemID].baseStats.abilityPower + (itemRank * items.items [itemID].bonusPerRank.abilityPower);
-				tempPack.armor += items.items [itemID].baseStats.armor + (itemRank * items.items [itemID].bonusPerRank.armor);
-				tempPack.deflection += items.items [itemID].baseStats.deflection + (itemRank * items.items [itemID].bonusPerRank.deflection);
-				tempPack.critChance += items.items [itemID].baseStats.critChance + (itemRank * items.items [itemID].bonusPerRank.critChance);
-				tempPack.critPower += items.items [itemID].baseStats.critPower + (itemRank * items.items [itemID].bonusPerRank.critPower);
-				tempPack.haste += items.items [itemID].baseStats.haste + (itemRank * items.items [itemID].bonusPerRank.haste);
-				tempPack.skillHaste += items.items [itemID].baseStats.skillHaste + (itemRank * items.items [itemID].bonusPerRank.skillHaste);
-				tempPack.regen += items.items [itemID].baseStats.regen + (itemRank * items.items [itemID].bonusPerRank.regen);
-				tempPack.bonusHealing += items.items [itemID].baseStats.bonusHealing + (itemRank * items.items [itemID].bonusPerRank.bonusHealing);
-				tempPack.noCooldownChance += items.items [itemID].baseStats.noCooldownChance + (itemRank * items.items [itemID].bonusPerRank.noCooldownChance);
-				tempPack.lifeDrain += items.items [itemID].baseStats.lifeDrain + (itemRank * items.items [itemID].bonusPerRank.lifeDrain);
-				tempPack.moveSpeed += items.items [itemID].baseStats.moveSpeed + (itemRank * items.items [itemID].bonusPerRank.moveSpeed);
-				tempPack.bonusXP += items.items [itemID].baseStats.bonusXP + (itemRank * items.items [itemID].bonusPerRank.bonusXP);
-				tempPack.bonusGold += items.items [itemID].baseStats.bonusGold + (itemRank * items.items [itemID].bonusPerRank.bonusGold);
-				tempPack.maxHealth += items.items[itemID].baseStats.maxHealth + (itemRank * items.items [itemID].bonusPerRank.maxHealth);
+				tempPack.weaponPower += items.items [itemIndex].baseStats.weaponPower + (itemRank * items.items [itemIndex].bonusPerRank.weaponPower);
+				tempPack.abilityPower += items.items [itemIndex].baseStats.abilityPower + (itemRank * items.items [itemIndex].bonusPerRank.abilityPower);
+				tempPack.armor += items.items [itemIndex].baseStats.armor + (itemRank * items.items [itemIndex].bonusPerRank.armor);
+				tempPack.deflection += items.items [itemIndex].baseStats.deflection + (itemRank * items.items [itemIndex].bonusPerRank.deflection);
+				tempPack.critChance += items.items [itemIndex].baseStats.critChance + (itemRank * items.items [itemIndex].bonusPerRank.critChance);
+				tempPack.critPower += items.items [itemIndex].baseStats.critPower + (itemRank * items.items [itemIndex].bonusPerRank.critPower);
+				tempPack.haste += items.items [itemIndex].baseStats.haste + (itemRank * items.items [itemIndex].bonusPerRank.haste);
+				tempPack.skillHaste += items.items [itemIndex].baseStats.skillHaste + (itemRank * items.items [itemIndex].bonusPerRank.skillHaste);
+				tempPack.regen += items.items [itemIndex].baseStats.regen + (itemRank * items.items [itemIndex].bonusPerRank.regen);
+				tempPack.bonusHealing += items.items [itemIndex].baseStats.bonusHealing + (itemRank * items.items [itemIndex].bonusPerRank.bonusHealing);
+				tempPack.noCooldownChance += items.items [itemIndex].baseStats.noCooldownChance + (itemRank * items.items [itemIndex].bonusPerRank.noCooldownChance);
+				tempPack.lifeDrain += items.items [itemIndex].baseStats.lifeDrain + (itemRank * items.items [itemIndex].bonusPerRank.lifeDrain);
+				tempPack.moveSpeed += items.items [itemIndex].baseStats.moveSpeed + (itemRank * items.items [itemIndex].bonusPerRank.moveSpeed);
+				tempPack.bonusXP += items.items [itemIndex].baseStats.bonusXP + (itemRank * items.items [itemIndex].bonusPerRank.bonusXP);
+				tempPack.bonusGold += items.items [itemIndex].baseStats.bonusGold + (itemRank * items.items [itemIndex].bonusPerRank.bonusGold);
+				tempPack.maxHealth += items.items[itemIndex].baseStats.maxHealth + (itemRank * items.items [itemIndex].bonusPerRank.maxHealth);
 			}
 		}
 
