@@ -680,13 +680,13 @@ public class Database : MonoBehaviour {
 						}
 						else if (j == 0)
 						{
-							int randomTemp = level - (Random.Range (1, 4));
-							zones.zones [i].generatedQuests [j].level = Mathf.Clamp (randomTemp, theLowerBound, theUpperBound); // somewhere around player level, probably a bit below
+							int nearLevel = level - (Random.Range (1, 4));
+							zones.zones [i].generatedQuests [j].level = Mathf.Clamp (nearLevel, theLowerBound, theUpperBound); // somewhere around player level, probably a bit below
 						}
 						else if (j == 2)
 						{
-							int randomTemp = level + (Random.Range (1, 4));
-							zones.zones [i].generatedQuests [j].level = Mathf.Clamp (randomTemp, theLowerBound, theUpperBound); // somewhere around player level, probably a bit above
+							int nearLevel = level + (Random.Range (1, 4));
+							zones.zones [i].generatedQuests [j].level = Mathf.Clamp (nearLevel, theLowerBound, theUpperBound); // somewhere around player level, probably a bit above
 						}
 						else if (j == 3)
 						{ // boss
@@ -756,14 +756,14 @@ public class Database : MonoBehaviour {
 								
 								bool pullChosen = false;
 								int tempPullChoice = -1;
-								int tempPullCoice2 = i;
+								int pullZone = i;
 								// This loop has no limit. It spins forever if no pull in the
 								// chosen zones fits the quest level, or if only one such pull
 								// exists after the first choice, because the same pull twice in a
 								// row is rejected.
 								while (!pullChosen)
 								{
-									tempPullCoice2 = i;
+									pullZone = i;
 									if (zones.zones [i].otherZoneChances.Length > 0)
 									{
 										// The roll is 0–100. The first otherZoneChances entry
@@ -775,17 +775,17 @@ public class Database : MonoBehaviour {
 										{
 											if (tempZoneRoll <= zones.zones [i].otherZoneChances [zChance].chance)
 											{
-												tempPullCoice2 = zones.zones [i].otherZoneChances [zChance].zone;
+												pullZone = zones.zones [i].otherZoneChances [zChance].zone;
 												zChance = 99999;
 											}
 										}
 									}
-									tempPullChoice = Random.Range (0, zones.zones[tempPullCoice2].pulls.Length); // back to the pulls
-									if (zones.zones [i].generatedQuests [j].level >= zones.zones [tempPullCoice2].pulls [tempPullChoice].levelRange.x && zones.zones [i].generatedQuests [j].level <= zones.zones [tempPullCoice2].pulls [tempPullChoice].levelRange.y)
+									tempPullChoice = Random.Range (0, zones.zones[pullZone].pulls.Length); // back to the pulls
+									if (zones.zones [i].generatedQuests [j].level >= zones.zones [pullZone].pulls [tempPullChoice].levelRange.x && zones.zones [i].generatedQuests [j].level <= zones.zones [pullZone].pulls [tempPullChoice].levelRange.y)
 									{ // if the pull is within the right level range (additional range from quest generation, as opposed to zone bounds)
 										if (lastChoice != -1) // a previous pull exists
 										{
-											if (lastChoice == tempPullChoice && lastChoiceZone == tempPullCoice2)
+											if (lastChoice == tempPullChoice && lastChoiceZone == pullZone)
 											{ // if the pull selected is the ditto of last pull and the zone is the same
 											} // that doesn't really work, so re-roll
 											else
@@ -800,15 +800,15 @@ public class Database : MonoBehaviour {
 									}
 								}
 								lastChoice = tempPullChoice;
-								lastChoiceZone = tempPullCoice2;
+								lastChoiceZone = pullZone;
 								zones.zones [i].generatedQuests [j].pulls [k] = tempPullChoice;
-								zones.zones [i].generatedQuests [j].pullZones [k] = tempPullCoice2;
+								zones.zones [i].generatedQuests [j].pullZones [k] = pullZone;
 
-								for (int groupID = 0; groupID < zones.zones [tempPullCoice2].pulls [tempPullChoice].spawnGroups.Length; groupID++)
+								for (int groupID = 0; groupID < zones.zones [pullZone].pulls [tempPullChoice].spawnGroups.Length; groupID++)
 								{
-									for (int enemyID = 0; enemyID < zones.zones [tempPullCoice2].pulls [tempPullChoice].spawnGroups [groupID].enemies.Length; enemyID++)
+									for (int enemySlot = 0; enemySlot < zones.zones [pullZone].pulls [tempPullChoice].spawnGroups [groupID].enemies.Length; enemySlot++)
 									{
-										int tempEnemyID = (int)(zones.zones [tempPullCoice2].pulls [tempPullChoice].spawnGroups [groupID].enemies [enemyID]);
+										int tempEnemyID = (int)(zones.zones [pullZone].pulls [tempPullChoice].spawnGroups [groupID].enemies [enemySlot]);
 										tempChallengeTarget += enemies.enemies [tempEnemyID].challengeRating; // add up the final target's CR
 									}
 								}
