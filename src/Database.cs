@@ -853,22 +853,22 @@ public class Database : MonoBehaviour {
 						// Reward entry 4 is treated as XP and entry 0 as gold. The value grows
 						// from the base by adding the flat bonus and then multiplying, once for
 						// each level above 1.
-						float tempOverall = zones.rewards [4].rewardBase;
+						float tempOverall = zones.rewards [(int)questReward.xp].rewardBase;
 						for (int rewardLevel = 1; rewardLevel < zones.zones [i].generatedQuests [j].level; rewardLevel++)
 						{
-							tempOverall += zones.rewards [4].flatBonusPerLevel;
-							tempOverall *= zones.rewards [4].multiplierPerLevel;
+							tempOverall += zones.rewards [(int)questReward.xp].flatBonusPerLevel;
+							tempOverall *= zones.rewards [(int)questReward.xp].multiplierPerLevel;
 						}
 						tempOverall = Mathf.RoundToInt (tempOverall);
 						zones.zones [i].generatedQuests [j].xpGain = (int)tempOverall;
 
-						tempOverall = zones.rewards [0].rewardBase;
+						tempOverall = zones.rewards [(int)questReward.gold].rewardBase;
 						for (int rewardLevel = 1; rewardLevel < zones.zones [i].generatedQuests [j].level; rewardLevel++)
 						{
-							tempOverall += zones.rewards [0].flatBonusPerLevel;
-							tempOverall *= zones.rewards [0].multiplierPerLevel;
+							tempOverall += zones.rewards [(int)questReward.gold].flatBonusPerLevel;
+							tempOverall *= zones.rewards [(int)questReward.gold].multiplierPerLevel;
 						}
-						float tempRandomGoldBonus = Random.Range (1f, zones.rewards [0].randomBonus);
+						float tempRandomGoldBonus = Random.Range (1f, zones.rewards [(int)questReward.gold].randomBonus);
 						tempOverall *= tempRandomGoldBonus;
 						tempOverall = Mathf.RoundToInt (tempOverall);
 						zones.zones [i].generatedQuests [j].baseGold = (int)tempOverall;
@@ -919,24 +919,24 @@ public class Database : MonoBehaviour {
 
 						}
 
-						tempRewardGenerator = zones.rewards [4].rewardBase;
+						tempRewardGenerator = zones.rewards [(int)questReward.xp].rewardBase;
 
 						for (int rewardLevel = 1; rewardLevel < zones.zones [i].generatedQuests [j].level; rewardLevel++)
 						{
-							tempRewardGenerator += zones.rewards [4].flatBonusPerLevel;
-							tempRewardGenerator *= zones.rewards [4].multiplierPerLevel;
+							tempRewardGenerator += zones.rewards [(int)questReward.xp].flatBonusPerLevel;
+							tempRewardGenerator *= zones.rewards [(int)questReward.xp].multiplierPerLevel;
 						}
 						tempRewardGenerator = Mathf.RoundToInt (tempRewardGenerator);
 						zones.zones [i].generatedQuests [j].xpGain = (int)tempRewardGenerator;
 
-						tempRewardGenerator = zones.rewards [0].rewardBase;
+						tempRewardGenerator = zones.rewards [(int)questReward.gold].rewardBase;
 
 						for (int rewardLevel = 1; rewardLevel < zones.zones [i].generatedQuests [j].level; rewardLevel++)
 						{
-							tempRewardGenerator += zones.rewards [0].flatBonusPerLevel;
-							tempRewardGenerator *= zones.rewards [0].multiplierPerLevel;
+							tempRewardGenerator += zones.rewards [(int)questReward.gold].flatBonusPerLevel;
+							tempRewardGenerator *= zones.rewards [(int)questReward.gold].multiplierPerLevel;
 						}
-						tempRandom = Random.Range (1f, zones.rewards [0].randomBonus);
+						tempRandom = Random.Range (1f, zones.rewards [(int)questReward.gold].randomBonus);
 						tempRewardGenerator *= tempRandom;
 						// Gold from normal quests is scaled to 30% after the random bonus. Boss
 						// quests are not scaled.
