@@ -1048,14 +1048,14 @@ public class Database : MonoBehaviour {
 
 		}
 
-		int tempTierEight = 0;
+		int tierEightOwned = 0;
 		for (int i = 0; i < inventory.Length; i++)
 		{
 			if (inventory [i].id != itemID.empty)
 			{
 				if (items.items [(int)inventory [i].id].tier == 8)
 				{
-					tempTierEight++;
+					tierEightOwned++;
 				}
 			}
 		}
@@ -1067,7 +1067,7 @@ public class Database : MonoBehaviour {
 				{
 					if (items.items [(int)heroes.heroes [i].equipment [j].id].tier == 8)
 					{
-						tempTierEight++;
+						tierEightOwned++;
 					}
 				}
 			}
@@ -1075,7 +1075,7 @@ public class Database : MonoBehaviour {
 
 		// The legendary box goes in slot 14 only while the player owns fewer tier-8 items than
 		// there are legendary weapons, so merchant needs at least 15 slots.
-		if (tempTierEight < items.lootTables [7].weapons.Length)
+		if (tierEightOwned < items.lootTables [7].weapons.Length)
 		{
 			merchant [14].id = itemID.legendaryBox;
 			merchant [14].rank = 0;
@@ -1091,12 +1091,12 @@ public class Database : MonoBehaviour {
 		int theLegendary = Random.Range (0, items.lootTables [7].weapons.Length);
 		itemID tempID = items.lootTables [7].weapons [theLegendary];
 	
-		bool tempGood = true;
+		bool notOwned = true;
 		for (int i = 0; i < inventory.Length; i++)
 		{
 			if (inventory [i].id == tempID)
 			{
-				tempGood = false;
+				notOwned = false;
 			}
 		}
 
@@ -1106,12 +1106,12 @@ public class Database : MonoBehaviour {
 			{
 				if (heroes.heroes [i].equipment [j].id == tempID)
 				{
-					tempGood = false;
+					notOwned = false;
 				}
 			}
 		}
 
-		if (!tempGood)
+		if (!notOwned)
 		{
 			return itemID.empty;
 		}
