@@ -973,22 +973,22 @@ public class Database : MonoBehaviour {
 			merchant [i].rank = 0;
 		}
 
-		itemInstance tempArmor;
+		itemInstance newItem;
 		int counter = 0;
 		while (numberOfArmor > 0)
 		{
-			tempArmor = generateItem (level, false, false, 25, 40);
-			merchant [counter].id = tempArmor.id;
-			merchant [counter].rank = tempArmor.rank;
+			newItem = generateItem (level, false, false, 25, 40);
+			merchant [counter].id = newItem.id;
+			merchant [counter].rank = newItem.rank;
 			counter++;
 			numberOfArmor--;
 		}
 
 		if (activeParty [1] == heroID.empty)
 		{
-			tempArmor = generateItem (level, false, true, 50, 101);
-			merchant [counter].id = tempArmor.id;
-			merchant [counter].rank = tempArmor.rank;
+			newItem = generateItem (level, false, true, 50, 101);
+			merchant [counter].id = newItem.id;
+			merchant [counter].rank = newItem.rank;
 			counter++;
 
 		}
@@ -996,54 +996,54 @@ public class Database : MonoBehaviour {
 		{
 			// A weaponChance of 101 always gives a weapon. The next call, with -1 and 101, always
 			// gives armor.
-			tempArmor = generateItem (level, false, true, 101, 0);
-			merchant [counter].id = tempArmor.id;
-			merchant [counter].rank = tempArmor.rank;
+			newItem = generateItem (level, false, true, 101, 0);
+			merchant [counter].id = newItem.id;
+			merchant [counter].rank = newItem.rank;
 			counter++;
 
-			tempArmor = generateItem (level, false, true, -1, 101);
-			merchant [counter].id = tempArmor.id;
-			merchant [counter].rank = tempArmor.rank;
+			newItem = generateItem (level, false, true, -1, 101);
+			merchant [counter].id = newItem.id;
+			merchant [counter].rank = newItem.rank;
 			counter++;
 
 		}
 		else if (activeParty [3] == heroID.empty)
 		{
-			tempArmor = generateItem (level, false, true, 101, 0);
-			merchant [counter].id = tempArmor.id;
-			merchant [counter].rank = tempArmor.rank;
+			newItem = generateItem (level, false, true, 101, 0);
+			merchant [counter].id = newItem.id;
+			merchant [counter].rank = newItem.rank;
 			counter++;
 
-			tempArmor = generateItem (level, false, true, -1, 101);
-			merchant [counter].id = tempArmor.id;
-			merchant [counter].rank = tempArmor.rank;
+			newItem = generateItem (level, false, true, -1, 101);
+			merchant [counter].id = newItem.id;
+			merchant [counter].rank = newItem.rank;
 			counter++;
 
-			tempArmor = generateItem (level, false, true, 50, 101);
-			merchant [counter].id = tempArmor.id;
-			merchant [counter].rank = tempArmor.rank;
+			newItem = generateItem (level, false, true, 50, 101);
+			merchant [counter].id = newItem.id;
+			merchant [counter].rank = newItem.rank;
 			counter++;
 		}
 		else
 		{
-			tempArmor = generateItem (level, false, true, 101, 0);
-			merchant [counter].id = tempArmor.id;
-			merchant [counter].rank = tempArmor.rank;
+			newItem = generateItem (level, false, true, 101, 0);
+			merchant [counter].id = newItem.id;
+			merchant [counter].rank = newItem.rank;
 			counter++;
 
-			tempArmor = generateItem (level, false, true, -1, 101);
-			merchant [counter].id = tempArmor.id;
-			merchant [counter].rank = tempArmor.rank;
+			newItem = generateItem (level, false, true, -1, 101);
+			merchant [counter].id = newItem.id;
+			merchant [counter].rank = newItem.rank;
 			counter++;
 
-			tempArmor = generateItem (level, false, true, 101, 0);
-			merchant [counter].id = tempArmor.id;
-			merchant [counter].rank = tempArmor.rank;
+			newItem = generateItem (level, false, true, 101, 0);
+			merchant [counter].id = newItem.id;
+			merchant [counter].rank = newItem.rank;
 			counter++;
 
-			tempArmor = generateItem (level, false, true, -1, 101);
-			merchant [counter].id = tempArmor.id;
-			merchant [counter].rank = tempArmor.rank;
+			newItem = generateItem (level, false, true, -1, 101);
+			merchant [counter].id = newItem.id;
+			merchant [counter].rank = newItem.rank;
 			counter++;
 
 		}
