@@ -1128,22 +1128,22 @@ public class Database : MonoBehaviour {
 		while (!foundItem)
 		{
 
-			bool usePoolOne = false;
-			int usePoolTwo = 0;
+			bool tableFound = false;
+			int tableIndex = 0;
 			// Among the loot tables covering providedLevel, the first match is taken. Each later
 			// match replaces it on a coin flip, or always when preferHigherTier is set.
 			for (int i = 0; i < items.lootTables.Length; i++)
 			{
 				if ((providedLevel >= items.lootTables [i].minLevel) && (providedLevel <= items.lootTables [i].maxLevel))
 				{
-					if (!usePoolOne)
+					if (!tableFound)
 					{
-						usePoolTwo = i;
-						usePoolOne = true;
+						tableIndex = i;
+						tableFound = true;
 					}
 					else if ((Random.Range (0, 2) == 0) || preferHigherTier)
 					{
-						usePoolTwo = i;
+						tableIndex = i;
 					}
 				}
 			}
@@ -1151,8 +1151,8 @@ public class Database : MonoBehaviour {
 			int theChoice = Random.Range(0,101);
 			if (theChoice <= weaponChance)
 			{
-				int theItemNumber = Random.Range (0, items.lootTables [usePoolTwo].weapons.Length);
-				tempInstance.id = items.lootTables [usePoolTwo].weapons [theItemNumber];
+				int theItemNumber = Random.Range (0, items.lootTables [tableIndex].weapons.Length);
+				tempInstance.id = items.lootTables [tableIndex].weapons [theItemNumber];
 				theChoice = Random.Range (0, 101);
 				if (theChoice <= 50) // common
 				{
@@ -1171,15 +1171,15 @@ public class Database : MonoBehaviour {
 					tempInstance.rank = 3;
 				}
 				// Items from table 0 are never common; a rank of 0 is raised to 1.
-				if ((usePoolTwo == 0) && (tempInstance.rank == 0))
+				if ((tableIndex == 0) && (tempInstance.rank == 0))
 				{
 					tempInstance.rank = 1;
 				}
 			}
 			else if (theChoice <= armorChance)
 			{
-				int theItemNumber = Random.Range (0, items.lootTables [usePoolTwo].armor.Length);
-				tempInstance.id = items.lootTables [usePoolTwo].armor [theItemNumber];
+				int theItemNumber = Random.Range (0, items.lootTables [tableIndex].armor.Length);
+				tempInstance.id = items.lootTables [tableIndex].armor [theItemNumber];
 				theChoice = Random.Range (0, 101);
 				if (theChoice <= 50) // common
 				{
@@ -1197,18 +1197,18 @@ public class Database : MonoBehaviour {
 				{
 					tempInstance.rank = 3;
 				}
-				if ((usePoolTwo == 0) && (tempInstance.rank == 0))
+				if ((tableIndex == 0) && (tempInstance.rank == 0))
 				{
 					tempInstance.rank = 1;
 				}
 			}
 			else
 			{
-				int theItemNumber = Random.Range (0, items.lootTables [usePoolTwo].trinkets.Length);
-				tempInstance.id = items.lootTables [usePoolTwo].trinkets [theItemNumber];
+				int theItemNumber = Random.Range (0, items.lootTables [tableIndex].trinkets.Length);
+				tempInstance.id = items.lootTables [tableIndex].trinkets [theItemNumber];
 				// A trinket's base rank equals its loot table index, then it may rise by 1 (30%)
 				// or 2 (about 5%).
-				tempInstance.rank = usePoolTwo;
+				tempInstance.rank = tableIndex;
 				theChoice = Random.Range (0, 101);
 				if (theChoice <= 65)
 				{ // stay where we are
