@@ -1278,35 +1278,35 @@ public class Database : MonoBehaviour {
 
 		zones.zones [i].generatedQuests = new generatedQuest[1];
 
-		int j2 = 0;
-		zones.zones [i].generatedQuests [j2] = new generatedQuest ();
-		zones.zones [i].generatedQuests [j2].level = 1;
+		int quest = 0;
+		zones.zones [i].generatedQuests [quest] = new generatedQuest ();
+		zones.zones [i].generatedQuests [quest].level = 1;
 
-		zones.zones [i].generatedQuests [j2].pulls = new int[30];
-		zones.zones [i].generatedQuests [j2].pullZones = new int[30];
+		zones.zones [i].generatedQuests [quest].pulls = new int[30];
+		zones.zones [i].generatedQuests [quest].pullZones = new int[30];
 
-		for (int k = 0; k < zones.zones[i].generatedQuests[j2].pulls.Length; k++)
+		for (int k = 0; k < zones.zones[i].generatedQuests[quest].pulls.Length; k++)
 		{
 			if (k == 0)
 			{
-				zones.zones[i].generatedQuests[j2].pulls[k] = 37;
-				zones.zones[i].generatedQuests[j2].pullZones[k] = 0;
+				zones.zones[i].generatedQuests[quest].pulls[k] = 37;
+				zones.zones[i].generatedQuests[quest].pullZones[k] = 0;
 
 			}
 			else if (k == 1)
 			{
-				zones.zones[i].generatedQuests[j2].pulls[k] = 38;
-				zones.zones[i].generatedQuests[j2].pullZones[k] = 0;
+				zones.zones[i].generatedQuests[quest].pulls[k] = 38;
+				zones.zones[i].generatedQuests[quest].pullZones[k] = 0;
 
 			}
 			else
 			{
-				zones.zones[i].generatedQuests[j2].pulls[k] = -1;
-				zones.zones[i].generatedQuests[j2].pullZones[k] = -1;
+				zones.zones[i].generatedQuests[quest].pulls[k] = -1;
+				zones.zones[i].generatedQuests[quest].pullZones[k] = -1;
 
 			}
 		}
-		zones.zones [i].generatedQuests [j2].map = 0;
+		zones.zones [i].generatedQuests [quest].map = 0;
 
 	}
 
