@@ -179,17 +179,17 @@ public class TitleSequence : MonoBehaviour
 
 	void applyFileName(int whichSlot)
 	{
-		string tempString = string.Empty;
+		string saveText = string.Empty;
 		if (whichSlot == 0)
-			tempString = System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot1.txt");
+			saveText = System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot1.txt");
 		else if (whichSlot == 1)
-			tempString = System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot2.txt");
+			saveText = System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot2.txt");
 		else if (whichSlot == 2)
-			tempString = System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot3.txt");
+			saveText = System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot3.txt");
 
 		// A save file holds '*'-separated segments. Only the first segment, split on '|', is read
 		// here, and it must have at least six fields or the indexing below throws.
-		string[] segments = tempString.Split("*"[0]);
+		string[] segments = saveText.Split("*"[0]);
 		
 		//game statistics
 		string[] stats = segments[0].Split("|"[0]);
