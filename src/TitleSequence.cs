@@ -770,8 +770,7 @@ public class TitleSequence : MonoBehaviour
 						
 						if (!saveSlots[1].savePresent)
 						{
-							string tempString = System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot1.txt");
-							DB.writeSave("Slot2", tempString);
+							DB.writeSave("Slot2", System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot1.txt"));
 							saveSlots[1].savePresent = true;
 							saveSlots[1].flashMe();
 							
@@ -781,8 +780,7 @@ public class TitleSequence : MonoBehaviour
 						}
 						else if (!saveSlots[2].savePresent)
 						{
-							string tempString = System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot1.txt");
-							DB.writeSave("Slot3", tempString);
+							DB.writeSave("Slot3", System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot1.txt"));
 							saveSlots[2].savePresent = true;
 							saveSlots[2].flashMe();
 							
@@ -802,8 +800,7 @@ public class TitleSequence : MonoBehaviour
 						
 						if (!saveSlots[0].savePresent)
 						{
-							string tempString = System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot2.txt");
-							DB.writeSave("Slot1", tempString);
+							DB.writeSave("Slot1", System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot2.txt"));
 							saveSlots[0].savePresent = true;
 							saveSlots[0].flashMe();
 							
@@ -811,8 +808,7 @@ public class TitleSequence : MonoBehaviour
 						}
 						else if (!saveSlots[2].savePresent)
 						{
-							string tempString = System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot2.txt");
-							DB.writeSave("Slot3", tempString);
+							DB.writeSave("Slot3", System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot2.txt"));
 							saveSlots[2].savePresent = true;
 							saveSlots[2].flashMe();
 							
@@ -832,8 +828,7 @@ public class TitleSequence : MonoBehaviour
 						
 						if (!saveSlots[0].savePresent)
 						{
-							string tempString = System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot3.txt");
-							DB.writeSave("Slot1", tempString);
+							DB.writeSave("Slot1", System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot3.txt"));
 							saveSlots[0].savePresent = true;
 							saveSlots[0].flashMe();
 							
@@ -841,8 +836,7 @@ public class TitleSequence : MonoBehaviour
 						}
 						else if (!saveSlots[1].savePresent)
 						{
-							string tempString = System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot3.txt");
-							DB.writeSave("Slot2", tempString);
+							DB.writeSave("Slot2", System.IO.File.ReadAllText(Application.persistentDataPath + "/Slot3.txt"));
 							saveSlots[1].savePresent = true;
 							saveSlots[1].flashMe();
 							
