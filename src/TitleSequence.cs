@@ -1282,20 +1282,20 @@ public class TitleSequence : MonoBehaviour
 
 			if(fader.material.color.a < 1)
 			{
-				float tempF = fader.material.color.a;
-				tempF += Time.deltaTime * 1;
+				float alpha = fader.material.color.a;
+				alpha += Time.deltaTime * 1;
 				
-				fader.material.color = new Color(0,0,0,tempF);
+				fader.material.color = new Color(0,0,0,alpha);
 			}
 		}
 		else
 		{
 			if(fader.material.color.a > 0)
 			{
-				float tempF = fader.material.color.a;
-				tempF -= Time.deltaTime * 1;
+				float alpha = fader.material.color.a;
+				alpha -= Time.deltaTime * 1;
 				
-				fader.material.color = new Color(0,0,0,tempF);
+				fader.material.color = new Color(0,0,0,alpha);
 				
 				// The fader is turned off once fully clear so it no longer draws over the screen.
 				if (fader.material.color.a <= 0)
@@ -1318,10 +1318,10 @@ public class TitleSequence : MonoBehaviour
 			//fade out
 			if (bg.color.r > 0)
 			{
-				float tempF = bg.color.r;
-				tempF -= Time.deltaTime;
+				float brightness = bg.color.r;
+				brightness -= Time.deltaTime;
 				
-				bg.color = new Color(tempF,tempF,tempF,1);
+				bg.color = new Color(brightness,brightness,brightness,1);
 			}
 		}
 
@@ -1338,33 +1338,33 @@ public class TitleSequence : MonoBehaviour
 			{
 				if (secondaryFader.material.color.a < 0.88)
 				{
-					float tempF = secondaryFader.material.color.a;
-					tempF += Time.deltaTime;
-					if (tempF > 0.88)
-						tempF = 0.88f;
+					float alpha = secondaryFader.material.color.a;
+					alpha += Time.deltaTime;
+					if (alpha > 0.88)
+						alpha = 0.88f;
 				
-					secondaryFader.material.color = new Color(0,0,0,tempF);
+					secondaryFader.material.color = new Color(0,0,0,alpha);
 				}
 			}
 			else
 			{
 				if (secondaryFader.material.color.a < 0.50)
 				{
-					float tempF = secondaryFader.material.color.a;
-					tempF += Time.deltaTime;
-					if (tempF > 0.50)
-						tempF = 0.50f;
+					float alpha = secondaryFader.material.color.a;
+					alpha += Time.deltaTime;
+					if (alpha > 0.50)
+						alpha = 0.50f;
 				
-					secondaryFader.material.color = new Color(0,0,0,tempF);
+					secondaryFader.material.color = new Color(0,0,0,alpha);
 				}
 				if (secondaryFader.material.color.a > 0.50)
 				{
-					float tempF = secondaryFader.material.color.a;
-					tempF -= Time.deltaTime;
-					if (tempF < 0.50)
-						tempF = 0.50f;
+					float alpha = secondaryFader.material.color.a;
+					alpha -= Time.deltaTime;
+					if (alpha < 0.50)
+						alpha = 0.50f;
 				
-					secondaryFader.material.color = new Color(0,0,0,tempF);
+					secondaryFader.material.color = new Color(0,0,0,alpha);
 				}
 			}
 		}
@@ -1372,10 +1372,10 @@ public class TitleSequence : MonoBehaviour
 		{
 			if(secondaryFader.material.color.a > 0)
 			{
-				float tempF = secondaryFader.material.color.a;
-				tempF -= Time.deltaTime * 1;
+				float alpha = secondaryFader.material.color.a;
+				alpha -= Time.deltaTime * 1;
 				
-				secondaryFader.material.color = new Color(0,0,0,tempF);
+				secondaryFader.material.color = new Color(0,0,0,alpha);
 				
 				if (secondaryFader.material.color.a <= 0)
 				{
