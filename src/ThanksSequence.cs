@@ -180,25 +180,25 @@ public class ThanksSequence : MonoBehaviour {
 	void animateText() {
 		for(int i = 0; i < text.Length; i++) {
 			if(text[i].show) {
-				float tempColor = text[i].myTextMesh.color.a;
+				float alpha = text[i].myTextMesh.color.a;
 				// Text fades in over one second and out over two, clamped to the 0 to 1 range.
-				tempColor += 1*Time.deltaTime;
-				if(tempColor > 1) {
-					tempColor = 1;
+				alpha += 1*Time.deltaTime;
+				if(alpha > 1) {
+					alpha = 1;
 				}
-				text[i].myTextMesh.color = new Color(text[i].myTextMesh.color.r, text[i].myTextMesh.color.g, text[i].myTextMesh.color.b, tempColor);
+				text[i].myTextMesh.color = new Color(text[i].myTextMesh.color.r, text[i].myTextMesh.color.g, text[i].myTextMesh.color.b, alpha);
 				if(text[i].risesUp) {
 					text[i].myTransform.position = Vector3.Lerp(text[i].myTransform.position, text[i].showPosition, Time.deltaTime*7);
 				}
 			}
 			if(!text[i].show) {
 				if(text[i].myTextMesh.color.a > 0) {
-					float tempColor = text[i].myTextMesh.color.a;
-					tempColor -= 0.5f*Time.deltaTime;
-					if(tempColor < 0) {
-						tempColor = 0;
+					float alpha = text[i].myTextMesh.color.a;
+					alpha -= 0.5f*Time.deltaTime;
+					if(alpha < 0) {
+						alpha = 0;
 					}
-					text[i].myTextMesh.color = new Color(text[i].myTextMesh.color.r, text[i].myTextMesh.color.g, text[i].myTextMesh.color.b, tempColor);
+					text[i].myTextMesh.color = new Color(text[i].myTextMesh.color.r, text[i].myTextMesh.color.g, text[i].myTextMesh.color.b, alpha);
 				}
 			}
 		}
