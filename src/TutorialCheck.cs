@@ -40,26 +40,26 @@ public class TutorialCheck: MonoBehaviour {
 		if (progress>0.2f){
 			trans[0].position=Vector3.Lerp(trans[0].position,welcomeTarget,8*Time.deltaTime);
 			if (textMeshes[0].color.a<1){
-				float target=textMeshes[0].color.a+Time.deltaTime;
-				if (target>1){target=1;}
-				textMeshes[0].color=new Color(textMeshes[0].color.r,textMeshes[0].color.g,textMeshes[0].color.b,target);
+				float alpha=textMeshes[0].color.a+Time.deltaTime;
+				if (alpha>1){alpha=1;}
+				textMeshes[0].color=new Color(textMeshes[0].color.r,textMeshes[0].color.g,textMeshes[0].color.b,alpha);
 			}
 		}
 		if (progress>1.2f){
 			trans[1].position=Vector3.Lerp(trans[1].position,questionTarget,8*Time.deltaTime);
 			if (textMeshes[1].color.a<1){
-				float target=textMeshes[1].color.a+Time.deltaTime;
-				if (target>1){target=1;}
-				textMeshes[1].color=new Color(textMeshes[1].color.r,textMeshes[1].color.g,textMeshes[1].color.b,target);
+				float alpha=textMeshes[1].color.a+Time.deltaTime;
+				if (alpha>1){alpha=1;}
+				textMeshes[1].color=new Color(textMeshes[1].color.r,textMeshes[1].color.g,textMeshes[1].color.b,alpha);
 			}
 		}
 		if (progress>1.7f){
 			trans[2].position=Vector3.Lerp(trans[2].position,skipTarget,8*Time.deltaTime);
 			trans[3].position=Vector3.Lerp(trans[3].position,continueTarget,8*Time.deltaTime);
 			if (buttons[0].color.a<1){
-				float target=buttons[0].color.a+Time.deltaTime;
-				if (target>1){target=1;}
-				buttons[0].color=new Color(buttons[0].color.r,buttons[0].color.g,buttons[0].color.b,target);
+				float alpha=buttons[0].color.a+Time.deltaTime;
+				if (alpha>1){alpha=1;}
+				buttons[0].color=new Color(buttons[0].color.r,buttons[0].color.g,buttons[0].color.b,alpha);
 				// Both buttons share one alpha so they fade in together.
 				buttons[1].color=buttons[0].color;
 			}
@@ -67,14 +67,14 @@ public class TutorialCheck: MonoBehaviour {
 		// Press flashes are set to full alpha on Skip or Continue and fade at 2 per second, so
 		// they are gone in 0.5 s.
 		if (buttons[2].color.a>0){
-			float target=buttons[2].color.a-Time.deltaTime*2;
-			if (target<0){target=0;}
-			buttons[2].color=new Color(1,1,1,target);
+			float alpha=buttons[2].color.a-Time.deltaTime*2;
+			if (alpha<0){alpha=0;}
+			buttons[2].color=new Color(1,1,1,alpha);
 		}
 		if (buttons[3].color.a>0){
-			float target=buttons[3].color.a-Time.deltaTime*2;
-			if (target<0){target=0;}
-			buttons[3].color=new Color(1,1,1,target);
+			float alpha=buttons[3].color.a-Time.deltaTime*2;
+			if (alpha<0){alpha=0;}
+			buttons[3].color=new Color(1,1,1,alpha);
 		}
 		// A press sets progress to 10. The fader reaches black about 1 s later, and the scene
 		// changes at 12, two seconds after the press.
