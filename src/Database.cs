@@ -850,7 +850,7 @@ public class Database : MonoBehaviour {
 					{ // boss
 						zones.zones [i].generatedQuests [j].reward = questReward.boss;
 
-						// Reward entry 4 is treated as XP and entry 0 as gold. The value grows
+						// Boss quests use the XP and gold reward entries. The value grows
 						// from the base by adding the flat bonus and then multiplying, once for
 						// each level above 1.
 						float tempOverall = zones.rewards [(int)questReward.xp].rewardBase;
@@ -963,8 +963,8 @@ public class Database : MonoBehaviour {
 	public void randomizeMerchant()
 	{
 
-		// Gives 6–8 armor-or-weapon picks. Arrays passed as weaponChance 25 and armorChance 40
-		// mean a roll of 0–25 gives a weapon, 26–40 gives armor and the rest gives a trinket.
+		// Gives 6–8 random picks. With weaponChance 25 and armorChance 40, a roll of 0–25 gives
+		// a weapon, 26–40 gives armor and the rest gives a trinket.
 		// Extra useful items follow, with more for a larger party.
 		int numberOfArmor = Random.Range(6, 9);
 		for (int i = 0; i < merchant.Length; i++)
