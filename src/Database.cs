@@ -966,7 +966,7 @@ public class Database : MonoBehaviour {
 		// Gives 6–8 random picks. With weaponChance 25 and armorChance 40, a roll of 0–25 gives
 		// a weapon, 26–40 gives armor and the rest gives a trinket.
 		// Extra useful items follow, with more for a larger party.
-		int numberOfArmor = Random.Range(6, 9);
+		int randomPicks = Random.Range(6, 9);
 		for (int i = 0; i < merchant.Length; i++)
 		{
 			merchant [i].id = itemID.empty;
@@ -975,13 +975,13 @@ public class Database : MonoBehaviour {
 
 		itemInstance newItem;
 		int counter = 0;
-		while (numberOfArmor > 0)
+		while (randomPicks > 0)
 		{
 			newItem = generateItem (level, false, false, 25, 40);
 			merchant [counter].id = newItem.id;
 			merchant [counter].rank = newItem.rank;
 			counter++;
-			numberOfArmor--;
+			randomPicks--;
 		}
 
 		if (activeParty [1] == heroID.empty)
