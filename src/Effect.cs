@@ -161,15 +161,15 @@ public class Effect : MonoBehaviour
 		{
 			// The screen position is taken before moving so the rotation follows the on-screen
 			// step direction rather than the world vector.
-			Vector3 temp1 = theCamera.WorldToScreenPoint(myTransform.position);
-			Vector2 vecA = new Vector2(temp1.x, temp1.y);
+			Vector3 screenBefore = theCamera.WorldToScreenPoint(myTransform.position);
+			Vector2 vecA = new Vector2(screenBefore.x, screenBefore.y);
 
 			myTransform.position += projectileVector * projectileSpeed * Time.deltaTime;
 
 			if(projectileRotate != null)
 			{
-				Vector3 temp2 = theCamera.WorldToScreenPoint(myTransform.position);
-				Vector2 vecB = new Vector2(temp2.x, temp2.y);
+				Vector3 screenAfter = theCamera.WorldToScreenPoint(myTransform.position);
+				Vector2 vecB = new Vector2(screenAfter.x, screenAfter.y);
 
 				//used the same mobile joystick visual cue math here.
 				float angZ = Vector2.Angle(Vector2.down, vecB-vecA);
@@ -204,17 +204,17 @@ public class Effect : MonoBehaviour
 					   myOwner.motherBrain.actorList[i].health > 0 && 
 					   Vector3.Distance(myTransform.position, myOwner.motherBrain.actorList[i].myTransform.position) <= pathRadius)
 					{
-						// Despite the name, tooSoon is true when the actor is not yet in victims,
-						// and only then does the path action fire.
-						bool tooSoon = true;
+						// notYetHit is true when the actor is not yet in victims, and only then
+						// does the path action fire.
+						bool notYetHit = true;
 
 						for(int j=0; j<victims.Length; j++)
 						{
 							if(victims[j] == myOwner.motherBrain.actorList[i])
-								tooSoon = false;
+								notYetHit = false;
 						}
 
-						if(tooSoon)
+						if(notYetHit)
 						{
 							myOwner.projectilePathAction(this, myOwner.motherBrain.actorList[i]);
 
@@ -242,11 +242,11 @@ public class Effect : MonoBehaviour
 		{
 			// pulseDelay.x is the countdown and pulseDelay.y the period; pulseCount.x counts
 			// pulses remaining and pulseCount.y holds the total that Play() restores.
-			float tempF = pulseDelay.x;
+			float countdown = pulseDelay.x;
 
-			tempF -= Time.deltaTime;
+			countdown -= Time.deltaTime;
 
-			if(tempF <= 0)
+			if(countdown <= 0)
 			{
 				pulseDelay = new Vector2(pulseDelay.y, pulseDelay.y);
 				pulseCount = new Vector2(pulseCount.x-1, pulseCount.y);
@@ -254,7 +254,7 @@ public class Effect : MonoBehaviour
 				myOwner.pulseAction(this, myTransform.position);
 			}
 			else
-				pulseDelay = new Vector2(tempF, pulseDelay.y);
+				pulseDelay = new Vector2(countdown, pulseDelay.y);
 		}
 		
 		//animation lifespan
@@ -410,13 +410,13 @@ public class Effect : MonoBehaviour
 
         if(isProjectile && projectileRotate != null)
         {
-			Vector3 temp1 = theCamera.WorldToScreenPoint(myTransform.position);
-			Vector2 vecA = new Vector2(temp1.x, temp1.y);
+			Vector3 screenNow = theCamera.WorldToScreenPoint(myTransform.position);
+			Vector2 vecA = new Vector2(screenNow.x, screenNow.y);
 			
 			// Takes one frame's step ahead so the arrow is aimed before the first Update moves it.
-			Vector3 temp2 = myTransform.position + projectileVector * projectileSpeed * Time.deltaTime;
-			Vector3 temp3 = theCamera.WorldToScreenPoint(temp2);
-			Vector2 vecB = new Vector2(temp3.x, temp3.y);
+			Vector3 nextPosition = myTransform.position + projectileVector * projectileSpeed * Time.deltaTime;
+			Vector3 screenNext = theCamera.WorldToScreenPoint(nextPosition);
+			Vector2 vecB = new Vector2(screenNext.x, screenNext.y);
 			
 			float angZ = Vector2.Angle(Vector2.down, vecB-vecA);
 
@@ -435,7 +435,7 @@ public class Effect : MonoBehaviour
 		currentLife = softEndTime;
 
 		if(spriteGroup != null)
-			spriteGroup.setStatus(false, string.Empty);		//(bool visible, string indexValue = "")
+			spriteGroup.setStatus(false, string.Empty);		//(bool activate, string whichClip)
 
 		if(myParticles != null)
 		{
