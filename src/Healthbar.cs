@@ -39,9 +39,9 @@ public class Healthbar : MonoBehaviour
 		{
 			if(mainBarTran.localScale.x < underBarTran.localScale.x)
 			{
-				float temp = underBarTran.localScale.x;
-				temp -= Time.deltaTime*1.0f;
-                underBarTran.localScale = new Vector3(temp, 1,1);
+				float underWidth = underBarTran.localScale.x;
+				underWidth -= Time.deltaTime*1.0f;
+                underBarTran.localScale = new Vector3(underWidth, 1,1);
 				
 				if(underBarTran.localScale.x < mainBarTran.localScale.x)
 					underBarTran.localScale = mainBarTran.localScale;
@@ -59,124 +59,124 @@ public class Healthbar : MonoBehaviour
 				hide ();
 		}
 
-		float tempF = mainBar.color.r;
-		float tempG = mainBar.color.g;
-		float tempH = mainBar.color.b;
-		// Each colour channel eases back to 0.125 at lerp per second, for example red 0.25 after
+		float red = mainBar.color.r;
+		float green = mainBar.color.g;
+		float blue = mainBar.color.b;
+		// Each colour channel eases back to 0.125 at fadeRate per second, for example red 0.25 after
 		// damage returns in about 0.1 seconds; the clamp keeps it from overshooting.
-		float lerp = 1.2f;
+		float fadeRate = 1.2f;
 		
-        if(tempF > 0.125f)
+        if(red > 0.125f)
 		{
-			tempF -= Time.deltaTime*lerp;
+			red -= Time.deltaTime*fadeRate;
 			
-			if(tempF < 0.125f)
-				tempF = 0.125f;
+			if(red < 0.125f)
+				red = 0.125f;
 		}
         
-        if(tempF < 0.125f)
+        if(red < 0.125f)
 		{
-			tempF += Time.deltaTime*lerp;
+			red += Time.deltaTime*fadeRate;
 			
-			if(tempF > 0.125f)
-				tempF = 0.125f;
+			if(red > 0.125f)
+				red = 0.125f;
 		}
         
-        if(tempG > 0.125f)
+        if(green > 0.125f)
 		{
-			tempG -= Time.deltaTime*lerp;
+			green -= Time.deltaTime*fadeRate;
 			
-			if(tempG < 0.125f)
-				tempG = 0.125f;
+			if(green < 0.125f)
+				green = 0.125f;
 		}
         
-        if(tempG < 0.125f)
+        if(green < 0.125f)
 		{
-			tempG += Time.deltaTime*lerp;
+			green += Time.deltaTime*fadeRate;
 			
-			if(tempG > 0.125f)
-				tempG = 0.125f;
+			if(green > 0.125f)
+				green = 0.125f;
 		}
         
-        if(tempH > 0.125f)
+        if(blue > 0.125f)
 		{
-			tempH -= Time.deltaTime*lerp;
+			blue -= Time.deltaTime*fadeRate;
 			
-			if(tempH < 0.125f)
-				tempH = 0.125f;
+			if(blue < 0.125f)
+				blue = 0.125f;
 		}
         
-        if(tempH < 0.125f)
+        if(blue < 0.125f)
 		{
-			tempH += Time.deltaTime*lerp;
+			blue += Time.deltaTime*fadeRate;
 			
-			if(tempH > 0.125f)
-				tempH = 0.125f;
+			if(blue > 0.125f)
+				blue = 0.125f;
 		}
 		
-		Color colA = new Color(tempF, tempG, tempH);
+		Color fadedColor = new Color(red, green, blue);
 
 		// Assigns only on change to avoid writing the renderer every frame.
-		if(mainBar.color != colA)
-			mainBar.color = colA;
+		if(mainBar.color != fadedColor)
+			mainBar.color = fadedColor;
 		
-		tempF = frame.color.r;
-		tempG = frame.color.g;
-		tempH = frame.color.b;
-		lerp = 1.5f;
+		red = frame.color.r;
+		green = frame.color.g;
+		blue = frame.color.b;
+		fadeRate = 1.5f;
 		
-		if(tempF > 0.125f)
+		if(red > 0.125f)
 		{
-			tempF -= Time.deltaTime*lerp;
+			red -= Time.deltaTime*fadeRate;
 			
-			if(tempF < 0.125f)
-				tempF = 0.125f;
+			if(red < 0.125f)
+				red = 0.125f;
 		}
 		
-		if(tempF < 0.125f)
+		if(red < 0.125f)
 		{
-			tempF += Time.deltaTime*lerp;
+			red += Time.deltaTime*fadeRate;
 			
-			if(tempF > 0.125f)
-				tempF = 0.125f;
+			if(red > 0.125f)
+				red = 0.125f;
 		}
 		
-		if(tempG > 0.125f)
+		if(green > 0.125f)
 		{
-			tempG -= Time.deltaTime*lerp;
+			green -= Time.deltaTime*fadeRate;
 			
-			if(tempG < 0.125f)
-				tempG = 0.125f;
+			if(green < 0.125f)
+				green = 0.125f;
 		}
 		
-		if(tempG < 0.125f)
+		if(green < 0.125f)
 		{
-			tempG += Time.deltaTime*lerp;
+			green += Time.deltaTime*fadeRate;
 			
-			if(tempG > 0.125f)
-				tempG = 0.125f;
+			if(green > 0.125f)
+				green = 0.125f;
 		}
 		
-		if(tempH > 0.125f)
+		if(blue > 0.125f)
 		{
-			tempH -= Time.deltaTime*lerp;
+			blue -= Time.deltaTime*fadeRate;
 			
-			if(tempH < 0.125f)
-				tempH = 0.125f;
+			if(blue < 0.125f)
+				blue = 0.125f;
 		}
 		
-		if(tempH < 0.125f)
+		if(blue < 0.125f)
 		{
-			tempH += Time.deltaTime*lerp;
+			blue += Time.deltaTime*fadeRate;
 			
-			if(tempH > 0.125f)
-				tempH = 0.125f;
+			if(blue > 0.125f)
+				blue = 0.125f;
 		}
 
-		colA = new Color(tempF, tempG, tempH);
+		fadedColor = new Color(red, green, blue);
 
-		if(frame.color != colA)
-			frame.color = colA;
+		if(frame.color != fadedColor)
+			frame.color = fadedColor;
 	}
 	
 	public void show()
