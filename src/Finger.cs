@@ -22,12 +22,12 @@ public class Finger : MonoBehaviour
 
 	public bool active;
 
-	public void activate(Transform tran1, Transform tran2, Vector3 tempvec1, Vector3 tempvec2)
+	public void activate(Transform fromTran, Transform toTran, Vector3 fromOffset, Vector3 toOffset)
 	{
-		startTran = tran1;
-		endTran = tran2;
-		startOffset = tempvec1;
-		endOffset = tempvec2;
+		startTran = fromTran;
+		endTran = toTran;
+		startOffset = fromOffset;
+		endOffset = toOffset;
 
 		state = 0;
 		active = true;

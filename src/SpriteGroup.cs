@@ -40,32 +40,32 @@ public class SpriteGroup : MonoBehaviour {
 	/// offsets and draw behind.
 	/// </summary>
 	public void cacheOffsets() {
-		Transform[] tempTransArray = new Transform[sprites.Length];
-		bool[] tempOrderArray = new bool[sprites.Length];
+		Transform[] spriteTransforms = new Transform[sprites.Length];
+		bool[] alreadyRanked = new bool[sprites.Length];
 		offsets = new int[sprites.Length];
 		for(int i = 0; i < sprites.Length; i++) {
-			tempTransArray[i] = sprites[i].transform;
-			tempOrderArray[i] = false;
+			spriteTransforms[i] = sprites[i].transform;
+			alreadyRanked[i] = false;
 		}
 		
 		int orderNumber = 0;
 		int currentIndex;
-		for(int i = 0; i < tempTransArray.Length; i++) {
+		for(int i = 0; i < spriteTransforms.Length; i++) {
 			currentIndex = -1;
-			for(int j = 0; j < tempTransArray.Length; j++) {
-				if(currentIndex == -1 && !tempOrderArray[j]) {
+			for(int j = 0; j < spriteTransforms.Length; j++) {
+				if(currentIndex == -1 && !alreadyRanked[j]) {
 					currentIndex = j;
 				} else if(currentIndex != -1) {
 					// Strict greater-than keeps the earlier index on ties, so equal depths rank in
 					// array order.
-					if(tempTransArray[j].position.z > tempTransArray[currentIndex].position.z && !tempOrderArray[j]) {
+					if(spriteTransforms[j].position.z > spriteTransforms[currentIndex].position.z && !alreadyRanked[j]) {
 						currentIndex = j;
 					}
 				}
 			}
 			if(currentIndex != -1) {
 				offsets[currentIndex] = orderNumber;
-				tempOrderArray[currentIndex] = true;
+				alreadyRanked[currentIndex] = true;
 				orderNumber++;
 			}
 		}
