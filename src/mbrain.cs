@@ -76,7 +76,7 @@ Ray ray;
 TutorialDialog tutorialDialog;
 public Effect[] tutorialCircles;
 public Finger[] tutorialFingers;
-Actor tempActor;
+Actor touchedActor;
 public bool allPlayersReady;
 public float shortCountdown;
 int currentPull;
@@ -204,22 +204,22 @@ if(DB.UIstyle == 1) {
 
 if(DB.tutorialMode) {
 	killInput = true;
-	GameObject theTutDialog = Instantiate(Resources.Load("Tutorial/TutorialDialog", typeof(GameObject))) as GameObject;
-	tutorialDialog = theTutDialog.GetComponent<TutorialDialog>();
+	GameObject tutorialObject = Instantiate(Resources.Load("Tutorial/TutorialDialog", typeof(GameObject))) as GameObject;
+	tutorialDialog = tutorialObject.GetComponent<TutorialDialog>();
 	if(DB.textSpeed == 0) tutorialDialog.textSpeed = 100;
 	else tutorialDialog.textSpeed = 10000;
-	theTutDialog = Instantiate(Resources.Load("Effects/TutorialCircle", typeof(GameObject))) as GameObject;
-	tutorialCircles[0] = theTutDialog.GetComponent<Effect>();
-	theTutDialog = Instantiate(Resources.Load("Effects/TutorialCircle", typeof(GameObject))) as GameObject;
-	tutorialCircles[1] = theTutDialog.GetComponent<Effect>();
-	theTutDialog = Instantiate(Resources.Load("Effects/TutorialCircle", typeof(GameObject))) as GameObject;
-	tutorialCircles[2] = theTutDialog.GetComponent<Effect>();
-	theTutDialog = Instantiate(Resources.Load("Effects/TutorialCircle", typeof(GameObject))) as GameObject;
-	tutorialCircles[3] = theTutDialog.GetComponent<Effect>();
-	theTutDialog = Instantiate(Resources.Load("Tutorial/Finger", typeof(GameObject))) as GameObject;
-	tutorialFingers[0] = theTutDialog.GetComponent<Finger>();
-	theTutDialog = Instantiate(Resources.Load("Tutorial/Finger", typeof(GameObject))) as GameObject;
-	tutorialFingers[1] = theTutDialog.GetComponent<Finger>();
+	tutorialObject = Instantiate(Resources.Load("Effects/TutorialCircle", typeof(GameObject))) as GameObject;
+	tutorialCircles[0] = tutorialObject.GetComponent<Effect>();
+	tutorialObject = Instantiate(Resources.Load("Effects/TutorialCircle", typeof(GameObject))) as GameObject;
+	tutorialCircles[1] = tutorialObject.GetComponent<Effect>();
+	tutorialObject = Instantiate(Resources.Load("Effects/TutorialCircle", typeof(GameObject))) as GameObject;
+	tutorialCircles[2] = tutorialObject.GetComponent<Effect>();
+	tutorialObject = Instantiate(Resources.Load("Effects/TutorialCircle", typeof(GameObject))) as GameObject;
+	tutorialCircles[3] = tutorialObject.GetComponent<Effect>();
+	tutorialObject = Instantiate(Resources.Load("Tutorial/Finger", typeof(GameObject))) as GameObject;
+	tutorialFingers[0] = tutorialObject.GetComponent<Finger>();
+	tutorialObject = Instantiate(Resources.Load("Tutorial/Finger", typeof(GameObject))) as GameObject;
+	tutorialFingers[1] = tutorialObject.GetComponent<Finger>();
 	selectionDisabled = true;
 	targetAlliesDisabled = true;
 	proximityAggroDisabled = true;
@@ -266,7 +266,7 @@ for(int i=0;i<DB.activeParty.Length;i++) {
 }
 
 if(PhotonNetwork.isMasterClient) {
-	GameObject heroBeingBuilt = null;
+	GameObject builtObject = null;
 	for(int i=0;i<DB.enemies.enemies.Length;i++)
 		DB.enemies.enemies[i].inCurrentQuest = false;
 	for(int i=0;i<DB.zones.zones[DB.activeZone].generatedQuests[DB.activeQuest].pulls.Length;i++) {
@@ -290,8 +290,8 @@ if(PhotonNetwork.isMasterClient) {
 				StatPack stats = DB.compileEnemyStats(i);
 				string theStats = stats.weaponPower.ToString(CultureInfo.InvariantCulture) + "|" + stats.abilityPower.ToString(CultureInfo.InvariantCulture) + "|" + stats.armor.ToString(CultureInfo.InvariantCulture) + "|" + stats.deflection.ToString(CultureInfo.InvariantCulture) + "|" + stats.critChance.ToString(CultureInfo.InvariantCulture) + "|" + stats.critPower.ToString(CultureInfo.InvariantCulture) + "|" + stats.haste.ToString(CultureInfo.InvariantCulture) + "|" + stats.skillHaste.ToString(CultureInfo.InvariantCulture) + "|" + stats.regen.ToString(CultureInfo.InvariantCulture) + "|" + stats.bonusHealing.ToString(CultureInfo.InvariantCulture) + "|" + stats.noCooldownChance.ToString(CultureInfo.InvariantCulture) + "|" + stats.lifeDrain.ToString(CultureInfo.InvariantCulture) + "|" + stats.moveSpeed.ToString(CultureInfo.InvariantCulture) + "|" + stats.bonusXP.ToString(CultureInfo.InvariantCulture) + "|" + stats.bonusGold.ToString(CultureInfo.InvariantCulture) + "|" + stats.maxHealth.ToString(CultureInfo.InvariantCulture);
 				string whoIAm = DB.enemies.enemies[i].prefabPath;
-				heroBeingBuilt = PhotonNetwork.Instantiate(whoIAm, new Vector3(-100.0f,0,0), Quaternion.identity, 0, null);
-				Actor brain = heroBeingBuilt.GetComponent<Actor>();
+				builtObject = PhotonNetwork.Instantiate(whoIAm, new Vector3(-100.0f,0,0), Quaternion.identity, 0, null);
+				Actor brain = builtObject.GetComponent<Actor>();
 				brain.Initialize(theStats, DB.monsterLevel, itemID.sword1, string.Empty);
 				if(brain.isBoss) j=99;
 			}
@@ -301,8 +301,8 @@ if(PhotonNetwork.isMasterClient) {
 
 	int map = DB.zones.zones[DB.activeZone].generatedQuests[DB.activeQuest].map;
 	string mapName = DB.zones.zones[DB.activeZone].maps[map].mapPath;
-	heroBeingBuilt = PhotonNetwork.Instantiate(mapName, new Vector3(0,0,0), Quaternion.identity, 0, null);
-	activeBackground = heroBeingBuilt.GetComponent<Background>();
+	builtObject = PhotonNetwork.Instantiate(mapName, new Vector3(0,0,0), Quaternion.identity, 0, null);
+	activeBackground = builtObject.GetComponent<Background>();
 	int whichTrack = DB.zones.zones[DB.activeZone].maps[map].musicTrack;
 	if(whichTrack == -1) whichTrack = Random.Range(0,DB.musicPool.Length);
 	photonView.RPC ("selectMusicTrack", PhotonTargets.All, whichTrack);
@@ -773,14 +773,14 @@ void timeDilation() {
 
 
 		if(activeBackground != null) {
-			bool dilation = false;
+			bool dimNeeded = false;
 			for(int i=0;i<actorList.Length;i++) {
 				if(actorList[i] != null && actorList[i].dimBackground > 0) {
-					dilation = true;
+					dimNeeded = true;
 					i = actorList.Length;
 				}
 			}
-			if(dilation) {
+			if(dimNeeded) {
 				activeBackground.dim = true;
 			}
 			else {
@@ -988,20 +988,20 @@ void SpawnEnemies() {
 				currentSpawnGroup++;
 			}
 			else if(currentSpawnGroup >= DB.zones.zones[whichZone].pulls[whichPull].spawnGroups.Length) {
-				bool anyAlive = true;
+				bool pullCleared = true;
 				for(int i=0;i<actorList.Length;i++) {
 					if(actorList[i] != null && actorList[i].activePull && actorList[i].health > 0) {
-						anyAlive = false;
+						pullCleared = false;
 						pullTimeBuffer = 0.08f;
 					}
 				}
-				if(anyAlive && pullTimeBuffer > 0) {
+				if(pullCleared && pullTimeBuffer > 0) {
 					pullTimeBuffer -= Time.deltaTime;
 				}
-				else if(anyAlive && delayedVictory > 0) {
+				else if(pullCleared && delayedVictory > 0) {
 					delayedVictory -= Time.deltaTime;
 				}
-				else if(anyAlive && pullTimeBuffer <= 0 && delayedVictory <= 0) {
+				else if(pullCleared && pullTimeBuffer <= 0 && delayedVictory <= 0) {
 					currentPull++;
 					if(currentPull < DB.pullCount && !DB.arenaMode) photonView.RPC ("progressBarShow", PhotonTargets.All, currentPull);
 					if(DB.arenaMode) photonView.RPC ("advanceArenaWave", PhotonTargets.All);
@@ -1704,7 +1704,7 @@ for(int i=0;i<fingerInfo.Length;i++) {
 }
 
 for(int i=0;i<numFingers;i++) {
-	bool noNeedToMove = false;
+	bool dragJustStarted = false;
 	if(Application.platform != RuntimePlatform.WindowsEditor && Application.platform != RuntimePlatform.WindowsPlayer) {
 		whichFinger = Input.GetTouch(i).fingerId;
 		currentFingerPosition = Input.GetTouch(i).position;
@@ -1719,31 +1719,31 @@ for(int i=0;i<numFingers;i++) {
 
 		ray = cameraLens.ScreenPointToRay(currentFingerPosition);
 		if(Physics.Raycast(ray, out hit, 60, UImask)) {
-			Transform victim = hit.transform;
-			if(selectedHero && victim.name == "Ability1") {
+			Transform button = hit.transform;
+			if(selectedHero && button.name == "Ability1") {
 				activateSpecial(0);
 			}
-			else if(selectedHero && victim.name == "Ability2") {
+			else if(selectedHero && button.name == "Ability2") {
 				activateSpecial(1);
 			}
-			else if(selectedHero && victim.name == "Ability3") {
+			else if(selectedHero && button.name == "Ability3") {
 				activateSpecial(2);
 			}
-			else if(victim.name == "pause") {
+			else if(button.name == "pause") {
 				pauseMenu();
 			}
 		}
 		else if(Physics.Raycast(ray, out hit, 60, controllableHeroes)) {
-			tempActor = hit.transform.GetComponent<Actor>();
-			if(tempActor == null) {
-				PartyFrame victim = hit.transform.GetComponent<PartyFrame>();
-				if(victim != null) {
-					tempActor = victim.linkedActor;
+			touchedActor = hit.transform.GetComponent<Actor>();
+			if(touchedActor == null) {
+				PartyFrame frame = hit.transform.GetComponent<PartyFrame>();
+				if(frame != null) {
+					touchedActor = frame.linkedActor;
 				}
 			}
-			if(tempActor != null) {
-				fingerInfo[whichFinger].contactActor = tempActor;
-				tempActor.flash();
+			if(touchedActor != null) {
+				fingerInfo[whichFinger].contactActor = touchedActor;
+				touchedActor.flash();
 
 				globalSounds.Play(0);
 			}
@@ -1754,7 +1754,7 @@ for(int i=0;i<numFingers;i++) {
 		fingerInfo[whichFinger].activeThisFrame = true;
 		if(Vector2.Distance(fingerInfo[whichFinger].currentPosition,fingerInfo[whichFinger].contactPosition) >= draggingThreshold) {
 			fingerInfo[whichFinger].state = 2;
-			noNeedToMove = true;
+			dragJustStarted = true;
 		}
 	}
 
@@ -1763,28 +1763,28 @@ for(int i=0;i<numFingers;i++) {
 		fingerInfo[whichFinger].activeThisFrame = true;
 
 		if(fingerInfo[whichFinger].contactActor != null) {
-			if(noNeedToMove) {
+			if(dragJustStarted) {
 				fingerInfo[whichFinger].myDot.position = fingerInfo[whichFinger].contactActor.myTransform.position;
 				fingerInfo[whichFinger].myDot.localScale = new Vector3(0.5f,0.5f,0.5f);
 			}
 			ray = cameraLens.ScreenPointToRay(currentFingerPosition);
 			if(fingerInfo[whichFinger].contactActor.canTargetEnemies && Physics.Raycast(ray, out hit, 60, enemyMask)) {
-				tempActor = hit.transform.GetComponent<Actor>();
+				touchedActor = hit.transform.GetComponent<Actor>();
 
-				if(fingerInfo[whichFinger].releaseActor != tempActor) {
-					tempActor.flash();
-					fingerInfo[whichFinger].releaseActor = tempActor;
+				if(fingerInfo[whichFinger].releaseActor != touchedActor) {
+					touchedActor.flash();
+					fingerInfo[whichFinger].releaseActor = touchedActor;
 				}
 		}
 		else if(fingerInfo[whichFinger].contactActor.canTargetAllies && !targetAlliesDisabled && Physics.Raycast(ray, out hit, 60, allyMask)) {
-				tempActor = hit.transform.GetComponent<Actor>();
-				if(tempActor == null) {
-					PartyFrame victim = hit.transform.GetComponent<PartyFrame>();
-					tempActor = victim.linkedActor;
+				touchedActor = hit.transform.GetComponent<Actor>();
+				if(touchedActor == null) {
+					PartyFrame frame = hit.transform.GetComponent<PartyFrame>();
+					touchedActor = frame.linkedActor;
 				}
-				if(tempActor != null && fingerInfo[whichFinger].releaseActor != tempActor) {
-					tempActor.flash();
-					fingerInfo[whichFinger].releaseActor = tempActor;
+				if(touchedActor != null && fingerInfo[whichFinger].releaseActor != touchedActor) {
+					touchedActor.flash();
+					fingerInfo[whichFinger].releaseActor = touchedActor;
 				}
 		}
 			else if(Physics.Raycast(ray, out hit, 60, groundMask)) {
@@ -1933,26 +1933,26 @@ void buildHeroList() {
 	GameObject[] pawns = GameObject.FindGameObjectsWithTag("Actor");
 	actorList = new Actor[pawns.Length];
 	int rebuiltIndex = 0;
-	Actor buffer;
+	Actor pawnActor;
 	int maxPlayerID = 4;
 	for(int i=0;i<pawns.Length;i++) {
-		buffer = pawns[i].GetComponent<Actor>();
-		if(buffer.myPlayerID > maxPlayerID && buffer.isHero) maxPlayerID = buffer.myPlayerID;
+		pawnActor = pawns[i].GetComponent<Actor>();
+		if(pawnActor.myPlayerID > maxPlayerID && pawnActor.isHero) maxPlayerID = pawnActor.myPlayerID;
 	}
 	for(int i=1;i<=maxPlayerID;i++) {
 		for(int j=0;j<pawns.Length;j++) {
-			buffer = pawns[j].GetComponent<Actor>();
-			if(buffer.myPlayerID == i && buffer.isHero) {
-				actorList[rebuiltIndex] = buffer;
+			pawnActor = pawns[j].GetComponent<Actor>();
+			if(pawnActor.myPlayerID == i && pawnActor.isHero) {
+				actorList[rebuiltIndex] = pawnActor;
 				rebuiltIndex++;
 			}
 		}
 	}
 
 	for(int i=0;i<pawns.Length;i++) {
-		buffer = pawns[i].GetComponent<Actor>();
-		if(buffer != null && buffer.isHeroMinion) {
-			actorList[rebuiltIndex] = buffer;
+		pawnActor = pawns[i].GetComponent<Actor>();
+		if(pawnActor != null && pawnActor.isHeroMinion) {
+			actorList[rebuiltIndex] = pawnActor;
 			rebuiltIndex++;
 		}
 	}
@@ -1960,13 +1960,13 @@ void buildHeroList() {
 	highestHeroOrMinion = rebuiltIndex;
 
 	for(int i=0;i<pawns.Length;i++) {
-		buffer = pawns[i].GetComponent<Actor>();
-		if(buffer != null && !buffer.isHero && !buffer.isHeroMinion) {
-			actorList[rebuiltIndex] = buffer;
+		pawnActor = pawns[i].GetComponent<Actor>();
+		if(pawnActor != null && !pawnActor.isHero && !pawnActor.isHeroMinion) {
+			actorList[rebuiltIndex] = pawnActor;
 			rebuiltIndex++;
 		}
 	}
-	int victoryCounter = 0;
+	int quickSelectCount = 0;
 	for(int i=0;i<actorList.Length;i++) {
 		if(actorList[i] != null && actorList[i].controllable && actorList[i].isHero) {
 			Vector3	mods = new Vector3(0,0,0);
@@ -1978,8 +1978,8 @@ void buildHeroList() {
 			else {
 				actorList[i].myTransform.position = new Vector3(0,0,0);
 			}
-			heroQuickSelect[victoryCounter] = actorList[i];
-			victoryCounter++;
+			heroQuickSelect[quickSelectCount] = actorList[i];
+			quickSelectCount++;
 		}
 	}
 
@@ -2148,9 +2148,9 @@ void spawnEnemy(enemyID whichEnemy, bool rightSide, Vector3 forcePosition) {
 					if(anyonesAlive) {
 						bool foundTarget = false;
 						while(!foundTarget) {
-							int rangeCheck = Random.Range(0,highestHeroOrMinion);
-							if(actorList[rangeCheck] != null && actorList[rangeCheck].health > 0 && actorList[rangeCheck].inUse) {
-								passTargetID = actorList[rangeCheck].photonView.viewID;
+							int randomIndex = Random.Range(0,highestHeroOrMinion);
+							if(actorList[randomIndex] != null && actorList[randomIndex].health > 0 && actorList[randomIndex].inUse) {
+								passTargetID = actorList[randomIndex].photonView.viewID;
 								foundTarget = true;
 							}
 						}
@@ -2180,9 +2180,9 @@ void spawnEnemy(enemyID whichEnemy, bool rightSide, Vector3 forcePosition) {
 					if(anyonesAlive) {
 						bool foundTarget = false;
 						while(!foundTarget) {
-							int rangeCheck = Random.Range(0,highestHeroOrMinion);
-							if(actorList[rangeCheck] != null && actorList[rangeCheck].health > 0 && actorList[rangeCheck].inUse) {
-								passTargetID = actorList[rangeCheck].photonView.viewID;
+							int randomIndex = Random.Range(0,highestHeroOrMinion);
+							if(actorList[randomIndex] != null && actorList[randomIndex].health > 0 && actorList[randomIndex].inUse) {
+								passTargetID = actorList[randomIndex].photonView.viewID;
 								foundTarget = true;
 							}
 						}
@@ -2206,9 +2206,9 @@ void spawnEnemy(enemyID whichEnemy, bool rightSide, Vector3 forcePosition) {
 					if(anyonesAlive) {
 						bool foundTarget = false;
 						while(!foundTarget) {
-							int rangeCheck = Random.Range(0,highestHeroOrMinion);
-							if(actorList[rangeCheck] != null && actorList[rangeCheck].health > 0 && actorList[rangeCheck].inUse) {
-								passTargetID = actorList[rangeCheck].photonView.viewID;
+							int randomIndex = Random.Range(0,highestHeroOrMinion);
+							if(actorList[randomIndex] != null && actorList[randomIndex].health > 0 && actorList[randomIndex].inUse) {
+								passTargetID = actorList[randomIndex].photonView.viewID;
 								foundTarget = true;
 							}
 						}
@@ -2232,9 +2232,9 @@ void spawnEnemy(enemyID whichEnemy, bool rightSide, Vector3 forcePosition) {
 					if(anyonesAlive) {
 						bool foundTarget = false;
 						while(!foundTarget) {
-							int rangeCheck = Random.Range(0,highestHeroOrMinion);
-							if(actorList[rangeCheck] != null && actorList[rangeCheck].health > 0 && actorList[rangeCheck].inUse) {
-								passTargetID = actorList[rangeCheck].photonView.viewID;
+							int randomIndex = Random.Range(0,highestHeroOrMinion);
+							if(actorList[randomIndex] != null && actorList[randomIndex].health > 0 && actorList[randomIndex].inUse) {
+								passTargetID = actorList[randomIndex].photonView.viewID;
 								foundTarget = true;
 							}
 						}
@@ -2258,9 +2258,9 @@ void spawnEnemy(enemyID whichEnemy, bool rightSide, Vector3 forcePosition) {
 					if(anyonesAlive) {
 						bool foundTarget = false;
 						while(!foundTarget) {
-							int rangeCheck = Random.Range(0,highestHeroOrMinion);
-							if(actorList[rangeCheck] != null && actorList[rangeCheck].health > 0 && actorList[rangeCheck].inUse) {
-								passTargetID = actorList[rangeCheck].photonView.viewID;
+							int randomIndex = Random.Range(0,highestHeroOrMinion);
+							if(actorList[randomIndex] != null && actorList[randomIndex].health > 0 && actorList[randomIndex].inUse) {
+								passTargetID = actorList[randomIndex].photonView.viewID;
 								foundTarget = true;
 							}
 						}
@@ -2298,9 +2298,9 @@ void spawnEnemy(enemyID whichEnemy, bool rightSide, Vector3 forcePosition) {
 					if(anyonesAlive) {
 						bool foundTarget = false;
 						while(!foundTarget) {
-							int rangeCheck = Random.Range(0,highestHeroOrMinion);
-							if(actorList[rangeCheck] != null && actorList[rangeCheck].health > 0 && actorList[rangeCheck].inUse) {
-								passTargetID = actorList[rangeCheck].photonView.viewID;
+							int randomIndex = Random.Range(0,highestHeroOrMinion);
+							if(actorList[randomIndex] != null && actorList[randomIndex].health > 0 && actorList[randomIndex].inUse) {
+								passTargetID = actorList[randomIndex].photonView.viewID;
 								foundTarget = true;
 							}
 						}
@@ -2331,9 +2331,9 @@ void spawnEnemy(enemyID whichEnemy, bool rightSide, Vector3 forcePosition) {
 					if(anyonesAlive) {
 						bool foundTarget = false;
 						while(!foundTarget) {
-							int rangeCheck = Random.Range(0,highestHeroOrMinion);
-							if(actorList[rangeCheck] != null && actorList[rangeCheck].health > 0 && actorList[rangeCheck].inUse) {
-								passTargetID = actorList[rangeCheck].photonView.viewID;
+							int randomIndex = Random.Range(0,highestHeroOrMinion);
+							if(actorList[randomIndex] != null && actorList[randomIndex].health > 0 && actorList[randomIndex].inUse) {
+								passTargetID = actorList[randomIndex].photonView.viewID;
 								foundTarget = true;
 							}
 						}
