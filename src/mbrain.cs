@@ -246,11 +246,11 @@ for(int i=0;i<DB.activeParty.Length;i++) {
 			for(int j=0;j<wetware.myMinions.Length;j++) {
 				whoIAm = wetware.myMinions[j].minionPrefab;
 				float myHealthRatio = wetware.myMinions[j].healthRatio;
-				if(wetware.heroType == heroID.Cyrus && DB.heroes.heroes[11].talents[1].active) {
+				if(wetware.heroType == heroID.Cyrus && DB.heroes.heroes[(int)heroID.Cyrus].talents[1].active) {
 					myHealthRatio *= 1.75f;
 				}
 				float myPowerRatio = wetware.myMinions[j].powerRatio;
-				if(wetware.heroType == heroID.Cyrus && DB.heroes.heroes[11].talents[2].active) {
+				if(wetware.heroType == heroID.Cyrus && DB.heroes.heroes[(int)heroID.Cyrus].talents[2].active) {
 					myPowerRatio *= 1.25f;
 				}
 				theStats = (stats.weaponPower*myPowerRatio).ToString(CultureInfo.InvariantCulture) + "|" + stats.abilityPower.ToString(CultureInfo.InvariantCulture) + "|" + stats.armor.ToString(CultureInfo.InvariantCulture) + "|" + stats.deflection.ToString(CultureInfo.InvariantCulture) + "|" + stats.critChance.ToString(CultureInfo.InvariantCulture) + "|" + stats.critPower.ToString(CultureInfo.InvariantCulture) + "|" + stats.haste.ToString(CultureInfo.InvariantCulture) + "|" + stats.skillHaste.ToString(CultureInfo.InvariantCulture) + "|" + stats.regen.ToString(CultureInfo.InvariantCulture) + "|" + stats.bonusHealing.ToString(CultureInfo.InvariantCulture) + "|" + stats.noCooldownChance.ToString(CultureInfo.InvariantCulture) + "|" + stats.lifeDrain.ToString(CultureInfo.InvariantCulture) + "|" + stats.moveSpeed.ToString(CultureInfo.InvariantCulture) + "|" + stats.bonusXP.ToString(CultureInfo.InvariantCulture) + "|" + stats.bonusGold.ToString(CultureInfo.InvariantCulture) + "|" + (stats.maxHealth*myHealthRatio).ToString(CultureInfo.InvariantCulture);
@@ -1039,7 +1039,7 @@ void victoryStart() {
 }
 
 void arenaVictoryStart() {
-	int passType = 0;
+	int passType = (int)questReward.gold;
 	int passAmount = 0;
 	int passEnchant = -1;
 	int passXP = Mathf.RoundToInt(totalArenaXP);
@@ -1118,12 +1118,12 @@ void progressBarSequence() {
 	victoryEnchant = rewardEnchant;
 	victoryXP = XP;
 	victoryBaseGold = baseGold;
-	if(victoryRewardType == 1) { // Item
+	if(victoryRewardType == (int)questReward.item) { // Item
 	itemInstance rewardItem = DB.generateItem(theQuestLevel,false,true,30,50);
 	victoryRewardAmount = (int)rewardItem.id;
 	victoryEnchant = rewardItem.rank;
 	}
-	else if(victoryRewardType == 5) { // Item XP
+	else if(victoryRewardType == (int)questReward.boss) { // Boss: an item, and 2.5 times the XP
 	itemInstance rewardItem = DB.generateItem(theQuestLevel,true,true,40,55);
 	victoryRewardAmount = (int)rewardItem.id;
 	victoryEnchant = rewardItem.rank + 1;
@@ -1247,7 +1247,7 @@ void VictorySequence() {
 		
 		float xp = victoryXP;
 		xp *= xpBonus;
-		if(victoryRewardType == 5)
+		if(victoryRewardType == (int)questReward.boss)
 			xp *= 2.5f;
 		victoryXP = (int)Mathf.Round(xp);
 		DB.xp += victoryXP;
@@ -1318,7 +1318,7 @@ void VictorySequence() {
 	}
 	else if(victoryStep == 7 && victorySequenceTime >= 7.25f) {
 		victoryStep++;
-		if(victoryRewardType != 4) hideXPBar = true;
+		if(victoryRewardType != (int)questReward.xp) hideXPBar = true;
 		fadeCurrencyDisplay = true;
 	}
 	else if(victoryStep == 8 && victorySequenceTime >= 8.25f) {
@@ -1362,7 +1362,7 @@ void VictorySequence() {
 		itemBackground.color = new Color(itemBackground.color.r,itemBackground.color.g,itemBackground.color.b,itemText[1].color.a);
 
 
-		if(victoryRewardType == 0) {
+		if(victoryRewardType == (int)questReward.gold) {
 			currencyGainGroup.position = new Vector3(0,2.5f,1.43f);
 			
 			currencyGainIcon[0].sprite = currencyIcons[0];
@@ -1390,7 +1390,7 @@ void VictorySequence() {
 			currencyTextCentering.position = new Vector3(-adjustPosition,currencyTextCentering.position.y,currencyTextCentering.position.z);
 			currencyGainGroup.localScale = new Vector3(1.3f,1.3f,1.3f);
 		}
-		else if(victoryRewardType == 1 || victoryRewardType == 5) {
+		else if(victoryRewardType == (int)questReward.item || victoryRewardType == (int)questReward.boss) {
 			itemGainGroup.position = new Vector3(0,2.5f,1.43f);
 			itemGainGroup.localScale = new Vector3(1.3f,1.3f,1.3f);
 
@@ -1418,7 +1418,7 @@ void VictorySequence() {
 				}
 			}
 		}
-		else if(victoryRewardType == 2) {
+		else if(victoryRewardType == (int)questReward.skillpoints) {
 			currencyGainGroup.position = new Vector3(0,2.5f,1.43f);
 			currencyGainIcon[0].sprite = currencyIcons[1];
 			currencyGainIcon[1].sprite = currencyIcons[4];
@@ -1442,7 +1442,7 @@ void VictorySequence() {
 			currencyTextCentering.position = new Vector3(-adjustPosition,currencyTextCentering.position.y,currencyTextCentering.position.z);
 			currencyGainGroup.localScale = new Vector3(1.3f,1.3f,1.3f);
 		}
-		else if(victoryRewardType == 3) {
+		else if(victoryRewardType == (int)questReward.crystals) {
 			currencyGainGroup.position = new Vector3(0,2.5f,1.43f);
 			currencyGainIcon[0].sprite = currencyIcons[2];
 			currencyGainIcon[1].sprite = currencyIcons[5];
@@ -1467,7 +1467,7 @@ void VictorySequence() {
 			currencyTextCentering.position = new Vector3(-adjustPosition,currencyTextCentering.position.y,currencyTextCentering.position.z);
 			currencyGainGroup.localScale = new Vector3(1.3f,1.3f,1.3f);
 		}
-		else if(victoryRewardType == 4) {
+		else if(victoryRewardType == (int)questReward.xp) {
 			float xpBonus = 1f;
 			for(int i=0;i<4;i++) {
 				if(actorList.Length > i && actorList[i] != null && actorList[i].isHero && actorList[i].stats.bonusXP > 0) {
@@ -2487,7 +2487,7 @@ void WaveRewardSequence() {
 
 
 			int whichRewardType = Random.Range(0,4); // gold, item, skill points or crystals
-			while(whichRewardType == 1) { // item excluded
+			while(whichRewardType == (int)questReward.item) { // item excluded
 				whichRewardType = Random.Range(0,4);
 			}
 
@@ -2505,14 +2505,14 @@ void WaveRewardSequence() {
 			totalReward *= 0.16f;
 			totalReward = Mathf.RoundToInt(totalReward);
 
-			float totalRewardXP = DB.zones.rewards[4].rewardBase;
+			float totalRewardXP = DB.zones.rewards[(int)questReward.xp].rewardBase;
 			for(int i=1;i<arenaMobLevel-1;i++) {
 				if(i <= 30) {
-					totalRewardXP += DB.zones.rewards[4].flatBonusPerLevel;
-					totalRewardXP *= DB.zones.rewards[4].multiplierPerLevel;
+					totalRewardXP += DB.zones.rewards[(int)questReward.xp].flatBonusPerLevel;
+					totalRewardXP *= DB.zones.rewards[(int)questReward.xp].multiplierPerLevel;
 				}
 			}
-			randomness = Random.Range(1f,DB.zones.rewards[4].randomBonus);
+			randomness = Random.Range(1f,DB.zones.rewards[(int)questReward.xp].randomBonus);
 			totalRewardXP *= randomness;
 			totalRewardXP *= 0.16f;
 
@@ -2527,7 +2527,7 @@ void WaveRewardSequence() {
 			totalArenaXP += totalRewardXP;
 
 
-			if(whichRewardType == 0) {
+			if(whichRewardType == (int)questReward.gold) {
 				currencyGainGroup.position = new Vector3(0,3.26f,1.87f);
 				
 				currencyGainIcon[0].sprite = currencyIcons[0];
@@ -2556,7 +2556,7 @@ void WaveRewardSequence() {
 				currencyTextCentering.position = new Vector3(-adjustPosition,currencyTextCentering.position.y,currencyTextCentering.position.z);
 				currencyGainGroup.localScale = new Vector3(1.3f,1.3f,1.3f);
 			}
-			else if(whichRewardType == 2) {
+			else if(whichRewardType == (int)questReward.skillpoints) {
 				currencyGainGroup.position = new Vector3(0,3.26f,1.87f);
 				currencyGainIcon[0].sprite = currencyIcons[1];
 				currencyGainIcon[1].sprite = currencyIcons[4];
@@ -2581,7 +2581,7 @@ void WaveRewardSequence() {
 				currencyTextCentering.position = new Vector3(-adjustPosition,currencyTextCentering.position.y,currencyTextCentering.position.z);
 				currencyGainGroup.localScale = new Vector3(1.3f,1.3f,1.3f);
 			}
-			else if(whichRewardType == 3) {
+			else if(whichRewardType == (int)questReward.crystals) {
 				currencyGainGroup.position = new Vector3(0,3.26f,1.87f);
 				currencyGainIcon[0].sprite = currencyIcons[2];
 				currencyGainIcon[1].sprite = currencyIcons[5];
