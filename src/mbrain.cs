@@ -1897,10 +1897,10 @@ for(int i=0;i<fingerInfo.Length;i++) {
 	}
 	else {
 		if(fingerInfo[i].state == 0 && fingerInfo[i].myLine.localScale.x > 0.1f) {
-			float desiredLength = fingerInfo[i].myLine.localScale.x;
-			desiredLength = Mathf.Lerp(desiredLength,0,15f*Time.deltaTime/Time.timeScale);
+			float lineWidth = fingerInfo[i].myLine.localScale.x;
+			lineWidth = Mathf.Lerp(lineWidth,0,15f*Time.deltaTime/Time.timeScale);
 
-			fingerInfo[i].myLine.localScale = new Vector3(desiredLength,fingerInfo[i].myLine.localScale.y,fingerInfo[i].myLine.localScale.z);
+			fingerInfo[i].myLine.localScale = new Vector3(lineWidth,fingerInfo[i].myLine.localScale.y,fingerInfo[i].myLine.localScale.z);
 			fingerInfo[i].myDot.localScale = Vector3.Lerp(fingerInfo[i].myDot.localScale, new Vector3(0,0,0), 15f*Time.deltaTime/Time.timeScale);
 			continue;
 		}
