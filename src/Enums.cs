@@ -278,7 +278,7 @@ public enum auraID
     /// <summary>
     /// While a hero has this aura, mbrain's activateSpecial only queues a special and
     /// activateQueuedSpecials holds it until the aura is gone: the aura stops a hero casting. The
-    /// only aura the scripts show with that role is 40, silence: Actor.2.cs names it ("Silence
+    /// only aura the scripts show with that role is 40, silence: Actor.Automation.cs names it ("Silence
     /// (aura 40) stops enemy recharge", "AP is set when silence (aura 40) should also stop auto
     /// attacks"), and hero recharge ignores it, so this check is where silence stops a hero's
     /// specials. No other file names an aura for this.
