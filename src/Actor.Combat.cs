@@ -26,14 +26,14 @@ public partial class Actor : Photon.MonoBehaviour
 	private float calculateLifedrain(float damageDealt, Actor theTarget)
 	{
 		float result = 0f;
-		float num = stats.lifeDrain;
+		float drainRate = stats.lifeDrain;
 		if (auras[7].stacks > 0)
 		{
-			num += auras[7].magnitude;
+			drainRate += auras[7].magnitude;
 		}
 		if (auras[42].stacks > 0)
 		{
-			num += auras[42].magnitude;
+			drainRate += auras[42].magnitude;
 		}
 		if (isHero)
 		{
@@ -41,42 +41,42 @@ public partial class Actor : Photon.MonoBehaviour
 			{
 				if (motherBrain.actorList.Length > i && motherBrain.actorList[i] != null && motherBrain.actorList[i].isHero && motherBrain.actorList[i] != this && motherBrain.actorList[i].permanentAura == PermanentAura.leech)
 				{
-					num += motherBrain.actorList[i].stats.lifeDrain * 0.5f;
+					drainRate += motherBrain.actorList[i].stats.lifeDrain * 0.5f;
 				}
 			}
 			if (heroType == heroID.Erick && myTalents[8] && currentAction == 5)
 			{
-				num += 0.2f;
+				drainRate += 0.2f;
 			}
 		}
-		if (num > 0f)
+		if (drainRate > 0f)
 		{
-			result = damageDealt * num;
+			result = damageDealt * drainRate;
 		}
 		return result;
 	}
 
 	private bool calculateCrit(Actor theTarget)
 	{
-		float num = stats.critChance;
+		float critChance = stats.critChance;
 		if (this.auras[35].stacks > 0)
 		{
-			num += this.auras[35].magnitude;
+			critChance += this.auras[35].magnitude;
 		}
 		if (this.auras[43].stacks > 0)
 		{
-			num += this.auras[43].magnitude;
+			critChance += this.auras[43].magnitude;
 		}
 		if (this.auras[44].stacks > 0)
 		{
-			num += this.auras[44].magnitude;
+			critChance += this.auras[44].magnitude;
 		}
 		if (this.auras[18].stacks > 0)
 		{
-			int num2 = specials[(int)auras[18].magnitude];
-			if (this.currentAction == num2)
+			int boostedSpecial = specials[(int)auras[18].magnitude];
+			if (this.currentAction == boostedSpecial)
 			{
-				num = 1000f;
+				critChance = 1000f;
 				auras[18].duration = 0.1f;
 			}
 		}
@@ -86,36 +86,36 @@ public partial class Actor : Photon.MonoBehaviour
 			{
 				if (motherBrain.actorList.Length > i && motherBrain.actorList[i] != null && motherBrain.actorList[i].isHero && motherBrain.actorList[i].auras[8].stacks > 0)
 				{
-					num += motherBrain.actorList[i].auras[8].magnitude;
+					critChance += motherBrain.actorList[i].auras[8].magnitude;
 				}
 			}
 			if (heroType == heroID.Odette && myTalents[5] && currentAction == 6)
 			{
-				num += 10f;
+				critChance += 10f;
 			}
 			if (heroType == heroID.Roman && myTalents[4] && theTarget.auras[13].stacks > 0)
 			{
-				num += 25f;
+				critChance += 25f;
 			}
 			if (heroType == heroID.Samuel && myTalents[19] && currentAction == 5)
 			{
-				num += 30f;
+				critChance += 30f;
 			}
 			if ((heroType == heroID.November && myTalents[2] && currentAction == 7 && theTarget.auras[45].stacks > 0) || (heroType == heroID.November && myTalents[2] && currentAction == 8 && theTarget.auras[45].stacks > 0))
 			{
-				num += 200f;
+				critChance += 200f;
 			}
 			if (heroType == heroID.Cyrus && currentAction == 6)
 			{
-				num += 20f;
+				critChance += 20f;
 				if (myTalents[3])
 				{
-					num += 10f;
+					critChance += 10f;
 				}
 			}
 		}
-		float num3 = UnityEngine.Random.Range(0f, 100f);
-		if (num > 0f && num3 <= num)
+		float roll = UnityEngine.Random.Range(0f, 100f);
+		if (critChance > 0f && roll <= critChance)
 		{
 			return true;
 		}
@@ -128,223 +128,223 @@ public partial class Actor : Photon.MonoBehaviour
 
 	private float calculateWeaponDamage(float multiplier, Actor theTarget, bool critRoll, bool ignoreArmor, bool skill)
 	{
-		float num = stats.weaponPower;
+		float weaponPower = stats.weaponPower;
 		if (auras[32].stacks > 0)
 		{
-			num += auras[32].magnitude;
+			weaponPower += auras[32].magnitude;
 		}
-		float num2 = num * multiplier;
+		float damage = weaponPower * multiplier;
 		if (critRoll)
 		{
-			num2 *= 1.5f + stats.critPower;
+			damage *= 1.5f + stats.critPower;
 		}
 		if (skill)
 		{
-			float num3 = 1f + stats.abilityPower;
+			float abilityMultiplier = 1f + stats.abilityPower;
 			if (auras[34].stacks > 0)
 			{
-				num3 += auras[34].magnitude;
+				abilityMultiplier += auras[34].magnitude;
 			}
 			if (auras[36].stacks > 0)
 			{
-				num3 += auras[36].magnitude;
+				abilityMultiplier += auras[36].magnitude;
 			}
 			if (auras[58].stacks > 0)
 			{
-				num3 += auras[58].magnitude;
+				abilityMultiplier += auras[58].magnitude;
 			}
-			num2 *= num3;
+			damage *= abilityMultiplier;
 		}
-		float num4 = 1f;
+		float damageMultiplier = 1f;
 		if (theTarget)
 		{
 			if (!ignoreArmor)
 			{
-				num2 -= theTarget.stats.armor;
+				damage -= theTarget.stats.armor;
 				if (theTarget.auras[33].stacks > 0)
 				{
-					num2 -= theTarget.auras[33].magnitude;
+					damage -= theTarget.auras[33].magnitude;
 				}
 			}
 			if (theTarget.auras[0].stacks > 0)
 			{
-				num4 += (float)theTarget.auras[0].stacks * theTarget.auras[0].magnitude;
+				damageMultiplier += (float)theTarget.auras[0].stacks * theTarget.auras[0].magnitude;
 			}
 			if (theTarget.auras[11].stacks > 0)
 			{
-				num4 += theTarget.auras[11].magnitude;
+				damageMultiplier += theTarget.auras[11].magnitude;
 			}
 			if (theTarget.auras[14].stacks > 0)
 			{
-				num4 += theTarget.auras[14].magnitude;
+				damageMultiplier += theTarget.auras[14].magnitude;
 			}
 			if (theTarget.auras[16].stacks > 0 && skill)
 			{
-				num4 += theTarget.auras[16].magnitude;
+				damageMultiplier += theTarget.auras[16].magnitude;
 			}
 			if (theTarget.auras[62].stacks > 0)
 			{
-				num4 += theTarget.auras[62].magnitude;
+				damageMultiplier += theTarget.auras[62].magnitude;
 			}
 			if (theTarget.auras[21].stacks > 0 && skill)
 			{
-				num4 += theTarget.auras[21].magnitude;
+				damageMultiplier += theTarget.auras[21].magnitude;
 			}
 			if (theTarget.auras[2].stacks > 0)
 			{
-				num4 -= theTarget.auras[2].magnitude;
+				damageMultiplier -= theTarget.auras[2].magnitude;
 			}
 			if (theTarget.auras[4].stacks > 0)
 			{
-				num4 -= theTarget.auras[4].magnitude;
+				damageMultiplier -= theTarget.auras[4].magnitude;
 			}
 			if (theTarget.auras[56].stacks > 0)
 			{
-				num4 -= theTarget.auras[56].magnitude;
+				damageMultiplier -= theTarget.auras[56].magnitude;
 			}
 			if (heroType == heroID.Roman && !skill && theTarget.auras[13].stacks > 0 && myTalents[17])
 			{
-				num4 += 0.4f;
+				damageMultiplier += 0.4f;
 			}
 			if (heroType == heroID.Odette && myTalents[18] && theTarget.isCCd)
 			{
-				num4 += 0.3f;
+				damageMultiplier += 0.3f;
 			}
 		}
 		if (auras[43].stacks > 0 && !skill)
 		{
-			num4 += 0.25f;
+			damageMultiplier += 0.25f;
 		}
 		if (auras[1].stacks > 0)
 		{
-			num4 -= (float)auras[1].stacks * auras[1].magnitude;
+			damageMultiplier -= (float)auras[1].stacks * auras[1].magnitude;
 		}
 		if (auras[50].stacks > 0)
 		{
-			num4 -= auras[50].magnitude;
+			damageMultiplier -= auras[50].magnitude;
 		}
 		if (auras[55].stacks > 0)
 		{
-			num4 -= auras[55].magnitude;
+			damageMultiplier -= auras[55].magnitude;
 		}
 		if (auras[27].stacks > 0)
 		{
-			num4 -= auras[27].magnitude;
+			damageMultiplier -= auras[27].magnitude;
 		}
 		if (auras[38].stacks > 0)
 		{
-			num4 += auras[38].magnitude;
+			damageMultiplier += auras[38].magnitude;
 		}
 		if (auras[63].stacks > 0)
 		{
-			num4 += auras[63].magnitude;
+			damageMultiplier += auras[63].magnitude;
 		}
 		if (auras[67].stacks > 0)
 		{
-			num4 += 0.25f;
+			damageMultiplier += 0.25f;
 		}
-		if ((double)num4 < 0.05)
+		if ((double)damageMultiplier < 0.05)
 		{
-			num4 = 0.05f;
+			damageMultiplier = 0.05f;
 		}
-		num2 *= num4;
+		damage *= damageMultiplier;
 		if (AI && DB.difficulty == -1)
 		{
-			num2 *= 0.9f;
+			damage *= 0.9f;
 		}
 		else if (AI && DB.difficulty == -2)
 		{
-			num2 *= 0.75f;
+			damage *= 0.75f;
 		}
 		else if (AI && DB.difficulty == -3)
 		{
-			num2 *= 0.5f;
+			damage *= 0.5f;
 		}
 		else if (AI && DB.difficulty == 1)
 		{
-			num2 *= 1.1f;
+			damage *= 1.1f;
 		}
 		else if (AI && DB.difficulty == 2)
 		{
-			num2 *= 1.25f;
+			damage *= 1.25f;
 		}
 		else if (AI && DB.difficulty == 3)
 		{
-			num2 *= 1.5f;
+			damage *= 1.5f;
 		}
-		if (num2 < 1f)
+		if (damage < 1f)
 		{
-			num2 = 1f;
+			damage = 1f;
 		}
 		if (theTarget && theTarget.auras[48].duration > 0f)
 		{
-			num2 = 0f;
+			damage = 0f;
 		}
-		return num2;
+		return damage;
 	}
 
 	private float calculateHealPower(float multiplier, Actor theTarget, bool critRoll, bool skill)
 	{
-		float num = 0f;
+		float healing = 0f;
 		if (multiplier == -1f)
 		{
-			num = stats.regen;
+			healing = stats.regen;
 		}
 		else
 		{
-			num = stats.weaponPower * multiplier;
+			healing = stats.weaponPower * multiplier;
 		}
 		if (critRoll)
 		{
-			num *= 1.5f + stats.critPower;
+			healing *= 1.5f + stats.critPower;
 		}
 		if (skill)
 		{
-			num *= 1f + stats.abilityPower;
+			healing *= 1f + stats.abilityPower;
 		}
-		float num2 = 1f;
+		float healMultiplier = 1f;
 		if (theTarget)
 		{
-			num2 += theTarget.stats.bonusHealing;
+			healMultiplier += theTarget.stats.bonusHealing;
 			if (theTarget.auras[29].stacks > 0)
 			{
-				num2 -= theTarget.auras[29].magnitude;
+				healMultiplier -= theTarget.auras[29].magnitude;
 			}
 		}
 		if (auras[3].stacks > 0)
 		{
-			num2 += auras[3].magnitude;
+			healMultiplier += auras[3].magnitude;
 		}
-		if ((double)num2 < 0.05)
+		if ((double)healMultiplier < 0.05)
 		{
-			num2 = 0.05f;
+			healMultiplier = 0.05f;
 		}
-		num *= num2;
-		if (num < 1f)
+		healing *= healMultiplier;
+		if (healing < 1f)
 		{
-			num = 1f;
+			healing = 1f;
 		}
-		return num;
+		return healing;
 	}
 
 	private string prepareHarmString(int whichActor, float howMuch, Vector3 pushVector, bool critRoll, float lifeDrain)
 	{
-		string text = "0";
+		string critField = "0";
 		if (critRoll)
 		{
-			text = "1";
+			critField = "1";
 		}
-		return "0|" + whichActor.ToString() + "|" + howMuch.ToString(CultureInfo.InvariantCulture) + "|" + pushVector.x.ToString(CultureInfo.InvariantCulture) + "|" + pushVector.z.ToString(CultureInfo.InvariantCulture) + "|" + text + "|" + lifeDrain.ToString(CultureInfo.InvariantCulture);
+		return "0|" + whichActor.ToString() + "|" + howMuch.ToString(CultureInfo.InvariantCulture) + "|" + pushVector.x.ToString(CultureInfo.InvariantCulture) + "|" + pushVector.z.ToString(CultureInfo.InvariantCulture) + "|" + critField + "|" + lifeDrain.ToString(CultureInfo.InvariantCulture);
 	}
 
 	private string prepareHealString(int whichActor, float howMuch, bool critRoll)
 	{
-		string text = "0";
+		string critField = "0";
 		if (critRoll)
 		{
-			text = "1";
+			critField = "1";
 		}
-		return "2|" + whichActor.ToString() + "|" + howMuch.ToString(CultureInfo.InvariantCulture) + "|" + text;
+		return "2|" + whichActor.ToString() + "|" + howMuch.ToString(CultureInfo.InvariantCulture) + "|" + critField;
 	}
 
 	[PunRPC]
@@ -392,13 +392,13 @@ public partial class Actor : Photon.MonoBehaviour
 		}
 		if (this.controllable && this.heroType == heroID.Natsuko && myTalents[0])
 		{
-			float num = calculateHealPower(0.5f, this, false, false);
+			float healing = calculateHealPower(0.5f, this, false, false);
 			int viewID = this.photonView.viewID;
-			string text = this.prepareHealString(viewID, num, false);
-			text = this.photonView.viewID.ToString() + "|" + text;
+			string healString = this.prepareHealString(viewID, healing, false);
+			healString = this.photonView.viewID.ToString() + "|" + healString;
 			base.photonView.RPC("harmActors", PhotonTargets.All, new object[]
 			{
-				text
+				healString
 			});
 		}
 	}
@@ -406,16 +406,16 @@ public partial class Actor : Photon.MonoBehaviour
 	[PunRPC]
 	private void tauntActors(string harmString)
 	{
-		string[] array = harmString.Split("|"[0]);
-		int num = int.Parse(array[0]);
-		for (int i = 1; i < array.Length; i++)
+		string[] fields = harmString.Split("|"[0]);
+		int taunterID = int.Parse(fields[0]);
+		for (int i = 1; i < fields.Length; i++)
 		{
-			int num2 = int.Parse(array[i]);
+			int targetID = int.Parse(fields[i]);
 			for (int j = 0; j < motherBrain.actorList.Length; j++)
 			{
-				if (motherBrain.actorList[j] != null && motherBrain.actorList[j].photonView.viewID == num2)
+				if (motherBrain.actorList[j] != null && motherBrain.actorList[j].photonView.viewID == targetID)
 				{
-					motherBrain.actorList[j].beTaunted(num);
+					motherBrain.actorList[j].beTaunted(taunterID);
 				}
 			}
 		}
@@ -425,11 +425,11 @@ public partial class Actor : Photon.MonoBehaviour
 	private void learnRandomPoints(string theString)
 	{
 		currentRandomPoint = 0;
-		string[] array = theString.Split("|"[0]);
-		for (int i = 0; i < array.Length; i += 2)
+		string[] coordinates = theString.Split("|"[0]);
+		for (int i = 0; i < coordinates.Length; i += 2)
 		{
-			randomPoints[currentRandomPoint].x = float.Parse(array[i], CultureInfo.InvariantCulture);
-			randomPoints[currentRandomPoint].z = float.Parse(array[i + 1], CultureInfo.InvariantCulture);
+			randomPoints[currentRandomPoint].x = float.Parse(coordinates[i], CultureInfo.InvariantCulture);
+			randomPoints[currentRandomPoint].z = float.Parse(coordinates[i + 1], CultureInfo.InvariantCulture);
 			currentRandomPoint++;
 		}
 		currentRandomPoint = 0;
@@ -438,74 +438,74 @@ public partial class Actor : Photon.MonoBehaviour
 	[PunRPC]
 	private void harmActors(string harmString)
 	{
-		string[] array = harmString.Split("|"[0]);
-		int num = int.Parse(array[0]);
+		string[] fields = harmString.Split("|"[0]);
+		int attackerID = int.Parse(fields[0]);
 		int i = 1;
-		while (i < array.Length)
+		while (i < fields.Length)
 		{
-			if (array[i] == "0")
+			if (fields[i] == "0")
 			{
-				int num2 = int.Parse(array[i + 1]);
-				float num3 = float.Parse(array[i + 2], CultureInfo.InvariantCulture);
-				Vector3 pushVector = new Vector3(float.Parse(array[i + 3], CultureInfo.InvariantCulture), 0f, float.Parse(array[i + 4], CultureInfo.InvariantCulture));
+				int targetID = int.Parse(fields[i + 1]);
+				float damage = float.Parse(fields[i + 2], CultureInfo.InvariantCulture);
+				Vector3 pushVector = new Vector3(float.Parse(fields[i + 3], CultureInfo.InvariantCulture), 0f, float.Parse(fields[i + 4], CultureInfo.InvariantCulture));
 				bool critRoll = false;
-				if (array[i + 5] == "1")
+				if (fields[i + 5] == "1")
 				{
 					critRoll = true;
 				}
-				float num4 = float.Parse(array[i + 6], CultureInfo.InvariantCulture);
+				float lifeDrain = float.Parse(fields[i + 6], CultureInfo.InvariantCulture);
 				for (int j = 0; j < motherBrain.actorList.Length; j++)
 				{
-					if (motherBrain.actorList[j] != null && motherBrain.actorList[j].photonView.viewID == num2)
+					if (motherBrain.actorList[j] != null && motherBrain.actorList[j].photonView.viewID == targetID)
 					{
-						motherBrain.actorList[j].takeDamage(num3, pushVector, critRoll, num, false);
+						motherBrain.actorList[j].takeDamage(damage, pushVector, critRoll, attackerID, false);
 						if (motherBrain.actorList[j].healthLinks.Length > 1)
 						{
 							for (int k = 0; k < motherBrain.actorList[j].healthLinks.Length; k++)
 							{
 								if (motherBrain.actorList[j].healthLinks[k].whichActor != null)
 								{
-									motherBrain.actorList[j].healthLinks[k].whichActor.takeDamage(num3, new Vector3(0f, 0f, 0f), critRoll, num, true);
+									motherBrain.actorList[j].healthLinks[k].whichActor.takeDamage(damage, new Vector3(0f, 0f, 0f), critRoll, attackerID, true);
 								}
 							}
 						}
 					}
 				}
-				if (num4 > 0f)
+				if (lifeDrain > 0f)
 				{
-					this.heal(num4 * (1f + this.stats.bonusHealing), false, true);
+					this.heal(lifeDrain * (1f + this.stats.bonusHealing), false, true);
 				}
 				i += 7;
 			}
-			else if (array[i] == "1")
+			else if (fields[i] == "1")
 			{
-				int num2 = int.Parse(array[i + 1]);
-				int whichAura = int.Parse(array[i + 2]);
-				float auraMagnitude = float.Parse(array[i + 3], CultureInfo.InvariantCulture);
-				float auraDuration = float.Parse(array[i + 4], CultureInfo.InvariantCulture);
+				int targetID = int.Parse(fields[i + 1]);
+				int whichAura = int.Parse(fields[i + 2]);
+				float auraMagnitude = float.Parse(fields[i + 3], CultureInfo.InvariantCulture);
+				float auraDuration = float.Parse(fields[i + 4], CultureInfo.InvariantCulture);
 				for (int j = 0; j < motherBrain.actorList.Length; j++)
 				{
-					if (motherBrain.actorList[j] != null && motherBrain.actorList[j].photonView.viewID == num2)
+					if (motherBrain.actorList[j] != null && motherBrain.actorList[j].photonView.viewID == targetID)
 					{
-						motherBrain.actorList[j].gainAura(whichAura, auraMagnitude, auraDuration, num);
+						motherBrain.actorList[j].gainAura(whichAura, auraMagnitude, auraDuration, attackerID);
 					}
 				}
 				i += 5;
 			}
-			else if (array[i] == "2")
+			else if (fields[i] == "2")
 			{
-				int num5 = int.Parse(array[i + 1]);
-				float num6 = float.Parse(array[i + 2], CultureInfo.InvariantCulture);
-				bool critRoll2 = false;
-				if (array[i + 3] == "1")
+				int targetID = int.Parse(fields[i + 1]);
+				float healing = float.Parse(fields[i + 2], CultureInfo.InvariantCulture);
+				bool critRoll = false;
+				if (fields[i + 3] == "1")
 				{
-					critRoll2 = true;
+					critRoll = true;
 				}
 				for (int l = 0; l < motherBrain.actorList.Length; l++)
 				{
-					if (motherBrain.actorList[l] != null && motherBrain.actorList[l].photonView.viewID == num5)
+					if (motherBrain.actorList[l] != null && motherBrain.actorList[l].photonView.viewID == targetID)
 					{
-						motherBrain.actorList[l].heal(num6, critRoll2, false);
+						motherBrain.actorList[l].heal(healing, critRoll, false);
 					}
 				}
 				i += 4;
@@ -524,11 +524,11 @@ public partial class Actor : Photon.MonoBehaviour
 			auraDuration = 8.15f;
 		}
 		this.auras[whichAura].duration = auraDuration;
-		bool flag = false;
+		bool cleared = false;
 		if (auraMagnitude == 0f && auraDuration == 0f)
 		{
 			this.auras[whichAura].stacks = 0;
-			flag = true;
+			cleared = true;
 			if (whichAura == 48 && this.auras[50].stacks > 0 && this.auras[50].duration > 8f)
 			{
 				this.auras[50].duration = 8f;
@@ -539,7 +539,7 @@ public partial class Actor : Photon.MonoBehaviour
 			auras[whichAura].stacks++;
 		}
 		this.auras[whichAura].magnitude = auraMagnitude;
-		if (DB.auras.auras[whichAura].colorMode == ColorMode.singleFlash && !flag)
+		if (DB.auras.auras[whichAura].colorMode == ColorMode.singleFlash && !cleared)
 		{
 			this.actualColor = this.targetColor + DB.auras.auras[whichAura].color;
 		}
@@ -654,43 +654,43 @@ public partial class Actor : Photon.MonoBehaviour
 		}
 		if (this.controllable && this.auras[10].stacks > 0)
 		{
-			Actor actor = null;
+			Actor attacker = null;
 			for (int j = 0; j < motherBrain.actorList.Length; j++)
 			{
 				if (motherBrain.actorList[j] != null && motherBrain.actorList[j].photonView.viewID == whoHitMe)
 				{
-					actor = motherBrain.actorList[j];
+					attacker = motherBrain.actorList[j];
 				}
 			}
-			if (actor != null && Vector3.Distance(this.myTransform.position, actor.myTransform.position) <= 4f * this.considerMeleeSize(actor))
+			if (attacker != null && Vector3.Distance(this.myTransform.position, attacker.myTransform.position) <= 4f * this.considerMeleeSize(attacker))
 			{
-				float num = this.calculateDeflection(actor);
-				if (num > 0f && UnityEngine.Random.Range(0f, 100f) < num)
+				float deflectChance = this.calculateDeflection(attacker);
+				if (deflectChance > 0f && UnityEngine.Random.Range(0f, 100f) < deflectChance)
 				{
-					float num2 = 1f;
-					if (actor.myTransform.position.x >= this.myTransform.position.x)
+					float facing = 1f;
+					if (attacker.myTransform.position.x >= this.myTransform.position.x)
 					{
-						num2 = -1f;
+						facing = -1f;
 					}
 					base.photonView.RPC("deflectCommand", PhotonTargets.All, new object[]
 					{
-						actor.photonView.viewID,
-						num2,
+						attacker.photonView.viewID,
+						facing,
 						this.photonView.viewID
 					});
 				}
 				else
 				{
-					bool critRoll2 = this.calculateCrit(actor);
-					float num3 = this.calculateWeaponDamage(this.auras[10].magnitude, actor, critRoll2, false, false);
-					float num4 = this.calculateLifedrain(num3, actor);
-					Vector3 vector = (actor.myTransform.position - this.myTransform.position).normalized * 4f;
-					int viewID = actor.photonView.viewID;
-					string text = this.prepareHarmString(viewID, num3, vector, critRoll2, num4);
-					text = this.photonView.viewID.ToString() + "|" + text;
+					bool counterCrit = this.calculateCrit(attacker);
+					float counterDamage = this.calculateWeaponDamage(this.auras[10].magnitude, attacker, counterCrit, false, false);
+					float lifeDrain = this.calculateLifedrain(counterDamage, attacker);
+					Vector3 counterPush = (attacker.myTransform.position - this.myTransform.position).normalized * 4f;
+					int viewID = attacker.photonView.viewID;
+					string harmString = this.prepareHarmString(viewID, counterDamage, counterPush, counterCrit, lifeDrain);
+					harmString = this.photonView.viewID.ToString() + "|" + harmString;
 					base.photonView.RPC("harmActors", PhotonTargets.All, new object[]
 					{
-						text
+						harmString
 					});
 				}
 			}
@@ -753,13 +753,13 @@ public partial class Actor : Photon.MonoBehaviour
 		}
 		if (this.myShadowRend && this.myShadowRend.color.a < this.defaultShadowAlpha && !this.shadowFade)
 		{
-			float num = this.myShadowRend.color.a;
-			num += Time.deltaTime * 0.8f;
-			if (num > this.defaultShadowAlpha)
+			float alpha = this.myShadowRend.color.a;
+			alpha += Time.deltaTime * 0.8f;
+			if (alpha > this.defaultShadowAlpha)
 			{
-				num = this.defaultShadowAlpha;
+				alpha = this.defaultShadowAlpha;
 			}
-			this.myShadowRend.color = new Color(1f, 1f, 1f, num);
+			this.myShadowRend.color = new Color(1f, 1f, 1f, alpha);
 		}
 	}
 
@@ -800,60 +800,60 @@ public partial class Actor : Photon.MonoBehaviour
 		{
 			this.mySpriteGroups[this.activeSpriteGroup].assumeColor(this.actualColor);
 		}
-		float num = this.actualColor.r;
-		float num2 = this.actualColor.g;
-		float num3 = this.actualColor.b;
-		if (num < this.targetColor.r)
+		float red = this.actualColor.r;
+		float green = this.actualColor.g;
+		float blue = this.actualColor.b;
+		if (red < this.targetColor.r)
 		{
-			num += Time.deltaTime * this.colorSpeed;
-			if (num > this.targetColor.r)
+			red += Time.deltaTime * this.colorSpeed;
+			if (red > this.targetColor.r)
 			{
-				num = this.targetColor.r;
+				red = this.targetColor.r;
 			}
 		}
-		else if (num > this.targetColor.r)
+		else if (red > this.targetColor.r)
 		{
-			num -= Time.deltaTime * this.colorSpeed;
-			if (num < this.targetColor.r)
+			red -= Time.deltaTime * this.colorSpeed;
+			if (red < this.targetColor.r)
 			{
-				num = this.targetColor.r;
+				red = this.targetColor.r;
 			}
 		}
-		if (num2 < this.targetColor.g)
+		if (green < this.targetColor.g)
 		{
-			num2 += Time.deltaTime * this.colorSpeed;
-			if (num2 > this.targetColor.g)
+			green += Time.deltaTime * this.colorSpeed;
+			if (green > this.targetColor.g)
 			{
-				num2 = this.targetColor.g;
+				green = this.targetColor.g;
 			}
 		}
-		else if (num2 > this.targetColor.g)
+		else if (green > this.targetColor.g)
 		{
-			num2 -= Time.deltaTime * this.colorSpeed;
-			if (num2 < this.targetColor.g)
+			green -= Time.deltaTime * this.colorSpeed;
+			if (green < this.targetColor.g)
 			{
-				num2 = this.targetColor.g;
+				green = this.targetColor.g;
 			}
 		}
-		if (num3 < this.targetColor.b)
+		if (blue < this.targetColor.b)
 		{
-			num3 += Time.deltaTime * this.colorSpeed;
-			if (num3 > this.targetColor.b)
+			blue += Time.deltaTime * this.colorSpeed;
+			if (blue > this.targetColor.b)
 			{
-				num3 = this.targetColor.b;
+				blue = this.targetColor.b;
 			}
 		}
-		else if (num3 > this.targetColor.b)
+		else if (blue > this.targetColor.b)
 		{
-			num3 -= Time.deltaTime * this.colorSpeed;
-			if (num3 < this.targetColor.b)
+			blue -= Time.deltaTime * this.colorSpeed;
+			if (blue < this.targetColor.b)
 			{
-				num3 = this.targetColor.b;
+				blue = this.targetColor.b;
 			}
 		}
-		this.actualColor.r = num;
-		this.actualColor.g = num2;
-		this.actualColor.b = num3;
+		this.actualColor.r = red;
+		this.actualColor.g = green;
+		this.actualColor.b = blue;
 		if (this.silhouetteSpriteGroup != null)
 		{
 			this.silhouetteFade -= Time.deltaTime * 3f;
@@ -899,16 +899,16 @@ public partial class Actor : Photon.MonoBehaviour
 	{
 		if (myState != ActorState.specialAction)
 		{
-			Vector3 zero = Vector3.zero;
+			Vector3 preferredPosition = Vector3.zero;
 			if (melee)
 			{
-				zero = findBestMeleePosition(newTarget, false);
+				preferredPosition = findBestMeleePosition(newTarget, false);
 			}
 			int viewID = newTarget.photonView.viewID;
 			base.photonView.RPC("targetCommandRPC", PhotonTargets.All, new object[]
 			{
 				viewID,
-				zero
+				preferredPosition
 			});
 		}
 		else
@@ -970,8 +970,8 @@ public partial class Actor : Photon.MonoBehaviour
 	{
 		if (this.inUse && !this.dead)
 		{
-			Vector3 a = this.syncPosition + this.syncVector * this.timeSinceStateSync;
-			this.myTransform.position = Vector3.Lerp(this.myTransform.position, a, Time.deltaTime * 10f);
+			Vector3 predictedPosition = this.syncPosition + this.syncVector * this.timeSinceStateSync;
+			this.myTransform.position = Vector3.Lerp(this.myTransform.position, predictedPosition, Time.deltaTime * 10f);
 		}
 	}
 }
