@@ -168,7 +168,7 @@ public partial class Actor : Photon.MonoBehaviour
 			}
 			if (theTarget.auras[0].stacks > 0)
 			{
-				damageMultiplier += (float)theTarget.auras[0].stacks * theTarget.auras[0].magnitude;
+				damageMultiplier += theTarget.auras[0].stacks * theTarget.auras[0].magnitude;
 			}
 			if (theTarget.auras[11].stacks > 0)
 			{
@@ -217,7 +217,7 @@ public partial class Actor : Photon.MonoBehaviour
 		}
 		if (auras[1].stacks > 0)
 		{
-			damageMultiplier -= (float)auras[1].stacks * auras[1].magnitude;
+			damageMultiplier -= auras[1].stacks * auras[1].magnitude;
 		}
 		if (auras[50].stacks > 0)
 		{
@@ -393,8 +393,7 @@ public partial class Actor : Photon.MonoBehaviour
 		if (this.controllable && this.heroType == heroID.Natsuko && myTalents[0])
 		{
 			float healing = calculateHealPower(0.5f, this, false, false);
-			int viewID = this.photonView.viewID;
-			string healString = this.prepareHealString(viewID, healing, false);
+			string healString = this.prepareHealString(this.photonView.viewID, healing, false);
 			healString = this.photonView.viewID.ToString() + "|" + healString;
 			base.photonView.RPC("harmActors", PhotonTargets.All, new object[]
 			{
@@ -685,8 +684,7 @@ public partial class Actor : Photon.MonoBehaviour
 					float counterDamage = this.calculateWeaponDamage(this.auras[10].magnitude, attacker, counterCrit, false, false);
 					float lifeDrain = this.calculateLifedrain(counterDamage, attacker);
 					Vector3 counterPush = (attacker.myTransform.position - this.myTransform.position).normalized * 4f;
-					int viewID = attacker.photonView.viewID;
-					string harmString = this.prepareHarmString(viewID, counterDamage, counterPush, counterCrit, lifeDrain);
+					string harmString = this.prepareHarmString(attacker.photonView.viewID, counterDamage, counterPush, counterCrit, lifeDrain);
 					harmString = this.photonView.viewID.ToString() + "|" + harmString;
 					base.photonView.RPC("harmActors", PhotonTargets.All, new object[]
 					{
@@ -904,10 +902,9 @@ public partial class Actor : Photon.MonoBehaviour
 			{
 				preferredPosition = findBestMeleePosition(newTarget, false);
 			}
-			int viewID = newTarget.photonView.viewID;
 			base.photonView.RPC("targetCommandRPC", PhotonTargets.All, new object[]
 			{
-				viewID,
+				newTarget.photonView.viewID,
 				preferredPosition
 			});
 		}
