@@ -21,7 +21,7 @@ public partial class Actor : Photon.MonoBehaviour
                 // pick an effect slot therefore never see a value left from an earlier step in the
                 // same pass.
                 string healString = string.Empty;
-                int numClicked = 0;
+                int freeSlot = 0;
                 int whichEffectNum = 0;
             	switch(actionList.actionList[currentAction].steps[currentActionStep].stepType)
                 {
@@ -243,17 +243,17 @@ public partial class Actor : Photon.MonoBehaviour
                                                 // per-target-hit steps read this count.
                                                 totalTargetsHit++;
 
-                                                bool specialHarmString = false;
+                                                bool isSpecial = false;
                                                 if (actionList.actionList[currentAction].special)
                                                 {
-                                                    specialHarmString = true;
+                                                    isSpecial = true;
                                                 }
 
                                                 int identification = motherBrain.actorList[x].photonView.viewID;
                                                 if (actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x != 0f)
                                                 {
                                                     bool crit = calculateCrit(motherBrain.actorList[x]);
-                                                    float damage = calculateWeaponDamage(actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x, motherBrain.actorList[x], crit, false, specialHarmString);
+                                                    float damage = calculateWeaponDamage(actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x, motherBrain.actorList[x], crit, false, isSpecial);
                                                     float lifedrain = calculateLifedrain(damage, motherBrain.actorList[x]);
                                                     // Knockback points from the sampled path point
                                                     // toward the enemy, scaled by stepArgument.z.
@@ -286,7 +286,7 @@ public partial class Actor : Photon.MonoBehaviour
                                                             float magnitude = DB.auras.auras[whichAura].magnitude + actionList.actionList[currentAction].steps[currentActionStep].subActions[y].stepArgument.y;
                                                             if (DB.auras.auras[whichAura].DoT)
                                                             {
-                                                                magnitude *= calculateWeaponDamage(1f, motherBrain.actorList[x], false, true, specialHarmString);
+                                                                magnitude *= calculateWeaponDamage(1f, motherBrain.actorList[x], false, true, isSpecial);
                                                             }
                                                             float duration = DB.auras.auras[whichAura].duration + actionList.actionList[currentAction].steps[currentActionStep].subActions[y].stepArgument.z;
 
@@ -587,39 +587,39 @@ public partial class Actor : Photon.MonoBehaviour
                         animate(whichLayer, actionList.actionList[currentAction].steps[currentActionStep].stringArgument);
                 break;
                 case StepType.playSound:
-                    int savedNumber = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
+                    int whichSound = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
 
                         // An empty string plays the sound always. "melee" plays it only when the
                         // target is within 4 times considerMeleeSize, so a swing that misses on
                         // range stays silent. Any other string never plays it.
                         if (actionList.actionList[currentAction].steps[currentActionStep].stringArgument == string.Empty || (myTarget != null && actionList.actionList[currentAction].steps[currentActionStep].stringArgument == "melee" && Vector3.Distance(myTransform.position, myTarget.myTransform.position) <= 4 * considerMeleeSize(myTarget)))
                         {
-                            actionList.actionList[currentAction].mySounds.Play(savedNumber);
+                            actionList.actionList[currentAction].mySounds.Play(whichSound);
                         }
                     break;
                 case StepType.applyAuraToTarget:     
                     if (controllable && myTarget != null)
                     {
-                        bool specialHarmString = false;
+                        bool isSpecial = false;
                         if (actionList.actionList[currentAction].special)
                         {
-                            specialHarmString = true;
+                            isSpecial = true;
                         }
 
                           // Aura magnitude is the table base plus stepArgument.y, and duration is
                           // the table base plus stepArgument.z. A DoT magnitude is then multiplied
                           // by the weapon damage of a 1.0 hit. For example, a base of 2 plus 1
                           // with a 40-point hit gives 120.
-                          int peanut = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
+                          int whichAura = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
 
-                          float magnitude = DB.auras.auras[peanut].magnitude + actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y;
+                          float magnitude = DB.auras.auras[whichAura].magnitude + actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y;
                           int identification = myTarget.photonView.viewID;
-                          if (DB.auras.auras[peanut].DoT)
+                          if (DB.auras.auras[whichAura].DoT)
                           {
-                              magnitude *= calculateWeaponDamage(1f, myTarget, false, true, specialHarmString);
+                              magnitude *= calculateWeaponDamage(1f, myTarget, false, true, isSpecial);
                         }
-                          float duration = DB.auras.auras[peanut].duration + actionList.actionList[currentAction].steps[currentActionStep].stepArgument.z;
-                          string preppedString = prepareAuraString(identification, peanut, magnitude, duration);
+                          float duration = DB.auras.auras[whichAura].duration + actionList.actionList[currentAction].steps[currentActionStep].stepArgument.z;
+                          string preppedString = prepareAuraString(identification, whichAura, magnitude, duration);
                           preppedString = photonView.viewID.ToString() + "|" + preppedString;
 
                           for (int x = 0; x < actionList.actionList[currentAction].steps[currentActionStep].subActions.Length; x++)
@@ -631,14 +631,14 @@ public partial class Actor : Photon.MonoBehaviour
                             {
                                 if (actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepType == StepType.applyAuraToTarget)
                                 {
-                                  peanut = (int)actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x;
-                                  magnitude = DB.auras.auras[peanut].magnitude + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.y;
-                                  if (DB.auras.auras[peanut].DoT)
+                                  whichAura = (int)actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x;
+                                  magnitude = DB.auras.auras[whichAura].magnitude + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.y;
+                                  if (DB.auras.auras[whichAura].DoT)
                                   {
-                                      magnitude *= calculateWeaponDamage(1f, myTarget, false, true, specialHarmString);
+                                      magnitude *= calculateWeaponDamage(1f, myTarget, false, true, isSpecial);
                                   }
-                                  duration = DB.auras.auras[peanut].duration + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.z;
-                                  preppedString = preppedString + "|" + prepareAuraString(identification, peanut, magnitude, duration);
+                                  duration = DB.auras.auras[whichAura].duration + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.z;
+                                  preppedString = preppedString + "|" + prepareAuraString(identification, whichAura, magnitude, duration);
                                 }
                             }
                           }
@@ -661,7 +661,7 @@ public partial class Actor : Photon.MonoBehaviour
                                 actionList.actionList[currentAction].mySounds.Play(0);
                             }
                             whichEffectNum = 1;
-                            numClicked = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
+                            freeSlot = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
 
                             float poofX = actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
                             poofX = Random.Range(-poofX, poofX);
@@ -674,30 +674,30 @@ public partial class Actor : Photon.MonoBehaviour
 
                             poofPoint += new Vector3(0f, actionList.actionList[currentAction].steps[currentActionStep].stepArgument.z, 0f);
 
-                            actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].Play(poofPoint, null, 1f);
+                            actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].Play(poofPoint, null, 1f);
                         break;
                 case StepType.applyAuraToSelf:
                       if (controllable)
                       {
-                          int peanut = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
-                          float magnitude = DB.auras.auras[peanut].magnitude + actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y;
+                          int whichAura = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
+                          float magnitude = DB.auras.auras[whichAura].magnitude + actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y;
                           int identification = photonView.viewID;
 
-                        bool specialHarmString = false;
+                        bool isSpecial = false;
                         if (actionList.actionList[currentAction].special)
                         {
-                            specialHarmString = true;
+                            isSpecial = true;
                         }
 
-                          if (DB.auras.auras[peanut].DoT)
+                          if (DB.auras.auras[whichAura].DoT)
                           {
                               // The main self-aura's DoT is scaled against the current target, not
                               // against the caster. The subAction auras below use the caster for
                               // both DoT and HoT.
-                              magnitude *= calculateWeaponDamage(1f, myTarget, false, true, specialHarmString);
+                              magnitude *= calculateWeaponDamage(1f, myTarget, false, true, isSpecial);
                         }
-                          float duration = DB.auras.auras[peanut].duration + actionList.actionList[currentAction].steps[currentActionStep].stepArgument.z;
-                          string preppedString = prepareAuraString(identification, peanut, magnitude, duration);
+                          float duration = DB.auras.auras[whichAura].duration + actionList.actionList[currentAction].steps[currentActionStep].stepArgument.z;
+                          string preppedString = prepareAuraString(identification, whichAura, magnitude, duration);
                           preppedString = photonView.viewID.ToString() + "|" + preppedString;
 
                         for (int x = 0; x < actionList.actionList[currentAction].steps[currentActionStep].subActions.Length; x++)
@@ -708,18 +708,18 @@ public partial class Actor : Photon.MonoBehaviour
                                 {
                                     identification = photonView.viewID;
 
-                                  peanut = (int)actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x;
-                                  magnitude = DB.auras.auras[peanut].magnitude + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.y;
-                                  if (DB.auras.auras[peanut].DoT)
+                                  whichAura = (int)actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x;
+                                  magnitude = DB.auras.auras[whichAura].magnitude + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.y;
+                                  if (DB.auras.auras[whichAura].DoT)
                                   {
-                                      magnitude *= calculateWeaponDamage(1f, this, false, true, specialHarmString);
+                                      magnitude *= calculateWeaponDamage(1f, this, false, true, isSpecial);
                                   }
-                                  else if (DB.auras.auras[peanut].HoT)
+                                  else if (DB.auras.auras[whichAura].HoT)
                                   {
-                                      magnitude *= calculateHealPower(1f, this, false, specialHarmString);
+                                      magnitude *= calculateHealPower(1f, this, false, isSpecial);
                                   }
-                                  duration = DB.auras.auras[peanut].duration + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.z;
-                                  preppedString = preppedString + "|" + prepareAuraString(identification, peanut, magnitude, duration);
+                                  duration = DB.auras.auras[whichAura].duration + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.z;
+                                  preppedString = preppedString + "|" + prepareAuraString(identification, whichAura, magnitude, duration);
                                 }
                             }
                         }
@@ -740,30 +740,30 @@ public partial class Actor : Photon.MonoBehaviour
                       int whichMinion = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
                       int whichMinionAction = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y;
 
-                      numClicked = -1;
+                      freeSlot = -1;
                       // Picks the free pool entry with the highest index. If none is free (-1),
                       // nothing is summoned and no minion is sacrificed.
                       for (int x = 0; x < myMinions[whichMinion].pool.Length; x++)
                       {
                           if (!myMinions[whichMinion].pool[x].inUse)
                           {
-                              numClicked = x;
+                              freeSlot = x;
                           }
                       }
 
-                      if (numClicked != -1)
+                      if (freeSlot != -1)
                       {
                           // Counts living minions and keeps the one with the lowest health.
                           int livingMinions = 0;
-                          Actor whichMinsSac = null;
+                          Actor weakestMinion = null;
                             for (int z = 0; z < myMinions[whichMinion].pool.Length; z++)
                             {
                                 if (myMinions[whichMinion].pool[z].inUse && myMinions[whichMinion].pool[z].health > 0)
                                 {
                                     livingMinions++;
-                                    if (whichMinsSac == null || whichMinsSac != null && whichMinsSac.health > myMinions[whichMinion].pool[z].health)
+                                    if (weakestMinion == null || weakestMinion != null && weakestMinion.health > myMinions[whichMinion].pool[z].health)
                                     {
-                                        whichMinsSac = myMinions[whichMinion].pool[z];
+                                        weakestMinion = myMinions[whichMinion].pool[z];
                                     }
                                 }
                             }
@@ -773,8 +773,8 @@ public partial class Actor : Photon.MonoBehaviour
                           // minion takes 10015.
                           if (livingMinions >= myMinions[whichMinion].maxMinions)
                           {
-                                int identification = whichMinsSac.photonView.viewID;
-                            float damage = whichMinsSac.health + 10000f;
+                                int identification = weakestMinion.photonView.viewID;
+                            float damage = weakestMinion.health + 10000f;
                               string preppedString = prepareHarmString(identification, damage, Vector3.zero, false, 0f);
                               preppedString = photonView.viewID.ToString() + "|" + preppedString;
                                 photonView.RPC("harmActors",PhotonTargets.All, new object[]{preppedString});
@@ -788,7 +788,7 @@ public partial class Actor : Photon.MonoBehaviour
                               spawnPosition = savedPoint;
                           }
 
-                                motherBrain.summonMinion(myMinions[whichMinion].pool[numClicked].photonView.viewID, spawnPosition.x, spawnPosition.z, whichMinionAction);
+                                motherBrain.summonMinion(myMinions[whichMinion].pool[freeSlot].photonView.viewID, spawnPosition.x, spawnPosition.z, whichMinionAction);
                             }
                         }
                     }
@@ -816,10 +816,10 @@ public partial class Actor : Photon.MonoBehaviour
                 case StepType.ghostHand:
                       if (myTarget != null && controllable)
                       {
-                          Vector3 yourOffset = (myTarget.myTransform.position - myTransform.position).normalized;
+                          Vector3 pullDirection = (myTarget.myTransform.position - myTransform.position).normalized;
                           // Each pulled actor is moved to 2 units from the caster along the line
                           // toward it.
-                          Vector3 itsVect = myTransform.position + yourOffset * 2f;
+                          Vector3 targetPullPoint = myTransform.position + pullDirection * 2f;
 
                         // With stepArgument.x at 1, other living enemies within stepArgument.y of
                         // the main target are also pulled, each along its own direction.
@@ -829,16 +829,16 @@ public partial class Actor : Photon.MonoBehaviour
                           {
                               if (motherBrain.actorList[x] != null && motherBrain.actorList[x] != myTarget && !isAlly(motherBrain.actorList[x]) && motherBrain.actorList[x].health > 0f && Vector3.Distance(myTarget.myTransform.position, motherBrain.actorList[x].myTransform.position) <= actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y)
                               {
-                                  yourOffset = (motherBrain.actorList[x].myTransform.position - myTransform.position).normalized;
+                                  pullDirection = (motherBrain.actorList[x].myTransform.position - myTransform.position).normalized;
 
-                                  Vector3 suppVect = myTransform.position + yourOffset * 2f;
+                                  Vector3 pullPoint = myTransform.position + pullDirection * 2f;
 
-                                  photonView.RPC("forceTeleport", PhotonTargets.All, new object[] { motherBrain.actorList[x].photonView.viewID, suppVect });
+                                  photonView.RPC("forceTeleport", PhotonTargets.All, new object[] { motherBrain.actorList[x].photonView.viewID, pullPoint });
                               }
                           }
                         }
 
-                          photonView.RPC("forceTeleport", PhotonTargets.All, new object[] { myTarget.photonView.viewID, itsVect });
+                          photonView.RPC("forceTeleport", PhotonTargets.All, new object[] { myTarget.photonView.viewID, targetPullPoint });
                       }
                     break;
                 case StepType.dealAutoAttackDamage:
@@ -897,10 +897,10 @@ public partial class Actor : Photon.MonoBehaviour
                                 }
 
 
-                                bool specialHarmString = false;
+                                bool isSpecial = false;
                                 if (actionList.actionList[currentAction].special)
                                 {
-                                    specialHarmString = true;
+                                    isSpecial = true;
                                 }
 
 						                    int identification = myTarget.photonView.viewID;
@@ -923,7 +923,7 @@ public partial class Actor : Photon.MonoBehaviour
                                 // of 5 add 15.
                                 baseDmg += myTarget.auras[24].stacks * myTarget.auras[24].magnitude;
                             }
-                            float damage = calculateWeaponDamage(baseDmg, myTarget, crit, false, specialHarmString);
+                            float damage = calculateWeaponDamage(baseDmg, myTarget, crit, false, isSpecial);
 
                             // A slay hit whose damage is more than the target's remaining health
                             // sets freshKill and saves the kill point. A summonMinion step with z
@@ -963,14 +963,14 @@ public partial class Actor : Photon.MonoBehaviour
 								if (actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepType == StepType.applyAuraToTarget ||
 									actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepType == StepType.applyAuraOnCrit && crit)
 								{
-									int peanut = (int)actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x;
-									float magnitude = DB.auras.auras[peanut].magnitude + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.y;
-									if (DB.auras.auras[peanut].DoT)
+									int whichAura = (int)actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x;
+									float magnitude = DB.auras.auras[whichAura].magnitude + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.y;
+									if (DB.auras.auras[whichAura].DoT)
 									{
-										magnitude *= calculateWeaponDamage(1f, myTarget, false, true, specialHarmString);
+										magnitude *= calculateWeaponDamage(1f, myTarget, false, true, isSpecial);
 									}
-									float duration = DB.auras.auras[peanut].duration + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.z;
-									  string savedString = prepareAuraString(identification, peanut, magnitude, duration);
+									float duration = DB.auras.auras[whichAura].duration + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.z;
+									  string savedString = prepareAuraString(identification, whichAura, magnitude, duration);
 									if (preppedString == string.Empty)
 									{
 										  preppedString = photonView.viewID.ToString() + "|" + savedString;
@@ -982,10 +982,10 @@ public partial class Actor : Photon.MonoBehaviour
 								}
                                 else if (actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepType == StepType.clearAuraOnTarget)
                                 {
-                                  int peanut = (int)actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x;
+                                  int whichAura = (int)actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x;
                                   // A clear is sent as an aura entry with 0 magnitude and 0
                                   // duration.
-                                  string savedString = prepareAuraString(identification, peanut, 0f, 0f);
+                                  string savedString = prepareAuraString(identification, whichAura, 0f, 0f);
                                   if (preppedString == string.Empty)
                                   {
                                       preppedString = photonView.viewID.ToString() + "|" + savedString;
@@ -1025,7 +1025,7 @@ public partial class Actor : Photon.MonoBehaviour
 												// subAction after this one in the list still sees the
 												// main target's.
 												bool splashCrit = calculateCrit(motherBrain.actorList[y]);
-												damage = calculateWeaponDamage(magnitude, motherBrain.actorList[y], splashCrit, false, specialHarmString);
+												damage = calculateWeaponDamage(magnitude, motherBrain.actorList[y], splashCrit, false, isSpecial);
 												      lifedrain = calculateLifedrain(damage, motherBrain.actorList[y]);
 												offset = (motherBrain.actorList[y].myTransform.position - myTarget.myTransform.position).normalized * force;
 
@@ -1139,10 +1139,10 @@ public partial class Actor : Photon.MonoBehaviour
 					    if (currentTarget != null)
 					    {
 						    whichEffectNum = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y;
-                            numClicked = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
+                            freeSlot = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
 						    // The effect and sound play on every client. Only the controlling
 						    // client rolls the heal and sends it.
-						    actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].Play(currentTarget.myTransform.position, null, 0f);
+						    actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].Play(currentTarget.myTransform.position, null, 0f);
 						    actionList.actionList[currentAction].mySounds.Play(2);
 						    if (controllable)
 						    {
@@ -1168,8 +1168,8 @@ public partial class Actor : Photon.MonoBehaviour
                       if (secondTarget != null)
                       {
                             whichEffectNum = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y;
-                        numClicked = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
-                          actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].Play(secondTarget.myTransform.position, null, 0f);
+                        freeSlot = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
+                          actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].Play(secondTarget.myTransform.position, null, 0f);
                           if (controllable)
                           {
                               bool crit = calculateCrit(secondTarget);
@@ -1192,12 +1192,12 @@ public partial class Actor : Photon.MonoBehaviour
                     if (controllable && myTarget != null)
                     {
                           bool crit = calculateCrit(myTarget);
-                        bool specialHarmString = false;
+                        bool isSpecial = false;
                         if (actionList.actionList[currentAction].special)
                         {
-                            specialHarmString = true;
+                            isSpecial = true;
                         }
-                          float healing = calculateHealPower(actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x, myTarget, crit, specialHarmString);
+                          float healing = calculateHealPower(actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x, myTarget, crit, isSpecial);
                         if (actionList.actionList[currentAction].steps[currentActionStep].stringArgument == "storedDamage")
                         {
                             // "storedDamage" replaces the rolled heal and turns off the crit. The
@@ -1217,19 +1217,19 @@ public partial class Actor : Photon.MonoBehaviour
                                 // its own target, so it is not healed twice.
                                 if (actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepType == StepType.autoHeal && myTarget != this)
                                 {
-                                  healing = calculateHealPower(actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x, this, crit, specialHarmString);
+                                  healing = calculateHealPower(actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x, this, crit, isSpecial);
                                   healString = healString + "|" + prepareHealString(photonView.viewID, healing, crit);
                                 }
                                 else if (actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepType == StepType.applyAuraToTarget)
                                 {
-                                  int peanut = (int)actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x;
-                                  float magnitude = DB.auras.auras[peanut].magnitude + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.y;
-                                  if (DB.auras.auras[peanut].HoT)
+                                  int whichAura = (int)actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x;
+                                  float magnitude = DB.auras.auras[whichAura].magnitude + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.y;
+                                  if (DB.auras.auras[whichAura].HoT)
                                   {
-                                      magnitude *= calculateHealPower(1f, myTarget, false, specialHarmString);
+                                      magnitude *= calculateHealPower(1f, myTarget, false, isSpecial);
                                   }
-                                  float duration = DB.auras.auras[peanut].duration + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.z;
-                                      string savedString = prepareAuraString(identification, peanut, magnitude, duration);
+                                  float duration = DB.auras.auras[whichAura].duration + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.z;
+                                      string savedString = prepareAuraString(identification, whichAura, magnitude, duration);
                                   healString = healString + "|" + savedString;
                                 }
                                 else if (actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepType == StepType.aoeHeal)
@@ -1243,7 +1243,7 @@ public partial class Actor : Photon.MonoBehaviour
                                       if (motherBrain.actorList[y] != null && motherBrain.actorList[y].isHero && motherBrain.actorList[y].health > 0f && motherBrain.actorList[y] != myTarget && Vector3.Distance(myTarget.myTransform.position, motherBrain.actorList[y].myTransform.position) <= radius)
                                       {
                                           identification = motherBrain.actorList[y].photonView.viewID;
-                                          healing = calculateHealPower(actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x, motherBrain.actorList[y], crit, specialHarmString);
+                                          healing = calculateHealPower(actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x, motherBrain.actorList[y], crit, isSpecial);
                                           healString = healString + "|" + prepareHealString(identification, healing, crit);
                                     }
                                 }
@@ -1280,10 +1280,10 @@ public partial class Actor : Photon.MonoBehaviour
                                             motherBrain.actorList[y].auras[65].stacks <= 0)
                                         {
                                             int identification = motherBrain.actorList[y].photonView.viewID;
-                                            int peanut = (int)actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x;
-                                            float magnitude = DB.auras.auras[peanut].magnitude + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.y;
-                                            float duration = DB.auras.auras[peanut].duration + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.z;
-                                            string preppedString = prepareAuraString(identification, peanut, magnitude, duration);
+                                            int whichAura = (int)actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.x;
+                                            float magnitude = DB.auras.auras[whichAura].magnitude + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.y;
+                                            float duration = DB.auras.auras[whichAura].duration + actionList.actionList[currentAction].steps[currentActionStep].subActions[x].stepArgument.z;
+                                            string preppedString = prepareAuraString(identification, whichAura, magnitude, duration);
                                             if (savedHarmString == string.Empty)
                                             {
                                                 savedHarmString = photonView.viewID.ToString() + "|" + preppedString;
@@ -1578,17 +1578,17 @@ public partial class Actor : Photon.MonoBehaviour
 							    else
                                     {
                                         totalTargetsHit++;
-                                        bool specialHarmString = false;
+                                        bool isSpecial = false;
                                         bool crit = false;
 									    if (actionList.actionList[currentAction].special)
 									    {
-										    specialHarmString = true;
+										    isSpecial = true;
 									    }
 									    int identification = motherBrain.actorList[x].photonView.viewID;
 									    if (actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x != 0f)
 									    {
 										    crit = calculateCrit(motherBrain.actorList[x]);
-										    float damage = calculateWeaponDamage(actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x, motherBrain.actorList[x], crit, false, specialHarmString);
+										    float damage = calculateWeaponDamage(actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x, motherBrain.actorList[x], crit, false, isSpecial);
 										    float lifedrain = calculateLifedrain(damage, motherBrain.actorList[x]);
 										    // Knockback points away from the blast centre, scaled
 										    // by stepArgument.z.
@@ -1615,7 +1615,7 @@ public partial class Actor : Photon.MonoBehaviour
 												    float magnitude = DB.auras.auras[whichAura].magnitude + actionList.actionList[currentAction].steps[currentActionStep].subActions[y].stepArgument.y;
 												    if (DB.auras.auras[whichAura].DoT)
 												    {
-													    magnitude *= calculateWeaponDamage(1f, motherBrain.actorList[x], false, true, specialHarmString);
+													    magnitude *= calculateWeaponDamage(1f, motherBrain.actorList[x], false, true, isSpecial);
 												    }
 												    float duration = DB.auras.auras[whichAura].duration + actionList.actionList[currentAction].steps[currentActionStep].subActions[y].stepArgument.z;
 												
@@ -1635,7 +1635,7 @@ public partial class Actor : Photon.MonoBehaviour
 												    float magnitude = DB.auras.auras[whichAura].magnitude + actionList.actionList[currentAction].steps[currentActionStep].subActions[y].stepArgument.y;
 												    if (DB.auras.auras[whichAura].DoT)
 												    {
-													    magnitude *= calculateWeaponDamage(1f, motherBrain.actorList[x], false, true, specialHarmString);
+													    magnitude *= calculateWeaponDamage(1f, motherBrain.actorList[x], false, true, isSpecial);
 												    }
 												    float duration = DB.auras.auras[whichAura].duration + actionList.actionList[currentAction].steps[currentActionStep].subActions[y].stepArgument.z;
 												
@@ -1686,18 +1686,18 @@ public partial class Actor : Photon.MonoBehaviour
                                 if (actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y != -1f)
                                 {
                                     whichEffectNum = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y;
-                                    numClicked = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
-                                    actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].Play(motherBrain.actorList[x].myTransform.position, motherBrain.actorList[x].myTransform, 1f);
+                                    freeSlot = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
+                                    actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].Play(motherBrain.actorList[x].myTransform.position, motherBrain.actorList[x].myTransform, 1f);
                                 }
                                 if (controllable)
                                 {
                                     bool crit = calculateCrit(motherBrain.actorList[x]);
-                                    bool specialHarmString = false;
+                                    bool isSpecial = false;
                                     if (actionList.actionList[currentAction].special)
                                     {
-                                        specialHarmString = true;
+                                        isSpecial = true;
                                     }
-                                    float healing = calculateHealPower(actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x, motherBrain.actorList[x], crit, specialHarmString);
+                                    float healing = calculateHealPower(actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x, motherBrain.actorList[x], crit, isSpecial);
                                     int identification = motherBrain.actorList[x].photonView.viewID;
                                     if (healString == string.Empty)
                                     {
@@ -1715,10 +1715,10 @@ public partial class Actor : Photon.MonoBehaviour
                                         {
                                             if (actionList.actionList[currentAction].steps[currentActionStep].subActions[y].stepType == StepType.applyAuraToTarget)
                                             {
-                                                int peanut = (int)actionList.actionList[currentAction].steps[currentActionStep].subActions[y].stepArgument.x;
-                                                float magnitude = DB.auras.auras[peanut].magnitude + actionList.actionList[currentAction].steps[currentActionStep].subActions[y].stepArgument.y;
-                                                float duration = DB.auras.auras[peanut].duration + actionList.actionList[currentAction].steps[currentActionStep].subActions[y].stepArgument.z;
-                                                string savedString = prepareAuraString(identification, peanut, magnitude, duration);
+                                                int whichAura = (int)actionList.actionList[currentAction].steps[currentActionStep].subActions[y].stepArgument.x;
+                                                float magnitude = DB.auras.auras[whichAura].magnitude + actionList.actionList[currentAction].steps[currentActionStep].subActions[y].stepArgument.y;
+                                                float duration = DB.auras.auras[whichAura].duration + actionList.actionList[currentAction].steps[currentActionStep].subActions[y].stepArgument.z;
+                                                string savedString = prepareAuraString(identification, whichAura, magnitude, duration);
                                                 if (healString == string.Empty)
                                                 {
                                                     healString = photonView.viewID.ToString() + "|" + savedString;
@@ -1754,18 +1754,18 @@ public partial class Actor : Photon.MonoBehaviour
 									if (actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y != -1f)
 									{
                                         whichEffectNum = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y;
-                                            numClicked = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
-                                            actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].Play(motherBrain.actorList[x].myTransform.position, motherBrain.actorList[x].myTransform, 1f);
+                                            freeSlot = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
+                                            actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].Play(motherBrain.actorList[x].myTransform.position, motherBrain.actorList[x].myTransform, 1f);
 									}
 									if (controllable)
 									{
 										  bool crit = calculateCrit(motherBrain.actorList[x]);
-                                        bool specialHarmString = false;
+                                        bool isSpecial = false;
                                         if (actionList.actionList[currentAction].special)
                                         {
-                                            specialHarmString = true;
+                                            isSpecial = true;
                                         }
-											   float healing = calculateHealPower(actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x, motherBrain.actorList[x], crit, specialHarmString);
+											   float healing = calculateHealPower(actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x, motherBrain.actorList[x], crit, isSpecial);
 										  int identification = motherBrain.actorList[x].photonView.viewID;
 										  if (healString == string.Empty)
 										  {
@@ -1794,8 +1794,8 @@ public partial class Actor : Photon.MonoBehaviour
                             motherBrain.actorList[x].health > 0f)
                         {
                             whichEffectNum = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
-                            numClicked = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
-                            actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].Play(motherBrain.actorList[x].myTransform.position, motherBrain.actorList[x].myTransform, 1f);
+                            freeSlot = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
+                            actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].Play(motherBrain.actorList[x].myTransform.position, motherBrain.actorList[x].myTransform, 1f);
                         }
                     }
                     break;
@@ -1809,8 +1809,8 @@ public partial class Actor : Photon.MonoBehaviour
 							      if (actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x != -1f)
 							      {
                             whichEffectNum = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
-                            numClicked = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
-                            actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].Play(motherBrain.actorList[x].myTransform.position, motherBrain.actorList[x].myTransform, 1f);
+                            freeSlot = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
+                            actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].Play(motherBrain.actorList[x].myTransform.position, motherBrain.actorList[x].myTransform, 1f);
 								}
 								// inspire resets every living hero's cooldowns on every client
 								// that runs this step. It sends nothing over the network.
@@ -1821,10 +1821,10 @@ public partial class Actor : Photon.MonoBehaviour
                 case StepType.groupAura:
                     if (controllable)
                     {
-                          bool specialHarmString = false;
+                          bool isSpecial = false;
                         if (actionList.actionList[currentAction].special)
                         {
-                            specialHarmString = true;
+                            isSpecial = true;
                         }
 						    // The string starts with only the caster's ID. It is sent even when no
 						    // hero qualified.
@@ -1834,20 +1834,20 @@ public partial class Actor : Photon.MonoBehaviour
                             if (motherBrain.actorList.Length > x && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
                                 motherBrain.actorList[x].health > 0f)
                             {
-                                int peanut = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
-                                float magnitude = DB.auras.auras[peanut].magnitude + actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y;
+                                int whichAura = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
+                                float magnitude = DB.auras.auras[whichAura].magnitude + actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y;
                                 int identification = motherBrain.actorList[x].photonView.viewID;
-                                if (DB.auras.auras[peanut].DoT)
+                                if (DB.auras.auras[whichAura].DoT)
                                 {
-                                    magnitude *= calculateWeaponDamage(1f, motherBrain.actorList[x], false, true, specialHarmString);
+                                    magnitude *= calculateWeaponDamage(1f, motherBrain.actorList[x], false, true, isSpecial);
                                 }
-                                else if (DB.auras.auras[peanut].HoT)
+                                else if (DB.auras.auras[whichAura].HoT)
                                 {
-                                    magnitude *= calculateHealPower(1f, motherBrain.actorList[x], false, specialHarmString);
+                                    magnitude *= calculateHealPower(1f, motherBrain.actorList[x], false, isSpecial);
                                 }
-                                float duration = DB.auras.auras[peanut].duration + actionList.actionList[currentAction].steps[currentActionStep].stepArgument.z;
+                                float duration = DB.auras.auras[whichAura].duration + actionList.actionList[currentAction].steps[currentActionStep].stepArgument.z;
 
-                                string savedString = prepareAuraString(identification, peanut, magnitude, duration);
+                                string savedString = prepareAuraString(identification, whichAura, magnitude, duration);
                                 healString = healString + "|" + savedString;
                             }
                         }
@@ -1857,10 +1857,10 @@ public partial class Actor : Photon.MonoBehaviour
                 case StepType.bardBuff:
                     if (controllable)
                     {
-                        bool specialHarmString = false;
+                        bool isSpecial = false;
                         if (actionList.actionList[currentAction].special)
                         {
-                            specialHarmString = true;
+                            isSpecial = true;
                         }
 					    healString = photonView.viewID.ToString ();
 				        float arcRange = actionList.actionList[currentAction].steps[currentActionStep].stepArgument.z;
@@ -1869,7 +1869,7 @@ public partial class Actor : Photon.MonoBehaviour
 							if (motherBrain.actorList.Length > x && motherBrain.actorList[x] != null && motherBrain.actorList[x].isHero &&
 								motherBrain.actorList[x].health > 0f && Vector3.Distance (myTransform.position, motherBrain.actorList[x].myTransform.position) <= arcRange)
 							{
-                                int peanut = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
+                                int whichAura = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
                                 float magnitude = 0f;
                                 if (actionList.actionList[currentAction].steps[currentActionStep].stringArgument == "crit")
                                 {
@@ -1888,9 +1888,9 @@ public partial class Actor : Photon.MonoBehaviour
                                     magnitude = stats.weaponPower * actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y;
                                 }
                                 int identification = motherBrain.actorList[x].photonView.viewID;
-                                float duration = DB.auras.auras[peanut].duration;
+                                float duration = DB.auras.auras[whichAura].duration;
 
-                                string savedString = prepareAuraString(identification, peanut, magnitude, duration);
+                                string savedString = prepareAuraString(identification, whichAura, magnitude, duration);
                                 healString = healString + "|" + savedString;
                             }
                         }
@@ -1899,7 +1899,7 @@ public partial class Actor : Photon.MonoBehaviour
                     break;
                 case StepType.playEffectOnSelf:
                     whichEffectNum = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
-                    numClicked = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
+                    freeSlot = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
                     Transform savedTransform = null;
                     float savedSize = 1f;
                     // A stepArgument.z of 1 makes the effect follow the actor. A y of 1 sizes it
@@ -1912,11 +1912,11 @@ public partial class Actor : Photon.MonoBehaviour
                     {
                         savedSize = myTransform.localScale.x;
                     }
-                    actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].Play(myTransform.position, savedTransform, savedSize);
+                    actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].Play(myTransform.position, savedTransform, savedSize);
                     break;
                 case StepType.playEffectOnPoint:
                         whichEffectNum = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
-                        numClicked = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
+                        freeSlot = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
 
                           if (actionList.actionList[currentAction].steps[currentActionStep].stringArgument == "stampede")
                           {
@@ -1924,32 +1924,32 @@ public partial class Actor : Photon.MonoBehaviour
                               // left of x = 0 and mirrored when it is right.
                               if (savedPoint.x < 0f)
                               {
-                                  actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].Play(savedPoint, null, 1f);
+                                  actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].Play(savedPoint, null, 1f);
                               }
                               else
                               {
-                                  actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].Play(savedPoint, null, -1f);
+                                  actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].Play(savedPoint, null, -1f);
                               }
                           }
                           else
                           {
-                                actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].Play(savedPoint, null, 1f);
+                                actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].Play(savedPoint, null, 1f);
                             }
                     break;
                 case StepType.projectileEffect:
                         if (myTarget != null && controllable)
                         {
                             whichEffectNum = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
-                            numClicked = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
+                            freeSlot = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
                             
                           float distance = actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y;
                           int actionOnContact = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.z;
                           // All clients launch the projectile toward the target's position at cast
                           // time. Only the controlling client records the homing target and the
                           // action to run on contact.
-                          photonView.RPC("deployProjectile",PhotonTargets.All, new object[]{currentAction, whichEffectNum, numClicked, distance, myTarget.myTransform.position});
-                          actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].projectileTarget = myTarget;
-                          actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].actionOnContact = actionOnContact;
+                          photonView.RPC("deployProjectile",PhotonTargets.All, new object[]{currentAction, whichEffectNum, freeSlot, distance, myTarget.myTransform.position});
+                          actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].projectileTarget = myTarget;
+                          actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].actionOnContact = actionOnContact;
                         }
                     break;
                 case StepType.drainHealProjectile:
@@ -1973,14 +1973,14 @@ public partial class Actor : Photon.MonoBehaviour
 						    if (lowestHeroActor != null)
 						    {
                                 whichEffectNum = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
-                                numClicked = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
+                                freeSlot = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
                                 
                             	int actionOnContact = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.z;
                             // The drain projectile is given both the hero's position and the
                             // target's position.
-                            photonView.RPC("deployDrainProjectile",PhotonTargets.All, new object[]{currentAction, whichEffectNum, numClicked, lowestHeroActor.myTransform.position, myTarget.myTransform.position});
-                            actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].projectileTarget = lowestHeroActor;
-                            actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].actionOnContact = actionOnContact;
+                            photonView.RPC("deployDrainProjectile",PhotonTargets.All, new object[]{currentAction, whichEffectNum, freeSlot, lowestHeroActor.myTransform.position, myTarget.myTransform.position});
+                            actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].projectileTarget = lowestHeroActor;
+                            actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].actionOnContact = actionOnContact;
 							    if (actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y > 0f)
 							    {
 								    Actor secondHeroActor = null;
@@ -1999,10 +1999,10 @@ public partial class Actor : Photon.MonoBehaviour
 								    {
 									    // The second projectile takes its own free effect slot so
 									    // it does not reuse the first one's.
-									    numClicked = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
-									    photonView.RPC("deployDrainProjectile",PhotonTargets.All, new object[]{currentAction, whichEffectNum, numClicked, secondHeroActor.myTransform.position, myTarget.myTransform.position});
-									    actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].projectileTarget = secondHeroActor;
-									    actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].actionOnContact = actionOnContact;
+									    freeSlot = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
+									    photonView.RPC("deployDrainProjectile",PhotonTargets.All, new object[]{currentAction, whichEffectNum, freeSlot, secondHeroActor.myTransform.position, myTarget.myTransform.position});
+									    actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].projectileTarget = secondHeroActor;
+									    actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].actionOnContact = actionOnContact;
 								    }
 							    }
 							  }
@@ -2012,7 +2012,7 @@ public partial class Actor : Photon.MonoBehaviour
                         if (myTarget != null)
                         {
                             whichEffectNum = (int)actionList.actionList[currentAction].steps[currentActionStep].stepArgument.x;
-                            numClicked = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
+                            freeSlot = actionList.actionList[currentAction].myEffects[whichEffectNum].queryNextAvailable();
                           savedTransform = null;
                           savedSize = 1f;
                           if (actionList.actionList[currentAction].steps[currentActionStep].stepArgument.z == 1f)
@@ -2035,7 +2035,7 @@ public partial class Actor : Photon.MonoBehaviour
                             if (actionList.actionList[currentAction].steps[currentActionStep].stringArgument == string.Empty ||
                                 actionList.actionList[currentAction].steps[currentActionStep].stringArgument == "melee" && Vector3.Distance(myTransform.position, myTarget.myTransform.position) <= 4 * considerMeleeSize(myTarget))
                             {
-                                actionList.actionList[currentAction].myEffects[whichEffectNum].effects[numClicked].Play(myTarget.myTransform.position, savedTransform, savedSize);
+                                actionList.actionList[currentAction].myEffects[whichEffectNum].effects[freeSlot].Play(myTarget.myTransform.position, savedTransform, savedSize);
                             }
                         }
                     break;
