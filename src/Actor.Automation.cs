@@ -21,12 +21,12 @@ public partial class Actor : Photon.MonoBehaviour
             suppressPositionSync -= Time.deltaTime;
         }
 
-        // AP is set when silence (aura 40) should also stop auto attacks. It gates every
+        // autosSilenced is set when silence (aura 40) should also stop auto attacks. It gates every
         // autoAttacks RPC below, but specials can still fire.
-        bool AP = false;
+        bool autosSilenced = false;
         if (silenceDisablesAutos && auras[40].stacks > 0)
         {
-            AP = true;
+            autosSilenced = true;
         }
 
         // Death is started only by the controllable copy, so one death RPC reaches all clients.
@@ -268,28 +268,28 @@ public partial class Actor : Photon.MonoBehaviour
                 {
                     // borders[2] and [3] are the max and min x; borders[0] and [1] are the max and
                     // min z. The random point is clamped into that box.
-                    Vector3 reassignVector = new Vector3(myTransform.position.x + Random.Range(-4f, 4f), 0f, myTransform.position.z + Random.Range(-4f, 4f));
+                    Vector3 wanderPoint = new Vector3(myTransform.position.x + Random.Range(-4f, 4f), 0f, myTransform.position.z + Random.Range(-4f, 4f));
 
-                    if (reassignVector.x > motherBrain.borders[2].position.x)
+                    if (wanderPoint.x > motherBrain.borders[2].position.x)
                     {
-                        reassignVector = new Vector3(motherBrain.borders[2].position.x, 0f, reassignVector.z);
+                        wanderPoint = new Vector3(motherBrain.borders[2].position.x, 0f, wanderPoint.z);
                     }
-                    else if (reassignVector.x < motherBrain.borders[3].position.x)
+                    else if (wanderPoint.x < motherBrain.borders[3].position.x)
                     {
-                        reassignVector = new Vector3(motherBrain.borders[3].position.x, 0f, reassignVector.z);
+                        wanderPoint = new Vector3(motherBrain.borders[3].position.x, 0f, wanderPoint.z);
                     }
-                    if (reassignVector.z > motherBrain.borders[0].position.z)
+                    if (wanderPoint.z > motherBrain.borders[0].position.z)
                     {
-                        reassignVector = new Vector3(reassignVector.x, 0f, motherBrain.borders[0].position.z);
+                        wanderPoint = new Vector3(wanderPoint.x, 0f, motherBrain.borders[0].position.z);
                     }
-                    else if (reassignVector.z < motherBrain.borders[1].position.z)
+                    else if (wanderPoint.z < motherBrain.borders[1].position.z)
                     {
-                        reassignVector = new Vector3(reassignVector.x, 0f, motherBrain.borders[1].position.z);
+                        wanderPoint = new Vector3(wanderPoint.x, 0f, motherBrain.borders[1].position.z);
                     }
 
                     // Only the controllable copy picks the next point. Other copies keep moving
                     // toward the last synced targetLocation.
-                    moveCommand(reassignVector);
+                    moveCommand(wanderPoint);
                 }
 
                 if (myTarget != null && melee == true && controllable == true)
@@ -379,7 +379,7 @@ public partial class Actor : Photon.MonoBehaviour
 
                             currentVector = Vector3.zero;
 
-                            if (autoAttacks.Length > 0 && motherBrain.autoAttacksDisabled == false && AP == false)
+                            if (autoAttacks.Length > 0 && motherBrain.autoAttacksDisabled == false && autosSilenced == false)
                             {
                                 photonView.RPC("startAction", PhotonTargets.All, autoAttacks[Random.Range(0, autoAttacks.Length)]);
                             }
@@ -435,20 +435,20 @@ public partial class Actor : Photon.MonoBehaviour
                 {
                     // Random wanderers pick any point inside the whole arena, unlike the 4-unit
                     // step used for the run-away effect above.
-                    Vector3 reassignVector = new Vector3(Random.Range(motherBrain.borders[3].position.x, motherBrain.borders[2].position.x), 0f, Random.Range(motherBrain.borders[1].position.z, motherBrain.borders[0].position.z));
+                    Vector3 wanderPoint = new Vector3(Random.Range(motherBrain.borders[3].position.x, motherBrain.borders[2].position.x), 0f, Random.Range(motherBrain.borders[1].position.z, motherBrain.borders[0].position.z));
 
-                    moveCommand(reassignVector);
+                    moveCommand(wanderPoint);
                 }
 
                 // A friendly spirit heals the ally with the lowest health fraction. Allies at zero
                 // health and the spirit itself are skipped.
                 if (controllable == true && swingTimer <= 0f && enemyType == enemyID.Spirit)  // specifically for friendly spirits
                 {
-                    if (AP == false)
+                    if (autosSilenced == false)
                     {
                         swingTimer = baseSwingTimer;
 
-                        int indexHolder = -1;
+                        int lowestAlly = -1;
 
                         for (int i = 0; i < motherBrain.actorList.Length; i++)
                         {
@@ -456,20 +456,20 @@ public partial class Actor : Photon.MonoBehaviour
                             {
                                 // Health is compared as a fraction of max health, so a big ally at
                                 // 50% comes before a small ally at 60%.
-                                if (indexHolder == -1 || motherBrain.actorList[i].health / motherBrain.actorList[i].stats.maxHealth < motherBrain.actorList[indexHolder].health / motherBrain.actorList[indexHolder].stats.maxHealth)
+                                if (lowestAlly == -1 || motherBrain.actorList[i].health / motherBrain.actorList[i].stats.maxHealth < motherBrain.actorList[lowestAlly].health / motherBrain.actorList[lowestAlly].stats.maxHealth)
                                 {
-                                    indexHolder = i;
+                                    lowestAlly = i;
                                 }
                             }
                         }
 
-                        if (indexHolder != -1)
+                        if (lowestAlly != -1)
                         {
                             // The target is sent as a photon view ID because an Actor reference
                             // cannot go through an RPC.
-                            indexHolder = motherBrain.actorList[indexHolder].photonView.viewID;
+                            lowestAlly = motherBrain.actorList[lowestAlly].photonView.viewID;
 
-                            photonView.RPC("startActionWithRandomTarget", PhotonTargets.All, autoAttacks[0], indexHolder);
+                            photonView.RPC("startActionWithRandomTarget", PhotonTargets.All, autoAttacks[0], lowestAlly);
                         }
                     }
                 }
@@ -579,7 +579,7 @@ public partial class Actor : Photon.MonoBehaviour
 
                             currentVector = Vector3.zero;
 
-                            if (autoAttacks.Length > 0 && AP == false)
+                            if (autoAttacks.Length > 0 && autosSilenced == false)
                             {
                                 int chosenAttack = Random.Range(0, autoAttacks.Length);
 
@@ -602,7 +602,7 @@ public partial class Actor : Photon.MonoBehaviour
                                     {
                                         bool legalTargetFound = false;
 
-                                        int targetHolder = 0;
+                                        int targetViewID = 0;
 
                                         // This keeps drawing random slots below
                                         // highestHeroOrMinion until it finds a living hero or hero
@@ -615,13 +615,13 @@ public partial class Actor : Photon.MonoBehaviour
                                             {
                                                 if (motherBrain.actorList[randomTarget].isHero || motherBrain.actorList[randomTarget].isHeroMinion)
                                                 {
-                                                    targetHolder = motherBrain.actorList[randomTarget].photonView.viewID;
+                                                    targetViewID = motherBrain.actorList[randomTarget].photonView.viewID;
                                                     legalTargetFound = true;
                                                 }
                                             }
                                         }
 
-                                        photonView.RPC("startActionWithRandomTarget", PhotonTargets.All, autoAttacks[chosenAttack], targetHolder);
+                                        photonView.RPC("startActionWithRandomTarget", PhotonTargets.All, autoAttacks[chosenAttack], targetViewID);
                                     }
                                 }
                                 else
@@ -677,7 +677,7 @@ public partial class Actor : Photon.MonoBehaviour
 
                             currentVector = Vector3.zero;
 
-                            if (autoAttacks.Length > 0 && AP == false)
+                            if (autoAttacks.Length > 0 && autosSilenced == false)
                             {
                                 int chosenAttack = Random.Range(0, autoAttacks.Length);
 
@@ -698,7 +698,7 @@ public partial class Actor : Photon.MonoBehaviour
                                     {
                                         bool legalTargetFound = false;
 
-                                        int targetHolder = 0;
+                                        int targetViewID = 0;
 
                                         // This search does not skip aura 68 targets, unlike the
                                         // walking branch above.
@@ -710,13 +710,13 @@ public partial class Actor : Photon.MonoBehaviour
                                             {
                                                 if (motherBrain.actorList[randomTarget].isHero || motherBrain.actorList[randomTarget].isHeroMinion)
                                                 {
-                                                    targetHolder = motherBrain.actorList[randomTarget].photonView.viewID;
+                                                    targetViewID = motherBrain.actorList[randomTarget].photonView.viewID;
                                                     legalTargetFound = true;
                                                 }
                                             }
                                         }
 
-                                        photonView.RPC("startActionWithRandomTarget", PhotonTargets.All, autoAttacks[chosenAttack], targetHolder);
+                                        photonView.RPC("startActionWithRandomTarget", PhotonTargets.All, autoAttacks[chosenAttack], targetViewID);
                                     }
                                 }
                                 else
@@ -780,7 +780,7 @@ public partial class Actor : Photon.MonoBehaviour
                             {
                                 bool legalTargetFound = false;
 
-                                int targetHolder = 0;
+                                int targetViewID = 0;
 
                                 while (legalTargetFound == false)
                                 {
@@ -790,13 +790,13 @@ public partial class Actor : Photon.MonoBehaviour
                                     {
                                         if (motherBrain.actorList[randomTarget].isHero || motherBrain.actorList[randomTarget].isHeroMinion)
                                         {
-                                            targetHolder = motherBrain.actorList[randomTarget].photonView.viewID;
+                                            targetViewID = motherBrain.actorList[randomTarget].photonView.viewID;
                                             legalTargetFound = true;
                                         }
                                     }
                                 }
 
-                                photonView.RPC("startActionWithRandomTarget", PhotonTargets.All, specials[chosenAction], targetHolder);
+                                photonView.RPC("startActionWithRandomTarget", PhotonTargets.All, specials[chosenAction], targetViewID);
                             }
                         }
                         else
@@ -843,7 +843,7 @@ public partial class Actor : Photon.MonoBehaviour
 
                                 currentVector = Vector3.zero;
 
-                                if (autoAttacks.Length > 0 && motherBrain.autoAttacksDisabled == false && AP == false)
+                                if (autoAttacks.Length > 0 && motherBrain.autoAttacksDisabled == false && autosSilenced == false)
                                 {
                                     photonView.RPC("startAction", PhotonTargets.All, autoAttacks[Random.Range(0, autoAttacks.Length)]);
                                 }
@@ -875,7 +875,7 @@ public partial class Actor : Photon.MonoBehaviour
 
                                 currentVector = Vector3.zero;
 
-                                if (autoAttacks.Length > 0 && motherBrain.autoAttacksDisabled == false && AP == false)
+                                if (autoAttacks.Length > 0 && motherBrain.autoAttacksDisabled == false && autosSilenced == false)
                                 {
                                     photonView.RPC("startAction", PhotonTargets.All, autoAttacks[Random.Range(0, autoAttacks.Length)]);
                                 }
@@ -1007,11 +1007,11 @@ public partial class Actor : Photon.MonoBehaviour
     /// </summary>
     float calculateSkillHaste()
     {
-        float totalStack = 1f;
+        float hasteMultiplier = 1f;
 
-        totalStack += stats.skillHaste;
+        hasteMultiplier += stats.skillHaste;
 
-        return totalStack;
+        return hasteMultiplier;
     }
 
     /// <summary>
@@ -1085,10 +1085,10 @@ public partial class Actor : Photon.MonoBehaviour
     /// </summary>
     string prepareAuraString(int whichActor, int whichAura, float auraMagnitude, float auraDuration)
     {
-        string holder = string.Empty;
+        string auraString = string.Empty;
 
-        holder += "1" + "|" + whichActor + "|" + whichAura + "|" + auraMagnitude.ToString(CultureInfo.InvariantCulture) + "|" + auraDuration.ToString(CultureInfo.InvariantCulture);
+        auraString += "1" + "|" + whichActor + "|" + whichAura + "|" + auraMagnitude.ToString(CultureInfo.InvariantCulture) + "|" + auraDuration.ToString(CultureInfo.InvariantCulture);
 
-        return holder;
+        return auraString;
     }
 }

@@ -279,7 +279,7 @@ public enum auraID
     /// While a hero has this aura, mbrain's activateSpecial only queues a special and
     /// activateQueuedSpecials holds it until the aura is gone: the aura stops a hero casting. The
     /// only aura the scripts show with that role is 40, silence: Actor.Automation.cs names it ("Silence
-    /// (aura 40) stops enemy recharge", "AP is set when silence (aura 40) should also stop auto
+    /// (aura 40) stops enemy recharge", "autosSilenced is set when silence (aura 40) should also stop auto
     /// attacks"), and hero recharge ignores it, so this check is where silence stops a hero's
     /// specials. No other file names an aura for this.
     /// </summary>
