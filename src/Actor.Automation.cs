@@ -24,7 +24,7 @@ public partial class Actor : Photon.MonoBehaviour
         // autosSilenced is set when silence (aura 40) should also stop auto attacks. It gates every
         // autoAttacks RPC below, but specials can still fire.
         bool autosSilenced = false;
-        if (silenceDisablesAutos && auras[40].stacks > 0)
+        if (silenceDisablesAutos && auras[(int)auraID.oneMoreSpell].stacks > 0)
         {
             autosSilenced = true;
         }
@@ -945,7 +945,7 @@ public partial class Actor : Photon.MonoBehaviour
                     {
                         // Silence (aura 40) stops enemy recharge unless the enemy is immune to
                         // crowd control.
-                        if (auras[40].stacks <= 0 || immuneToCC == true)
+                        if (auras[(int)auraID.oneMoreSpell].stacks <= 0 || immuneToCC == true)
                         {
                             bool usageBlocked = false;
 

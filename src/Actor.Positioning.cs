@@ -600,8 +600,8 @@ public partial class Actor : Photon.MonoBehaviour {
 
 	/// <summary>
 	/// Resets a pooled actor for a new life at (posX, posZ). spawnType picks the entrance: the
-	/// animated types start action 0 and face the target; type 2 only faces it; type 4 also walks
-	/// to (movePosX, posZ).
+	/// animated types start action 0 and face the target; a goblin only faces it; a goblinshaman
+	/// also walks to (movePosX, movePosZ).
 	/// </summary>
 	public void spawnCommand(float posX, float posZ, float movePosX, float movePosZ, int spawnType, int targetID) {
 		myTarget = null;
@@ -631,10 +631,10 @@ public partial class Actor : Photon.MonoBehaviour {
 				actionList.actionList[specials[q]].recharge = Random.Range(actionList.actionList[specials[q]].initialCooldown.x,actionList.actionList[specials[q]].initialCooldown.y);
 			}
 		}
-		// targetLocation is set to the spawn point, so the actor stays put unless type 4 changes
-		// it below.
+		// targetLocation is set to the spawn point, so the actor stays put unless a goblinshaman
+		// entrance changes it below.
 		targetLocation = myTransform.position;
-		if ((spawnType == 1)||(spawnType == 3)||(spawnType == 5)||(spawnType == 9)||(spawnType == 8)||(spawnType == 6)||(spawnType == 7)) {
+		if ((spawnType == (int)SpawnType.bat)||(spawnType == (int)SpawnType.spirit)||(spawnType == (int)SpawnType.ratmancer)||(spawnType == (int)SpawnType.dummy)||(spawnType == (int)SpawnType.darkrogue)||(spawnType == (int)SpawnType.darkknight)||(spawnType == (int)SpawnType.darkmage)) {
 			startAction(0);
 			myShadowRend.color = new Color(1f,1f,1f,0f);
 			shadowFade = false;
@@ -659,7 +659,7 @@ public partial class Actor : Photon.MonoBehaviour {
 				}
 			}
 		}
-		if (spawnType == 2) {
+		if (spawnType == (int)SpawnType.goblin) {
 			for (int q = 0; q < motherBrain.actorList.Length; q++) {
 				if ((motherBrain.actorList[q] != null) && (motherBrain.actorList[q].photonView.viewID == targetID)) {
 					myTarget = motherBrain.actorList[q];
@@ -671,7 +671,7 @@ public partial class Actor : Photon.MonoBehaviour {
 				}
 			}
 		}
-		if (spawnType == 4) {
+		if (spawnType == (int)SpawnType.goblinshaman) {
 			for (int q = 0; q < motherBrain.actorList.Length; q++) {
 				if ((motherBrain.actorList[q] != null) && (motherBrain.actorList[q].photonView.viewID == targetID)) {
 					myTarget = motherBrain.actorList[q];
