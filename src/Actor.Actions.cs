@@ -75,13 +75,11 @@ public partial class Actor : Photon.MonoBehaviour
     }
     public void projectileAction(Effect sourceEffect)
     {
-        int victimView = sourceEffect.projectileTarget.photonView.viewID;
-        photonView.RPC("projectileCompletion", PhotonTargets.All, sourceEffect.actionOnContact, victimView, sourceEffect.ID);
+        photonView.RPC("projectileCompletion", PhotonTargets.All, sourceEffect.actionOnContact, sourceEffect.projectileTarget.photonView.viewID, sourceEffect.ID);
     }
     public void projectilePathAction(Effect sourceEffect, Actor theVictim)
     {
-        int victimView = theVictim.photonView.viewID;
-        photonView.RPC("projectilePathHit", PhotonTargets.All, sourceEffect.actionAlongPath, victimView, sourceEffect.ID);
+        photonView.RPC("projectilePathHit", PhotonTargets.All, sourceEffect.actionAlongPath, theVictim.photonView.viewID, sourceEffect.ID);
     }
     public void pulseAction(Effect sourceEffect, Vector3 effectPosition)
     {
@@ -94,7 +92,7 @@ public partial class Actor : Photon.MonoBehaviour
         {
             return;
         }
-        Vector3 savedPoint2 = savedPoint;
+        Vector3 previousPoint = savedPoint;
         int savedAction = currentAction;
         int savedStep = currentActionStep;
         float savedTime = currentActionTime;
@@ -103,7 +101,7 @@ public partial class Actor : Photon.MonoBehaviour
         currentActionStep = 0;
         currentActionTime = 100;
         executeAction();
-        savedPoint = savedPoint2;
+        savedPoint = previousPoint;
         currentAction = savedAction;
         currentActionStep = savedStep;
         currentActionTime = savedTime;
@@ -134,12 +132,12 @@ public partial class Actor : Photon.MonoBehaviour
         {
             Destroy(silhouetteSpriteGroup.gameObject);
         }
-        GameObject nextOne = Instantiate(mySpriteGroups[activeSpriteGroup].gameObject, mySpriteGroups[activeSpriteGroup].myTransform.position, mySpriteGroups[activeSpriteGroup].myTransform.rotation);
+        GameObject silhouette = Instantiate(mySpriteGroups[activeSpriteGroup].gameObject, mySpriteGroups[activeSpriteGroup].myTransform.position, mySpriteGroups[activeSpriteGroup].myTransform.rotation);
         if (myTransform.localScale.x < 0)
         {
-            nextOne.transform.localScale = new Vector3(-nextOne.transform.localScale.x, nextOne.transform.localScale.y, nextOne.transform.localScale.z);
+            silhouette.transform.localScale = new Vector3(-silhouette.transform.localScale.x, silhouette.transform.localScale.y, silhouette.transform.localScale.z);
         }
-        silhouetteSpriteGroup = nextOne.GetComponent<SpriteGroup>();
+        silhouetteSpriteGroup = silhouette.GetComponent<SpriteGroup>();
         silhouetteSpriteGroup.setSpeed(0);
         silhouetteSpriteGroup.assumeColor(new Color(1, 1, 1, 1));
         silhouetteFade = 1f;
@@ -209,28 +207,28 @@ public partial class Actor : Photon.MonoBehaviour
     }
     float calculateDeflection(Actor whichTarget)
     {
-        float feDeflection = whichTarget.stats.deflection;
+        float deflection = whichTarget.stats.deflection;
         if (whichTarget.auras[6].stacks > 0)
         {
-            feDeflection += whichTarget.auras[6].magnitude;//conservation mode
+            deflection += whichTarget.auras[6].magnitude;//conservation mode
         }
         if (whichTarget.auras[9].stacks > 0)
         {
-            feDeflection += whichTarget.auras[9].magnitude;//mobile platform
+            deflection += whichTarget.auras[9].magnitude;//mobile platform
         }
         if (whichTarget.auras[68].stacks > 0)
         {
-            feDeflection += 1000;
+            deflection += 1000;
         }
         if (whichTarget.auras[52].stacks > 0)
         {
-            feDeflection += 1000;
+            deflection += 1000;
         }
         if (whichTarget.isHero && whichTarget.heroType == heroID.Odette)
         {
             if (whichTarget.myTalents[15] && whichTarget.health / whichTarget.stats.maxHealth <= 0.4f)
             {
-                feDeflection += 30;
+                deflection += 30;
             }
         }
         if (whichTarget.isHero)
@@ -245,14 +243,14 @@ public partial class Actor : Photon.MonoBehaviour
                         {
                             if (motherBrain.actorList[q].permanentAura == PermanentAura.november)
                             {
-                                feDeflection += 5;
+                                deflection += 5;
                             }
                         }
                     }
                 }
             }
         }
-        return feDeflection;
+        return deflection;
     }
     private static bool withinBounds(System.Collections.ICollection items, int index)
     {
