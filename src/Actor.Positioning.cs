@@ -564,7 +564,7 @@ public partial class Actor : Photon.MonoBehaviour {
 					if (healthLinks.Length>1) {
 						for (int w = 0; w < healthLinks.Length; w++) {
 							if (healthLinks[w].whichActor != null) {
-								healthLinks[w].whichActor.health-=deltaAura * oldMag;;
+								healthLinks[w].whichActor.health-=deltaAura * oldMag;
 								healthLinks[w].whichActor.myHealthBar.simpleUpdate();
 							}
 						}
@@ -698,10 +698,10 @@ public partial class Actor : Photon.MonoBehaviour {
 				regenTimer+=3f;
 				if (health<stats.maxHealth) {
 					float healVal = calculateHealPower(-1f,this,false,false);
-					string tempHealString = prepareHealString(photonView.viewID,healVal,false);	
+					string healString = prepareHealString(photonView.viewID,healVal,false);	
 					// The message is this actor's view ID, then "|", then the heal string.
-					tempHealString = photonView.viewID.ToString() + "|" + tempHealString;
-					photonView.RPC("harmActors",PhotonTargets.All,tempHealString);
+					healString = photonView.viewID.ToString() + "|" + healString;
+					photonView.RPC("harmActors",PhotonTargets.All,healString);
 				}
 			}
 			else {

@@ -138,77 +138,77 @@ public partial class Actor : Photon.MonoBehaviour {
 	public bool endingSequence;
 
 	void calculateMoveSpeed(){
-		float tempMoveSpeed = 1f;
+		float speedMultiplier = 1f;
 		if(chargeAction != -1){
-			tempMoveSpeed = 6f;
-			moveSpeed = baseMoveSpeed * tempMoveSpeed;
+			speedMultiplier = 6f;
+			moveSpeed = baseMoveSpeed * speedMultiplier;
 			mySpriteGroups[1].setSpeed (3f);
 		} else if(auras[19].stacks > 0) {
 			moveSpeed = fearMoveSpeed;
 		} else {
-			tempMoveSpeed += stats.moveSpeed;
-			tempMoveSpeed += stats.haste;
+			speedMultiplier += stats.moveSpeed;
+			speedMultiplier += stats.haste;
 			if(auras[23].stacks > 0) {
-				tempMoveSpeed -= auras[23].magnitude;
+				speedMultiplier -= auras[23].magnitude;
 			}
 			if(auras[53].stacks > 0) {
-				tempMoveSpeed -= auras[53].magnitude;
+				speedMultiplier -= auras[53].magnitude;
 			}
 			if(auras[28].stacks > 0) {
-				tempMoveSpeed -= auras[28].magnitude;
+				speedMultiplier -= auras[28].magnitude;
 			}
 			if(auras[61].stacks > 0) {
-				tempMoveSpeed -= auras[61].magnitude * auras[61].stacks;
+				speedMultiplier -= auras[61].magnitude * auras[61].stacks;
 			}
 			if(auras[45].stacks > 0) {
-				tempMoveSpeed -= auras[45].magnitude;
+				speedMultiplier -= auras[45].magnitude;
 			}
 			if(auras[46].stacks > 0) {
-				tempMoveSpeed -= auras[46].magnitude;
+				speedMultiplier -= auras[46].magnitude;
 			}
 			if(auras[39].stacks > 0) {
-				tempMoveSpeed += auras[39].magnitude;
+				speedMultiplier += auras[39].magnitude;
 			}
 			if(auras[59].stacks > 0) {
-				tempMoveSpeed += auras[59].magnitude;
+				speedMultiplier += auras[59].magnitude;
 			}
 			if(auras[65].stacks > 0) {
-				tempMoveSpeed += auras[65].magnitude;
+				speedMultiplier += auras[65].magnitude;
 			}
 			if(auras[41].stacks > 0) {
-				tempMoveSpeed += 0.5f;
+				speedMultiplier += 0.5f;
 			}
 			if(auras[67].stacks > 0) {
-				tempMoveSpeed += 0.75f;
+				speedMultiplier += 0.75f;
 			}
 			if(auras[17].stacks > 0) {
-				tempMoveSpeed += auras[17].magnitude;
+				speedMultiplier += auras[17].magnitude;
 			}
 			if(auras[63].stacks > 0) {
-				tempMoveSpeed += 0.3f;
+				speedMultiplier += 0.3f;
 			}
-			if(tempMoveSpeed < 0f) {
-				tempMoveSpeed = 0f;
+			if(speedMultiplier < 0f) {
+				speedMultiplier = 0f;
 			}
-			if(tempMoveSpeed > 6f) {
-				tempMoveSpeed = 6f;
+			if(speedMultiplier > 6f) {
+				speedMultiplier = 6f;
 			}
-			moveSpeed = baseMoveSpeed * tempMoveSpeed;
-			mySpriteGroups[1].setSpeed (tempMoveSpeed);
+			moveSpeed = baseMoveSpeed * speedMultiplier;
+			mySpriteGroups[1].setSpeed (speedMultiplier);
 		}
 	}
 
 	// Use this for initialization
 	void Awake () {
 		defaultLayer = gameObject.layer;
-		GameObject brainfinder = GameObject.Find("MOTHERBRAIN");
-		if(brainfinder != null){
-			motherBrain = brainfinder.GetComponent<MotherBrain> ();
+		GameObject sceneObject = GameObject.Find("MOTHERBRAIN");
+		if(sceneObject != null){
+			motherBrain = sceneObject.GetComponent<MotherBrain> ();
 		}
-		brainfinder = null;
-		brainfinder = GameObject.Find ("DATABASE");
-		if(brainfinder != null){
-			DB = brainfinder.GetComponent<Database> ();
+		sceneObject = null;
+		sceneObject = GameObject.Find ("DATABASE");
+		if(sceneObject != null){
+			DB = sceneObject.GetComponent<Database> ();
 		}
 		auras = new AuraApplication[DB.auras.auras.Length];
 		for(int i = 0; i < auras.Length; i++){
@@ -355,20 +355,20 @@ public partial class Actor : Photon.MonoBehaviour {
 		}
 		targetLocation = myTransform.position;
 		for(int i = 0; i < actionList.actionList.Length; i++){
-			string tempPrefabPath;
+			string prefabPath;
 			if(actionList.actionList[i].soundPrefabPath != string.Empty){
-				tempPrefabPath = actionList.actionList[i].soundPrefabPath;
-				GameObject soundSpawn = (GameObject)GameObject.Instantiate(Resources.Load(tempPrefabPath));
+				prefabPath = actionList.actionList[i].soundPrefabPath;
+				GameObject soundSpawn = (GameObject)GameObject.Instantiate(Resources.Load(prefabPath));
 				actionList.actionList[i].mySounds = soundSpawn.GetComponent<SoundMachine>();
 			}
 			for(int j = 0; j < actionList.actionList[i].effectPrefabPaths.Length; j++){
-				tempPrefabPath = actionList.actionList[i].effectPrefabPaths[j];
+				prefabPath = actionList.actionList[i].effectPrefabPaths[j];
 				for(int k = 0; k < actionList.actionList[i].myEffects[j].effects.Length; k++){
-					GameObject effectSpawn = (GameObject)GameObject.Instantiate(Resources.Load(tempPrefabPath));
+					GameObject effectSpawn = (GameObject)GameObject.Instantiate(Resources.Load(prefabPath));
 					actionList.actionList[i].myEffects[j].effects[k] = effectSpawn.GetComponent<Effect>();
 					actionList.actionList[i].myEffects[j].effects[k].myOwner = this;
 					actionList.actionList[i].myEffects[j].effects[k].theCamera = motherBrain.cameraLens;
-					actionList.actionList[i].myEffects[j].effects[k].ID = new Vector3((float)i, (float)j, (float)k);
+					actionList.actionList[i].myEffects[j].effects[k].ID = new Vector3(i, j, k);
 				}
 			}
 			for(int j = 0; j < actionList.actionList[i].talentMods.Length; j++){
@@ -517,9 +517,9 @@ public partial class Actor : Photon.MonoBehaviour {
 			if(enemyFound){
 				bool targetAcquisition = false;
 				while(!targetAcquisition){
-					int tempRandCount = Random.Range(0, motherBrain.highestHeroOrMinion);
-					if(motherBrain.actorList[tempRandCount] != null && motherBrain.actorList[tempRandCount].health > 0f && motherBrain.actorList[tempRandCount].inUse && motherBrain.actorList[tempRandCount].auras[68].stacks == 0){
-						queuedTarget = motherBrain.actorList[tempRandCount];
+					int randomSlot = Random.Range(0, motherBrain.highestHeroOrMinion);
+					if(motherBrain.actorList[randomSlot] != null && motherBrain.actorList[randomSlot].health > 0f && motherBrain.actorList[randomSlot].inUse && motherBrain.actorList[randomSlot].auras[68].stacks == 0){
+						queuedTarget = motherBrain.actorList[randomSlot];
 						targetAcquisition = true;
 					}
 				}
