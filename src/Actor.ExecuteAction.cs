@@ -442,12 +442,12 @@ public partial class Actor : Photon.MonoBehaviour
                                     // the point is taken around the caster instead.
                                     while (!foundPlayer)
                                     {
-                                        int targetWho = Random.Range(0,4);
-                                        if (motherBrain.actorList[targetWho] != null && motherBrain.actorList[targetWho].isHero && motherBrain.actorList[targetWho].health > 0)
+                                        int heroSlot = Random.Range(0,4);
+                                        if (motherBrain.actorList[heroSlot] != null && motherBrain.actorList[heroSlot].isHero && motherBrain.actorList[heroSlot].health > 0)
                                         {
                                             foundPlayer = true;
 
-                                            Vector3 pickedPos = new Vector3(motherBrain.actorList[targetWho].myTransform.position.x + Random.Range(-arcX, arcX), 0f, motherBrain.actorList[targetWho].myTransform.position.z + Random.Range(-arcY, arcY));
+                                            Vector3 pickedPos = new Vector3(motherBrain.actorList[heroSlot].myTransform.position.x + Random.Range(-arcX, arcX), 0f, motherBrain.actorList[heroSlot].myTransform.position.z + Random.Range(-arcY, arcY));
                                             pointsToGenerate += pickedPos.x.ToString(CultureInfo.InvariantCulture) + "|" + pickedPos.z.ToString(CultureInfo.InvariantCulture);
                                         }
                                     }
@@ -496,12 +496,12 @@ public partial class Actor : Photon.MonoBehaviour
                                 {
                                     while (!foundPlayer)
                                     {
-                                        int targetWho = Random.Range(0,4);
-                                        if (motherBrain.actorList[targetWho] != null && motherBrain.actorList[targetWho].isHero && motherBrain.actorList[targetWho].health > 0)
+                                        int heroSlot = Random.Range(0,4);
+                                        if (motherBrain.actorList[heroSlot] != null && motherBrain.actorList[heroSlot].isHero && motherBrain.actorList[heroSlot].health > 0)
                                         {
                                             foundPlayer = true;
 
-                                            pointsToGenerate += pickedX.ToString(CultureInfo.InvariantCulture) + "|" + (motherBrain.actorList[targetWho].myTransform.position.z + Random.Range(-arcY, arcY)).ToString(CultureInfo.InvariantCulture);
+                                            pointsToGenerate += pickedX.ToString(CultureInfo.InvariantCulture) + "|" + (motherBrain.actorList[heroSlot].myTransform.position.z + Random.Range(-arcY, arcY)).ToString(CultureInfo.InvariantCulture);
                                         }
                                     }
                                 }
