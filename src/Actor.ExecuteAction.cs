@@ -179,11 +179,11 @@ public partial class Actor : Photon.MonoBehaviour
                             Vector3 oldPoint = myTransform.position;
                             createSilhouette();
 
-                            Vector3 newVect = (myTarget.myTransform.position - myTransform.position).normalized;
+                            Vector3 rushDirection = (myTarget.myTransform.position - myTransform.position).normalized;
                             // Lands on the far side of the target along the approach line, 2.4
                             // times the target's sizeModifier past its centre. For example, a
                             // sizeModifier of 1.5 puts the actor 3.6 units beyond it.
-                            myTransform.position = myTarget.myTransform.position + (newVect * 2.4f * myTarget.sizeModifier);
+                            myTransform.position = myTarget.myTransform.position + (rushDirection * 2.4f * myTarget.sizeModifier);
                             targetLocation = myTransform.position;
 
                             syncPosition = myTransform.position;
@@ -201,7 +201,7 @@ public partial class Actor : Photon.MonoBehaviour
                                 totalTargetsHit = 0;
                                 float hitRadius = actionList.actionList[currentAction].steps[currentActionStep].stepArgument.y;
                                 string savedHarmString = string.Empty;
-                                // Walks the path in steps of one unit, because newVect is
+                                // Walks the path in steps of one unit, because rushDirection is
                                 // normalized and distance drops by 1 each pass. A path of 5.3
                                 // units samples the points at 0, 1, 2, 3, 4 and 5 units from the
                                 // start. Each sample hits enemies within hitRadius
@@ -306,7 +306,7 @@ public partial class Actor : Photon.MonoBehaviour
                                         }
                                     }
 
-                                    oldPoint = oldPoint + newVect;
+                                    oldPoint = oldPoint + rushDirection;
                                     distance--;
                                 }
 
@@ -462,14 +462,14 @@ public partial class Actor : Photon.MonoBehaviour
                                 // "screenedge" puts x 3 to 3.5 units beyond the side border, on a
                                 // random side, and z anywhere between the bottom and top borders.
                                 float pickedX = motherBrain.borders[2].position.x + Random.Range(3f, 3.5f);
-                                float pickedY = Random.Range(motherBrain.borders[1].position.z, motherBrain.borders[0].position.z);
+                                float pickedZ = Random.Range(motherBrain.borders[1].position.z, motherBrain.borders[0].position.z);
 
                                 if (Random.Range(0, 2) == 1)
                                 {
                                     pickedX *= -1f;
                                 }
 
-                                pointsToGenerate += pickedX.ToString(CultureInfo.InvariantCulture) + "|" + pickedY.ToString(CultureInfo.InvariantCulture);
+                                pointsToGenerate += pickedX.ToString(CultureInfo.InvariantCulture) + "|" + pickedZ.ToString(CultureInfo.InvariantCulture);
                             }
                             else if (actionList.actionList[currentAction].steps[currentActionStep].stringArgument == "lightningline")
                             {
