@@ -898,7 +898,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							if (validDestination(hit.transform))
 							{
 								itemSelectGlow.position = hit.transform.position + new Vector3(0, 0, -0.3f);
-								conItems();
+								previewDragStats();
 							}
 							else
 							{

@@ -123,44 +123,44 @@ public partial class MainMenu : Photon.MonoBehaviour
     /// inventory slot. Nothing happens when no hero is selected. A value of -1 in grabbed or
     /// destination indices means "none".
     /// </summary>
-    void conItems()
+    void previewDragStats()
     {
         if (selectedHeroSlot > -1)
         {
-            int heroListen = (int)DB.activeParty[selectedHeroSlot];
+            int whichHero = (int)DB.activeParty[selectedHeroSlot];
 
             if (destinationGear != -1 && grabbedInv != -1)
             {
                 //Save current selections
-                itemID tempItemID = DB.inventory[grabbedInv].id;
-                int tempItemRank = DB.inventory[grabbedInv].rank;
-                itemID tempItemID2 = DB.heroes.heroes[heroListen].equipment[destinationGear].id;
-                int tempItemRank2 = DB.heroes.heroes[heroListen].equipment[destinationGear].rank;
+                itemID invItemID = DB.inventory[grabbedInv].id;
+                int invItemRank = DB.inventory[grabbedInv].rank;
+                itemID gearItemID = DB.heroes.heroes[whichHero].equipment[destinationGear].id;
+                int gearItemRank = DB.heroes.heroes[whichHero].equipment[destinationGear].rank;
                 //Move items
-                DB.inventory[grabbedInv].id = DB.heroes.heroes[heroListen].equipment[destinationGear].id;
-                DB.inventory[grabbedInv].rank = DB.heroes.heroes[heroListen].equipment[destinationGear].rank;
-                DB.heroes.heroes[heroListen].equipment[destinationGear].id = grabbedItemID;
-                DB.heroes.heroes[heroListen].equipment[destinationGear].rank = grabbedItemRank;
+                DB.inventory[grabbedInv].id = DB.heroes.heroes[whichHero].equipment[destinationGear].id;
+                DB.inventory[grabbedInv].rank = DB.heroes.heroes[whichHero].equipment[destinationGear].rank;
+                DB.heroes.heroes[whichHero].equipment[destinationGear].id = grabbedItemID;
+                DB.heroes.heroes[whichHero].equipment[destinationGear].rank = grabbedItemRank;
                 // The stats are compiled while the swap is applied so the panel previews the hero
                 // with the grabbed item equipped. The true values are put back straight after, so
                 // the preview never changes saved inventory or equipment.
                 updateStats(DB.compileStats(DB.activeParty[selectedHeroSlot]), true);
                 //Restore original values
-                DB.heroes.heroes[heroListen].equipment[destinationGear].id = tempItemID2;
-                DB.heroes.heroes[heroListen].equipment[destinationGear].rank = tempItemRank2;
-                DB.inventory[grabbedInv].id = tempItemID;
-                DB.inventory[grabbedInv].rank = tempItemRank;
+                DB.heroes.heroes[whichHero].equipment[destinationGear].id = gearItemID;
+                DB.heroes.heroes[whichHero].equipment[destinationGear].rank = gearItemRank;
+                DB.inventory[grabbedInv].id = invItemID;
+                DB.inventory[grabbedInv].rank = invItemRank;
             } 
             else if (grabbedGear != -1 && destinationInv != -1)
             {
                 //Save current selections
-                itemID tempItemID = DB.inventory[destinationInv].id;
-                int tempItemRank = DB.inventory[destinationInv].rank;
-                itemID tempItemID2 = DB.heroes.heroes[heroListen].equipment[grabbedGear].id;
-                int tempItemRank2 = DB.heroes.heroes[heroListen].equipment[grabbedGear].rank;
+                itemID invItemID = DB.inventory[destinationInv].id;
+                int invItemRank = DB.inventory[destinationInv].rank;
+                itemID gearItemID = DB.heroes.heroes[whichHero].equipment[grabbedGear].id;
+                int gearItemRank = DB.heroes.heroes[whichHero].equipment[grabbedGear].rank;
                 //Move items
-                DB.heroes.heroes[heroListen].equipment[grabbedGear].id = DB.inventory[destinationInv].id;
-                DB.heroes.heroes[heroListen].equipment[grabbedGear].rank = DB.inventory[destinationInv].rank;
+                DB.heroes.heroes[whichHero].equipment[grabbedGear].id = DB.inventory[destinationInv].id;
+                DB.heroes.heroes[whichHero].equipment[grabbedGear].rank = DB.inventory[destinationInv].rank;
                 DB.inventory[destinationInv].id = grabbedItemID;
                 DB.inventory[destinationInv].rank = grabbedItemRank;
                 // This is the same preview in the other direction. The gear slot takes the
@@ -168,10 +168,10 @@ public partial class MainMenu : Photon.MonoBehaviour
                 // restored below.
                 updateStats(DB.compileStats(DB.activeParty[selectedHeroSlot]), true);
                 //Restore original values
-                DB.heroes.heroes[heroListen].equipment[grabbedGear].id = tempItemID2;
-                DB.heroes.heroes[heroListen].equipment[grabbedGear].rank = tempItemRank2;
-                DB.inventory[destinationInv].id = tempItemID;
-                DB.inventory[destinationInv].rank = tempItemRank;
+                DB.heroes.heroes[whichHero].equipment[grabbedGear].id = gearItemID;
+                DB.heroes.heroes[whichHero].equipment[grabbedGear].rank = gearItemRank;
+                DB.inventory[destinationInv].id = invItemID;
+                DB.inventory[destinationInv].rank = invItemRank;
             }
         }
     }
@@ -276,12 +276,12 @@ public partial class MainMenu : Photon.MonoBehaviour
 
                 if (DB.activeParty[whichSlot] != heroID.empty)
                 {
-                    int heroListen = (int)DB.activeParty[whichSlot];
-                    updateHeroDescription(heroListen);
+                    int whichHero = (int)DB.activeParty[whichSlot];
+                    updateHeroDescription(whichHero);
                     // The slider is spaced 2.3 units per hero. For example, hero 3 snaps to x =
                     // -6.9.
-                    partySliderSnapPosition = new Vector3(-2.3f * heroListen, partySlider.localPosition.y, partySlider.localPosition.z);
-                    highlightedHero = heroListen;
+                    partySliderSnapPosition = new Vector3(-2.3f * whichHero, partySlider.localPosition.y, partySlider.localPosition.z);
+                    highlightedHero = whichHero;
                 }
                 else
                 {
@@ -293,8 +293,8 @@ public partial class MainMenu : Photon.MonoBehaviour
         {
             if (selectedHeroSlot != whichSlot && DB.activeParty[whichSlot] != heroID.empty)
             {
-                int heroListen = (int)DB.activeParty[whichSlot];
-                heroName.text = DB.heroes.heroes[heroListen].heroName;
+                int whichHero = (int)DB.activeParty[whichSlot];
+                heroName.text = DB.heroes.heroes[whichHero].heroName;
                 for (int i = 0; i < heroSprites.Length; i++)
                 {
                     // Every hero sprite is moved up to y = 20, off screen, and then only the
@@ -302,8 +302,8 @@ public partial class MainMenu : Photon.MonoBehaviour
                     // scale of 2 gives y = 1.8.
                     heroSprites[i].localPosition = new Vector3(heroSprites[i].localPosition.x, 20, heroSprites[i].localPosition.z);
                 }
-                heroSprites[heroListen].localPosition = new Vector3(heroSprites[heroListen].localPosition.x, 0.9f * heroSprites[heroListen].localScale.x, heroSprites[heroListen].localPosition.z);
-                updateSpriteWeapon(heroListen);
+                heroSprites[whichHero].localPosition = new Vector3(heroSprites[whichHero].localPosition.x, 0.9f * heroSprites[whichHero].localScale.x, heroSprites[whichHero].localPosition.z);
+                updateSpriteWeapon(whichHero);
 
                 PlaySound(0);
 
@@ -316,7 +316,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 
                 if (selectedGearSlot > -1)
                 {
-                    updateDescription((int)DB.heroes.heroes[heroListen].equipment[selectedGearSlot].id, DB.heroes.heroes[heroListen].equipment[selectedGearSlot].rank, -1);
+                    updateDescription((int)DB.heroes.heroes[whichHero].equipment[selectedGearSlot].id, DB.heroes.heroes[whichHero].equipment[selectedGearSlot].rank, -1);
                 }
 
                 // Talent, enchant and stat selections belong to the previous hero, so they are
@@ -348,35 +348,35 @@ public partial class MainMenu : Photon.MonoBehaviour
 
         if (spriteGroup.weaponSprites.Length != 0)
         {
-            int tempID = (int)DB.heroes.heroes[whichHero].equipment[0].id;
-            GameObject tempObject = null;
-            SpriteRenderer tempRenderer = null;
-            tempObject = (GameObject)Instantiate(Resources.Load("Weapons/" + DB.items.items[tempID].prefab));
-            tempRenderer = tempObject.GetComponent<SpriteRenderer>();
+            int weaponID = (int)DB.heroes.heroes[whichHero].equipment[0].id;
+            GameObject weaponObject = null;
+            SpriteRenderer weaponRenderer = null;
+            weaponObject = (GameObject)Instantiate(Resources.Load("Weapons/" + DB.items.items[weaponID].prefab));
+            weaponRenderer = weaponObject.GetComponent<SpriteRenderer>();
 
             for (int i = 0; i < spriteGroup.weaponSprites.Length; i++)
             {
-                spriteGroup.sprites[spriteGroup.weaponSprites[i]].sprite = tempRenderer.sprite;
+                spriteGroup.sprites[spriteGroup.weaponSprites[i]].sprite = weaponRenderer.sprite;
             }
-            Destroy(tempObject);
+            Destroy(weaponObject);
         }
 
         if (spriteGroup.handleSprites.Length != 0)
         {
-            int tempID = (int)DB.heroes.heroes[whichHero].equipment[0].id;
+            int weaponID = (int)DB.heroes.heroes[whichHero].equipment[0].id;
 
-            if (DB.items.items[tempID].hasHandle == true)
+            if (DB.items.items[weaponID].hasHandle == true)
             {
-                GameObject tempObject = null;
-                SpriteRenderer tempRenderer = null;
-                tempObject = (GameObject)Instantiate(Resources.Load("Handles/" + DB.items.items[tempID].prefab));
-                tempRenderer = tempObject.GetComponent<SpriteRenderer>();
+                GameObject handleObject = null;
+                SpriteRenderer handleRenderer = null;
+                handleObject = (GameObject)Instantiate(Resources.Load("Handles/" + DB.items.items[weaponID].prefab));
+                handleRenderer = handleObject.GetComponent<SpriteRenderer>();
 
                 for (int i = 0; i < spriteGroup.handleSprites.Length; i++)
                 {
-                    spriteGroup.sprites[spriteGroup.handleSprites[i]].sprite = tempRenderer.sprite;
+                    spriteGroup.sprites[spriteGroup.handleSprites[i]].sprite = handleRenderer.sprite;
                 }
-                Destroy(tempObject);
+                Destroy(handleObject);
             }
             else
             {
@@ -404,25 +404,25 @@ public partial class MainMenu : Photon.MonoBehaviour
             {
               //SPRITE SWAP
                 inventoryIcons[i].enabled = true;
-                string tempName = DB.items.items[(int)DB.inventory[i].id].icon;
+                string iconName = DB.items.items[(int)DB.inventory[i].id].icon;
                 // Items with an empty icon name fall back to the "sword1" icon.
-                if (tempName == "")
+                if (iconName == "")
                 {
-                    tempName = "sword1";
+                    iconName = "sword1";
                 }
                 // The icon is reloaded from Resources only when the cached name changes, so
                 // repeated refreshes skip the load.
-                if (inventorySpriteNames[i] != tempName)
+                if (inventorySpriteNames[i] != iconName)
                 {
-                    inventoryIcons[i].sprite = Resources.Load<Sprite>(("ItemIcons/" + tempName));
-                    inventorySpriteNames[i] = tempName;
+                    inventoryIcons[i].sprite = Resources.Load<Sprite>(("ItemIcons/" + iconName));
+                    inventorySpriteNames[i] = iconName;
                 }
 
                 bool isEquippable = false;
 
                 if (selectedHeroSlot > -1)
                 {
-                    int heroListen = (int)DB.activeParty[selectedHeroSlot];
+                    int whichHero = (int)DB.activeParty[selectedHeroSlot];
 
                     // While a gear item is being dragged, only the permissions of that gear slot
                     // count. Otherwise the item is equippable if any of the hero's four slots
@@ -431,9 +431,9 @@ public partial class MainMenu : Photon.MonoBehaviour
                     {
                         for (int j = 0; j < 4; j++)
                         {
-                            for (int k = 0; k < DB.heroes.heroes[heroListen].itemPermissions[j].itemTypes.Length; k++)
+                            for (int k = 0; k < DB.heroes.heroes[whichHero].itemPermissions[j].itemTypes.Length; k++)
                             {
-                                if (DB.heroes.heroes[heroListen].itemPermissions[j].itemTypes[k] == DB.items.items[(int)DB.inventory[i].id].itemType)
+                                if (DB.heroes.heroes[whichHero].itemPermissions[j].itemTypes[k] == DB.items.items[(int)DB.inventory[i].id].itemType)
                                 {
                                     isEquippable = true;
                                 }
@@ -442,9 +442,9 @@ public partial class MainMenu : Photon.MonoBehaviour
                     }
                     else
                     {
-                        for (int j = 0; j < DB.heroes.heroes[heroListen].itemPermissions[grabbedGear].itemTypes.Length; j++)
+                        for (int j = 0; j < DB.heroes.heroes[whichHero].itemPermissions[grabbedGear].itemTypes.Length; j++)
                         {
-                            if (DB.heroes.heroes[heroListen].itemPermissions[grabbedGear].itemTypes[j] == DB.items.items[(int)DB.inventory[i].id].itemType)
+                            if (DB.heroes.heroes[whichHero].itemPermissions[grabbedGear].itemTypes[j] == DB.items.items[(int)DB.inventory[i].id].itemType)
                             {
                                 isEquippable = true;
                             }
@@ -507,13 +507,13 @@ public partial class MainMenu : Photon.MonoBehaviour
     {
         if (selectedHeroSlot > -1)
         {
-            int heroListen = (int)DB.activeParty[selectedHeroSlot];
+            int whichHero = (int)DB.activeParty[selectedHeroSlot];
 
             // Heroes have exactly four equipment slots, matching the four itemPermissions entries
             // used above.
             for (int i = 0; i < 4; i++)
             {
-                if (DB.heroes.heroes[heroListen].equipment[i].id == itemID.empty)
+                if (DB.heroes.heroes[whichHero].equipment[i].id == itemID.empty)
                 {
                     gearIcons[i].enabled = false;
                     gearBorders[i].enabled = false;
@@ -523,47 +523,47 @@ public partial class MainMenu : Photon.MonoBehaviour
                     gearIcons[i].enabled = true;
 
                     //SPRITE SWAP
-                    string tempName = DB.items.items[(int)DB.heroes.heroes[heroListen].equipment[i].id].icon;
-                    if (tempName == "")
+                    string iconName = DB.items.items[(int)DB.heroes.heroes[whichHero].equipment[i].id].icon;
+                    if (iconName == "")
                     {
-                        tempName = "sword1";
+                        iconName = "sword1";
                     }
-                    if (gearSpriteNames[i] != tempName)
+                    if (gearSpriteNames[i] != iconName)
                     {
-                        gearIcons[i].sprite = Resources.Load<Sprite>(("ItemIcons/" + tempName));
-                        gearSpriteNames[i] = tempName;
+                        gearIcons[i].sprite = Resources.Load<Sprite>(("ItemIcons/" + iconName));
+                        gearSpriteNames[i] = iconName;
                     }
 
-                    if (DB.heroes.heroes[heroListen].equipment[i].rank == 0)
+                    if (DB.heroes.heroes[whichHero].equipment[i].rank == 0)
                     {
                         gearBorders[i].enabled = false;
                     }
-                    else if ((DB.heroes.heroes[heroListen].equipment[i].rank == 1 && DB.items.items[(int)DB.heroes.heroes[heroListen].equipment[i].id].itemType != ItemType.trinket) ||
-                              (DB.heroes.heroes[heroListen].equipment[i].rank >= 1 && DB.heroes.heroes[heroListen].equipment[i].rank <= 2 && DB.items.items[(int)DB.heroes.heroes[heroListen].equipment[i].id].itemType == ItemType.trinket))
+                    else if ((DB.heroes.heroes[whichHero].equipment[i].rank == 1 && DB.items.items[(int)DB.heroes.heroes[whichHero].equipment[i].id].itemType != ItemType.trinket) ||
+                              (DB.heroes.heroes[whichHero].equipment[i].rank >= 1 && DB.heroes.heroes[whichHero].equipment[i].rank <= 2 && DB.items.items[(int)DB.heroes.heroes[whichHero].equipment[i].id].itemType == ItemType.trinket))
                     {
                         gearBorders[i].enabled = true;
                         gearBorders[i].color = new Color(32 / 255f, 183 / 255f, 28 / 255f);
                     }
-                    else if ((DB.heroes.heroes[heroListen].equipment[i].rank == 2 && DB.items.items[(int)DB.heroes.heroes[heroListen].equipment[i].id].itemType != ItemType.trinket) ||
-                              (DB.heroes.heroes[heroListen].equipment[i].rank >= 3 && DB.heroes.heroes[heroListen].equipment[i].rank <= 4 && DB.items.items[(int)DB.heroes.heroes[heroListen].equipment[i].id].itemType == ItemType.trinket))
+                    else if ((DB.heroes.heroes[whichHero].equipment[i].rank == 2 && DB.items.items[(int)DB.heroes.heroes[whichHero].equipment[i].id].itemType != ItemType.trinket) ||
+                              (DB.heroes.heroes[whichHero].equipment[i].rank >= 3 && DB.heroes.heroes[whichHero].equipment[i].rank <= 4 && DB.items.items[(int)DB.heroes.heroes[whichHero].equipment[i].id].itemType == ItemType.trinket))
                     {
                         gearBorders[i].enabled = true;
                         gearBorders[i].color = new Color(0, 151 / 255f, 226 / 255f);
                     }
-                    else if ((DB.heroes.heroes[heroListen].equipment[i].rank == 3 && DB.items.items[(int)DB.heroes.heroes[heroListen].equipment[i].id].itemType != ItemType.trinket) ||
-                              (DB.heroes.heroes[heroListen].equipment[i].rank >= 5 && DB.heroes.heroes[heroListen].equipment[i].rank <= 6 && DB.items.items[(int)DB.heroes.heroes[heroListen].equipment[i].id].itemType == ItemType.trinket))
+                    else if ((DB.heroes.heroes[whichHero].equipment[i].rank == 3 && DB.items.items[(int)DB.heroes.heroes[whichHero].equipment[i].id].itemType != ItemType.trinket) ||
+                              (DB.heroes.heroes[whichHero].equipment[i].rank >= 5 && DB.heroes.heroes[whichHero].equipment[i].rank <= 6 && DB.items.items[(int)DB.heroes.heroes[whichHero].equipment[i].id].itemType == ItemType.trinket))
                     {
                         gearBorders[i].enabled = true;
                         gearBorders[i].color = new Color(151 / 255f, 59 / 255f, 233 / 255f);
                     }
-                    else if ((DB.heroes.heroes[heroListen].equipment[i].rank == 4 && DB.items.items[(int)DB.heroes.heroes[heroListen].equipment[i].id].itemType != ItemType.trinket) ||
-                              (DB.heroes.heroes[heroListen].equipment[i].rank >= 7 && DB.heroes.heroes[heroListen].equipment[i].rank <= 8 && DB.items.items[(int)DB.heroes.heroes[heroListen].equipment[i].id].itemType == ItemType.trinket))
+                    else if ((DB.heroes.heroes[whichHero].equipment[i].rank == 4 && DB.items.items[(int)DB.heroes.heroes[whichHero].equipment[i].id].itemType != ItemType.trinket) ||
+                              (DB.heroes.heroes[whichHero].equipment[i].rank >= 7 && DB.heroes.heroes[whichHero].equipment[i].rank <= 8 && DB.items.items[(int)DB.heroes.heroes[whichHero].equipment[i].id].itemType == ItemType.trinket))
                     {
                         gearBorders[i].enabled = true;
                         gearBorders[i].color = new Color(190 / 255f, 122 / 255f, 0, 255 / 255f);
                     }
-                    else if ((DB.heroes.heroes[heroListen].equipment[i].rank >= 5 && DB.items.items[(int)DB.heroes.heroes[heroListen].equipment[i].id].itemType != ItemType.trinket) ||
-                              (DB.heroes.heroes[heroListen].equipment[i].rank >= 9 && DB.items.items[(int)DB.heroes.heroes[heroListen].equipment[i].id].itemType == ItemType.trinket))
+                    else if ((DB.heroes.heroes[whichHero].equipment[i].rank >= 5 && DB.items.items[(int)DB.heroes.heroes[whichHero].equipment[i].id].itemType != ItemType.trinket) ||
+                              (DB.heroes.heroes[whichHero].equipment[i].rank >= 9 && DB.items.items[(int)DB.heroes.heroes[whichHero].equipment[i].id].itemType == ItemType.trinket))
                     {
                         gearBorders[i].enabled = true;
                         gearBorders[i].color = new Color(226 / 255f, 14 / 255f, 14 / 255f);
@@ -587,28 +587,28 @@ public partial class MainMenu : Photon.MonoBehaviour
             {
                 //SPRITE SWAP
                 merchantIcons[i].enabled = true;
-                string tempName = DB.items.items[(int)DB.merchant[i].id].icon;
-                if (tempName == "")
+                string iconName = DB.items.items[(int)DB.merchant[i].id].icon;
+                if (iconName == "")
                 {
-                    tempName = "sword1";
+                    iconName = "sword1";
                 }
-                if (merchantSpriteNames[i] != tempName)
+                if (merchantSpriteNames[i] != iconName)
                 {
-                    merchantIcons[i].sprite = Resources.Load<Sprite>(("ItemIcons/" + tempName));
-                    merchantSpriteNames[i] = tempName;
+                    merchantIcons[i].sprite = Resources.Load<Sprite>(("ItemIcons/" + iconName));
+                    merchantSpriteNames[i] = iconName;
                 }
 
                 bool isEquippable = false;
 
                 // Unlike updateInventory, this indexes activeParty with selectedHeroSlot without
                 // testing it for -1.
-                int heroListen = (int)DB.activeParty[selectedHeroSlot];
+                int whichHero = (int)DB.activeParty[selectedHeroSlot];
 
                 for (int j = 0; j < 4; j++)
                 {
-                    for (int k = 0; k < DB.heroes.heroes[heroListen].itemPermissions[j].itemTypes.Length; k++)
+                    for (int k = 0; k < DB.heroes.heroes[whichHero].itemPermissions[j].itemTypes.Length; k++)
                     {
-                        if (DB.heroes.heroes[heroListen].itemPermissions[j].itemTypes[k] == DB.items.items[(int)DB.merchant[i].id].itemType)
+                        if (DB.heroes.heroes[whichHero].itemPermissions[j].itemTypes[k] == DB.items.items[(int)DB.merchant[i].id].itemType)
                         {
                             isEquippable = true;
                         }
