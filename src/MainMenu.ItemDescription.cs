@@ -29,10 +29,10 @@ public partial class MainMenu : Photon.MonoBehaviour {
                 portraitGreyout[i].enabled = false;
             }
         }
-        // Item ID 999 is the "nothing here" value: the whole panel is cleared and both selections
+        // itemID.empty is the "nothing here" value: the whole panel is cleared and both selections
         // are dropped. The same value in a hero's equipment slot is treated as an empty slot
         // further down.
-        if (theItemID == 999)
+        if (theItemID == (int)itemID.empty)
         {
             selectedGearSlot = -1;
             selectedBagSlot = -1;
@@ -76,22 +76,22 @@ public partial class MainMenu : Photon.MonoBehaviour {
                 legendaryPriceDisplay.show = false;
                 if (grabbedShop > -1)
                 {
-                    int tempPrice = calculatePrice(theItemID, itemRank, false);
+                    int buyPrice = calculatePrice(theItemID, itemRank, false);
                     // A non-negative returnPrice replaces the computed buy price. Pass -1 to use
                     // calculatePrice.
                     if (returnPrice > -1)
-                        tempPrice = returnPrice;
-                    priceDisplayText.text = tempPrice.ToString();
+                        buyPrice = returnPrice;
+                    priceDisplayText.text = buyPrice.ToString();
                     // The buy price turns red when it exceeds the player's gold. The sell price
                     // below is always white.
-                    if (tempPrice > DB.gold)
+                    if (buyPrice > DB.gold)
                         priceDisplayText.color = new Color(1, 0.2f, 0.2f);
                     else
                         priceDisplayText.color = new Color(1, 1, 1);
 
-                    // Only this item ID also shows the second price pair, in skill points and
+                    // Only the legendary box also shows the second price pair, in skill points and
                     // crystals. Each part turns red on its own when the player is short.
-                    if (theItemID == 140)
+                    if (theItemID == (int)itemID.legendaryBox)
                     {
                         legendaryPriceDisplay.show = true;
                         legendaryPriceText[0].text = DB.items.legendarySkillPrice.ToString();
@@ -110,10 +110,10 @@ public partial class MainMenu : Photon.MonoBehaviour {
                 {
                     // The last argument to calculatePrice is true on the sell path (an inventory
                     // item is grabbed) and false on the buy path.
-                    int tempPrice = calculatePrice(theItemID, itemRank, true);
+                    int sellPrice = calculatePrice(theItemID, itemRank, true);
                     if (returnPrice > -1)
-                        tempPrice = returnPrice;
-                    priceDisplayText.text = tempPrice.ToString();
+                        sellPrice = returnPrice;
+                    priceDisplayText.text = sellPrice.ToString();
                     priceDisplayText.color = new Color(1, 1, 1);
                 }
                 // Shift the price anchor left by half the rendered price width, plus a fixed 0.07,
@@ -133,8 +133,8 @@ public partial class MainMenu : Photon.MonoBehaviour {
             if (menuState == "enchant")
             {
                 upgradeCrystal.enabled = true;
-                int tempPrice = calculateUpgradePrice(theItemID, itemRank);
-                upgradePrice.text = tempPrice.ToString();
+                int upgradeCost = calculateUpgradePrice(theItemID, itemRank);
+                upgradePrice.text = upgradeCost.ToString();
                 upgradeTitle.text = DB.items.items[theItemID].itemName;
                 if (itemRank > 0)
                     upgradeTitle.text += " +" + itemRank;
@@ -149,14 +149,14 @@ public partial class MainMenu : Photon.MonoBehaviour {
                 // scale is 1 - 0.375 = 0.625.
                 if (enchantTextWidth.bounds.size.x > 4.6)
                 {
-                    float tmp = (enchantTextWidth.bounds.size.x - 4.6f)/ 4.6f;
-                    tmp = 1 - (tmp * 0.75f);
-                    enchantTitleScale.localScale = enchantTitleScale.localScale * tmp;
+                    float titleScale = (enchantTextWidth.bounds.size.x - 4.6f)/ 4.6f;
+                    titleScale = 1 - (titleScale * 0.75f);
+                    enchantTitleScale.localScale = enchantTitleScale.localScale * titleScale;
                 }
 
                 // The upgrade button is enabled only when the player has enough crystals.
                 // Otherwise the warning shows and the price turns red.
-                if (tempPrice > DB.crystals)
+                if (upgradeCost > DB.crystals)
                 {
                     notEnoughCrystals.enabled = true;
                     upgradeButton.enabled = false;
@@ -208,23 +208,23 @@ public partial class MainMenu : Photon.MonoBehaviour {
                         // either one.
                         for (int j=0; j<4; j++)
                         {
-                            bool temp = false;
+                            bool slotPermitsItem = false;
                             for (int k=0; k<DB.heroes.heroes[(int)DB.activeParty[i]].itemPermissions[j].itemTypes.Length; k++)
                             {
                                 if ( DB.heroes.heroes[(int)DB.activeParty[i]].itemPermissions[j].itemTypes[k] == DB.items.items[theItemID].itemType)
                                 {
-                                    temp = true;
+                                    slotPermitsItem = true;
                                     grayedOut = false;
                                 }
                             }
-                            if (temp)
+                            if (slotPermitsItem)
                             {
-                                int tempID = (int)DB.heroes.heroes[(int)DB.activeParty[i]].equipment[j].id;
-                                int tempRank = DB.heroes.heroes[(int)DB.activeParty[i]].equipment[j].rank;
+                                int equippedID = (int)DB.heroes.heroes[(int)DB.activeParty[i]].equipment[j].id;
+                                int equippedRank = DB.heroes.heroes[(int)DB.activeParty[i]].equipment[j].rank;
                                 // Equipping into an empty slot can only gain. This also clears a
                                 // down flag set by an earlier slot, so the result depends on slot
                                 // order.
-                                if (tempID == 999)
+                                if (equippedID == (int)itemID.empty)
                                 {
                                     showUp = true;
                                     showDown = false;
@@ -234,69 +234,69 @@ public partial class MainMenu : Photon.MonoBehaviour {
                                     // Each stat is compared at its ranked value: base plus
                                     // per-rank bonus times rank. Only the direction of each
                                     // difference counts, not its size.
-                                    if (DB.items.items[tempID].baseStats.weaponPower + DB.items.items[tempID].bonusPerRank.weaponPower * tempRank > DB.items.items[theItemID].baseStats.weaponPower + DB.items.items[theItemID].bonusPerRank.weaponPower * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.weaponPower + DB.items.items[equippedID].bonusPerRank.weaponPower * equippedRank > DB.items.items[theItemID].baseStats.weaponPower + DB.items.items[theItemID].bonusPerRank.weaponPower * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.weaponPower + DB.items.items[tempID].bonusPerRank.weaponPower * tempRank < DB.items.items[theItemID].baseStats.weaponPower + DB.items.items[theItemID].bonusPerRank.weaponPower * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.weaponPower + DB.items.items[equippedID].bonusPerRank.weaponPower * equippedRank < DB.items.items[theItemID].baseStats.weaponPower + DB.items.items[theItemID].bonusPerRank.weaponPower * itemRank)
                                         showUp = true;
-                                    if (DB.items.items[tempID].baseStats.abilityPower + DB.items.items[tempID].bonusPerRank.abilityPower * tempRank > DB.items.items[theItemID].baseStats.abilityPower + DB.items.items[theItemID].bonusPerRank.abilityPower * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.abilityPower + DB.items.items[equippedID].bonusPerRank.abilityPower * equippedRank > DB.items.items[theItemID].baseStats.abilityPower + DB.items.items[theItemID].bonusPerRank.abilityPower * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.abilityPower + DB.items.items[tempID].bonusPerRank.abilityPower * tempRank < DB.items.items[theItemID].baseStats.abilityPower + DB.items.items[theItemID].bonusPerRank.abilityPower * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.abilityPower + DB.items.items[equippedID].bonusPerRank.abilityPower * equippedRank < DB.items.items[theItemID].baseStats.abilityPower + DB.items.items[theItemID].bonusPerRank.abilityPower * itemRank)
                                         showUp = true;
-                                    if (DB.items.items[tempID].baseStats.armor + DB.items.items[tempID].bonusPerRank.armor * tempRank > DB.items.items[theItemID].baseStats.armor + DB.items.items[theItemID].bonusPerRank.armor * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.armor + DB.items.items[equippedID].bonusPerRank.armor * equippedRank > DB.items.items[theItemID].baseStats.armor + DB.items.items[theItemID].bonusPerRank.armor * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.armor + DB.items.items[tempID].bonusPerRank.armor * tempRank < DB.items.items[theItemID].baseStats.armor + DB.items.items[theItemID].bonusPerRank.armor * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.armor + DB.items.items[equippedID].bonusPerRank.armor * equippedRank < DB.items.items[theItemID].baseStats.armor + DB.items.items[theItemID].bonusPerRank.armor * itemRank)
                                         showUp = true;
-                                    if (DB.items.items[tempID].baseStats.deflection + DB.items.items[tempID].bonusPerRank.deflection * tempRank > DB.items.items[theItemID].baseStats.deflection + DB.items.items[theItemID].bonusPerRank.deflection * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.deflection + DB.items.items[equippedID].bonusPerRank.deflection * equippedRank > DB.items.items[theItemID].baseStats.deflection + DB.items.items[theItemID].bonusPerRank.deflection * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.deflection + DB.items.items[tempID].bonusPerRank.deflection * tempRank < DB.items.items[theItemID].baseStats.deflection + DB.items.items[theItemID].bonusPerRank.deflection * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.deflection + DB.items.items[equippedID].bonusPerRank.deflection * equippedRank < DB.items.items[theItemID].baseStats.deflection + DB.items.items[theItemID].bonusPerRank.deflection * itemRank)
                                         showUp = true;
-                                    if (DB.items.items[tempID].baseStats.critChance + DB.items.items[tempID].bonusPerRank.critChance * tempRank > DB.items.items[theItemID].baseStats.critChance + DB.items.items[theItemID].bonusPerRank.critChance * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.critChance + DB.items.items[equippedID].bonusPerRank.critChance * equippedRank > DB.items.items[theItemID].baseStats.critChance + DB.items.items[theItemID].bonusPerRank.critChance * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.critChance + DB.items.items[tempID].bonusPerRank.critChance * tempRank < DB.items.items[theItemID].baseStats.critChance + DB.items.items[theItemID].bonusPerRank.critChance * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.critChance + DB.items.items[equippedID].bonusPerRank.critChance * equippedRank < DB.items.items[theItemID].baseStats.critChance + DB.items.items[theItemID].bonusPerRank.critChance * itemRank)
                                         showUp = true;
-                                    if (DB.items.items[tempID].baseStats.critPower + DB.items.items[tempID].bonusPerRank.critPower * tempRank > DB.items.items[theItemID].baseStats.critPower + DB.items.items[theItemID].bonusPerRank.critPower * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.critPower + DB.items.items[equippedID].bonusPerRank.critPower * equippedRank > DB.items.items[theItemID].baseStats.critPower + DB.items.items[theItemID].bonusPerRank.critPower * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.critPower + DB.items.items[tempID].bonusPerRank.critPower * tempRank < DB.items.items[theItemID].baseStats.critPower + DB.items.items[theItemID].bonusPerRank.critPower * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.critPower + DB.items.items[equippedID].bonusPerRank.critPower * equippedRank < DB.items.items[theItemID].baseStats.critPower + DB.items.items[theItemID].bonusPerRank.critPower * itemRank)
                                         showUp = true;
-                                    if (DB.items.items[tempID].baseStats.haste + DB.items.items[tempID].bonusPerRank.haste * tempRank > DB.items.items[theItemID].baseStats.haste + DB.items.items[theItemID].bonusPerRank.haste * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.haste + DB.items.items[equippedID].bonusPerRank.haste * equippedRank > DB.items.items[theItemID].baseStats.haste + DB.items.items[theItemID].bonusPerRank.haste * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.haste + DB.items.items[tempID].bonusPerRank.haste * tempRank < DB.items.items[theItemID].baseStats.haste + DB.items.items[theItemID].bonusPerRank.haste * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.haste + DB.items.items[equippedID].bonusPerRank.haste * equippedRank < DB.items.items[theItemID].baseStats.haste + DB.items.items[theItemID].bonusPerRank.haste * itemRank)
                                         showUp = true;
-                                    if (DB.items.items[tempID].baseStats.skillHaste + DB.items.items[tempID].bonusPerRank.skillHaste * tempRank > DB.items.items[theItemID].baseStats.skillHaste + DB.items.items[theItemID].bonusPerRank.skillHaste * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.skillHaste + DB.items.items[equippedID].bonusPerRank.skillHaste * equippedRank > DB.items.items[theItemID].baseStats.skillHaste + DB.items.items[theItemID].bonusPerRank.skillHaste * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.skillHaste + DB.items.items[tempID].bonusPerRank.skillHaste * tempRank < DB.items.items[theItemID].baseStats.skillHaste + DB.items.items[theItemID].bonusPerRank.skillHaste * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.skillHaste + DB.items.items[equippedID].bonusPerRank.skillHaste * equippedRank < DB.items.items[theItemID].baseStats.skillHaste + DB.items.items[theItemID].bonusPerRank.skillHaste * itemRank)
                                         showUp = true;
-                                    if (DB.items.items[tempID].baseStats.regen + DB.items.items[tempID].bonusPerRank.regen * tempRank > DB.items.items[theItemID].baseStats.regen + DB.items.items[theItemID].bonusPerRank.regen * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.regen + DB.items.items[equippedID].bonusPerRank.regen * equippedRank > DB.items.items[theItemID].baseStats.regen + DB.items.items[theItemID].bonusPerRank.regen * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.regen + DB.items.items[tempID].bonusPerRank.regen * tempRank < DB.items.items[theItemID].baseStats.regen + DB.items.items[theItemID].bonusPerRank.regen * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.regen + DB.items.items[equippedID].bonusPerRank.regen * equippedRank < DB.items.items[theItemID].baseStats.regen + DB.items.items[theItemID].bonusPerRank.regen * itemRank)
                                         showUp = true;
-                                    if (DB.items.items[tempID].baseStats.bonusHealing + DB.items.items[tempID].bonusPerRank.bonusHealing * tempRank > DB.items.items[theItemID].baseStats.bonusHealing + DB.items.items[theItemID].bonusPerRank.bonusHealing * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.bonusHealing + DB.items.items[equippedID].bonusPerRank.bonusHealing * equippedRank > DB.items.items[theItemID].baseStats.bonusHealing + DB.items.items[theItemID].bonusPerRank.bonusHealing * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.bonusHealing + DB.items.items[tempID].bonusPerRank.bonusHealing * tempRank < DB.items.items[theItemID].baseStats.bonusHealing + DB.items.items[theItemID].bonusPerRank.bonusHealing * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.bonusHealing + DB.items.items[equippedID].bonusPerRank.bonusHealing * equippedRank < DB.items.items[theItemID].baseStats.bonusHealing + DB.items.items[theItemID].bonusPerRank.bonusHealing * itemRank)
                                         showUp = true;
-                                    if (DB.items.items[tempID].baseStats.noCooldownChance + DB.items.items[tempID].bonusPerRank.noCooldownChance * tempRank > DB.items.items[theItemID].baseStats.noCooldownChance + DB.items.items[theItemID].bonusPerRank.noCooldownChance * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.noCooldownChance + DB.items.items[equippedID].bonusPerRank.noCooldownChance * equippedRank > DB.items.items[theItemID].baseStats.noCooldownChance + DB.items.items[theItemID].bonusPerRank.noCooldownChance * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.noCooldownChance + DB.items.items[tempID].bonusPerRank.noCooldownChance * tempRank < DB.items.items[theItemID].baseStats.noCooldownChance + DB.items.items[theItemID].bonusPerRank.noCooldownChance * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.noCooldownChance + DB.items.items[equippedID].bonusPerRank.noCooldownChance * equippedRank < DB.items.items[theItemID].baseStats.noCooldownChance + DB.items.items[theItemID].bonusPerRank.noCooldownChance * itemRank)
                                         showUp = true;
-                                    if (DB.items.items[tempID].baseStats.lifeDrain + DB.items.items[tempID].bonusPerRank.lifeDrain * tempRank > DB.items.items[theItemID].baseStats.lifeDrain + DB.items.items[theItemID].bonusPerRank.lifeDrain * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.lifeDrain + DB.items.items[equippedID].bonusPerRank.lifeDrain * equippedRank > DB.items.items[theItemID].baseStats.lifeDrain + DB.items.items[theItemID].bonusPerRank.lifeDrain * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.lifeDrain + DB.items.items[tempID].bonusPerRank.lifeDrain * tempRank < DB.items.items[theItemID].baseStats.lifeDrain + DB.items.items[theItemID].bonusPerRank.lifeDrain * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.lifeDrain + DB.items.items[equippedID].bonusPerRank.lifeDrain * equippedRank < DB.items.items[theItemID].baseStats.lifeDrain + DB.items.items[theItemID].bonusPerRank.lifeDrain * itemRank)
                                         showUp = true;
-                                    if (DB.items.items[tempID].baseStats.moveSpeed + DB.items.items[tempID].bonusPerRank.moveSpeed * tempRank > DB.items.items[theItemID].baseStats.moveSpeed + DB.items.items[theItemID].bonusPerRank.moveSpeed * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.moveSpeed + DB.items.items[equippedID].bonusPerRank.moveSpeed * equippedRank > DB.items.items[theItemID].baseStats.moveSpeed + DB.items.items[theItemID].bonusPerRank.moveSpeed * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.moveSpeed + DB.items.items[tempID].bonusPerRank.moveSpeed * tempRank < DB.items.items[theItemID].baseStats.moveSpeed + DB.items.items[theItemID].bonusPerRank.moveSpeed * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.moveSpeed + DB.items.items[equippedID].bonusPerRank.moveSpeed * equippedRank < DB.items.items[theItemID].baseStats.moveSpeed + DB.items.items[theItemID].bonusPerRank.moveSpeed * itemRank)
                                         showUp = true;
-                                    if (DB.items.items[tempID].baseStats.bonusXP + DB.items.items[tempID].bonusPerRank.bonusXP * tempRank > DB.items.items[theItemID].baseStats.bonusXP + DB.items.items[theItemID].bonusPerRank.bonusXP * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.bonusXP + DB.items.items[equippedID].bonusPerRank.bonusXP * equippedRank > DB.items.items[theItemID].baseStats.bonusXP + DB.items.items[theItemID].bonusPerRank.bonusXP * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.bonusXP + DB.items.items[tempID].bonusPerRank.bonusXP * tempRank < DB.items.items[theItemID].baseStats.bonusXP + DB.items.items[theItemID].bonusPerRank.bonusXP * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.bonusXP + DB.items.items[equippedID].bonusPerRank.bonusXP * equippedRank < DB.items.items[theItemID].baseStats.bonusXP + DB.items.items[theItemID].bonusPerRank.bonusXP * itemRank)
                                         showUp = true;
-                                    if (DB.items.items[tempID].baseStats.bonusGold + DB.items.items[tempID].bonusPerRank.bonusGold * tempRank > DB.items.items[theItemID].baseStats.bonusGold + DB.items.items[theItemID].bonusPerRank.bonusGold * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.bonusGold + DB.items.items[equippedID].bonusPerRank.bonusGold * equippedRank > DB.items.items[theItemID].baseStats.bonusGold + DB.items.items[theItemID].bonusPerRank.bonusGold * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.bonusGold + DB.items.items[tempID].bonusPerRank.bonusGold * tempRank < DB.items.items[theItemID].baseStats.bonusGold + DB.items.items[theItemID].bonusPerRank.bonusGold * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.bonusGold + DB.items.items[equippedID].bonusPerRank.bonusGold * equippedRank < DB.items.items[theItemID].baseStats.bonusGold + DB.items.items[theItemID].bonusPerRank.bonusGold * itemRank)
                                         showUp = true;
-                                    if (DB.items.items[tempID].baseStats.maxHealth + DB.items.items[tempID].bonusPerRank.maxHealth * tempRank > DB.items.items[theItemID].baseStats.maxHealth + DB.items.items[theItemID].bonusPerRank.maxHealth * itemRank)
+                                    if (DB.items.items[equippedID].baseStats.maxHealth + DB.items.items[equippedID].bonusPerRank.maxHealth * equippedRank > DB.items.items[theItemID].baseStats.maxHealth + DB.items.items[theItemID].bonusPerRank.maxHealth * itemRank)
                                         showDown = true;
-                                    else if (DB.items.items[tempID].baseStats.maxHealth + DB.items.items[tempID].bonusPerRank.maxHealth * tempRank < DB.items.items[theItemID].baseStats.maxHealth + DB.items.items[theItemID].bonusPerRank.maxHealth * itemRank)
+                                    else if (DB.items.items[equippedID].baseStats.maxHealth + DB.items.items[equippedID].bonusPerRank.maxHealth * equippedRank < DB.items.items[theItemID].baseStats.maxHealth + DB.items.items[theItemID].bonusPerRank.maxHealth * itemRank)
                                         showUp = true;
                                 }
                             }
@@ -496,114 +496,114 @@ public partial class MainMenu : Photon.MonoBehaviour {
     {
         // The opening bracket doubles as the "nothing written yet" marker: a slash is added only
         // once text follows it.
-        string theString = "(";
-        StatPack tempPack = new StatPack();
-        tempPack.weaponPower = DB.items.items[theItemID].baseStats.weaponPower + DB.items.items[theItemID].bonusPerRank.weaponPower * itemRank;
-        tempPack.abilityPower = DB.items.items[theItemID].baseStats.abilityPower + DB.items.items[theItemID].bonusPerRank.abilityPower * itemRank;
-        tempPack.armor = DB.items.items[theItemID].baseStats.armor + DB.items.items[theItemID].bonusPerRank.armor * itemRank;
-        tempPack.deflection = DB.items.items[theItemID].baseStats.deflection + DB.items.items[theItemID].bonusPerRank.deflection * itemRank;
-        tempPack.critChance = DB.items.items[theItemID].baseStats.critChance + DB.items.items[theItemID].bonusPerRank.critChance * itemRank;
-        tempPack.critPower = DB.items.items[theItemID].baseStats.critPower + DB.items.items[theItemID].bonusPerRank.critPower * itemRank;
-        tempPack.haste = DB.items.items[theItemID].baseStats.haste + DB.items.items[theItemID].bonusPerRank.haste * itemRank;
-        tempPack.skillHaste = DB.items.items[theItemID].baseStats.skillHaste + DB.items.items[theItemID].bonusPerRank.skillHaste * itemRank;
-        tempPack.regen = DB.items.items[theItemID].baseStats.regen + DB.items.items[theItemID].bonusPerRank.regen * itemRank;
-        tempPack.bonusHealing = DB.items.items[theItemID].baseStats.bonusHealing + DB.items.items[theItemID].bonusPerRank.bonusHealing * itemRank;
-        tempPack.bonusXP = DB.items.items[theItemID].baseStats.bonusXP + DB.items.items[theItemID].bonusPerRank.bonusXP * itemRank;
-        tempPack.bonusGold = DB.items.items[theItemID].baseStats.bonusGold + DB.items.items[theItemID].bonusPerRank.bonusGold * itemRank;
-        tempPack.moveSpeed = DB.items.items[theItemID].baseStats.moveSpeed + DB.items.items[theItemID].bonusPerRank.moveSpeed * itemRank;
-        tempPack.lifeDrain = DB.items.items[theItemID].baseStats.lifeDrain + DB.items.items[theItemID].bonusPerRank.lifeDrain * itemRank;
-        tempPack.maxHealth = DB.items.items[theItemID].baseStats.maxHealth + DB.items.items[theItemID].bonusPerRank.maxHealth * itemRank;
-        tempPack.noCooldownChance = DB.items.items[theItemID].baseStats.noCooldownChance + DB.items.items[theItemID].bonusPerRank.noCooldownChance * itemRank;
+        string details = "(";
+        StatPack rankedStats = new StatPack();
+        rankedStats.weaponPower = DB.items.items[theItemID].baseStats.weaponPower + DB.items.items[theItemID].bonusPerRank.weaponPower * itemRank;
+        rankedStats.abilityPower = DB.items.items[theItemID].baseStats.abilityPower + DB.items.items[theItemID].bonusPerRank.abilityPower * itemRank;
+        rankedStats.armor = DB.items.items[theItemID].baseStats.armor + DB.items.items[theItemID].bonusPerRank.armor * itemRank;
+        rankedStats.deflection = DB.items.items[theItemID].baseStats.deflection + DB.items.items[theItemID].bonusPerRank.deflection * itemRank;
+        rankedStats.critChance = DB.items.items[theItemID].baseStats.critChance + DB.items.items[theItemID].bonusPerRank.critChance * itemRank;
+        rankedStats.critPower = DB.items.items[theItemID].baseStats.critPower + DB.items.items[theItemID].bonusPerRank.critPower * itemRank;
+        rankedStats.haste = DB.items.items[theItemID].baseStats.haste + DB.items.items[theItemID].bonusPerRank.haste * itemRank;
+        rankedStats.skillHaste = DB.items.items[theItemID].baseStats.skillHaste + DB.items.items[theItemID].bonusPerRank.skillHaste * itemRank;
+        rankedStats.regen = DB.items.items[theItemID].baseStats.regen + DB.items.items[theItemID].bonusPerRank.regen * itemRank;
+        rankedStats.bonusHealing = DB.items.items[theItemID].baseStats.bonusHealing + DB.items.items[theItemID].bonusPerRank.bonusHealing * itemRank;
+        rankedStats.bonusXP = DB.items.items[theItemID].baseStats.bonusXP + DB.items.items[theItemID].bonusPerRank.bonusXP * itemRank;
+        rankedStats.bonusGold = DB.items.items[theItemID].baseStats.bonusGold + DB.items.items[theItemID].bonusPerRank.bonusGold * itemRank;
+        rankedStats.moveSpeed = DB.items.items[theItemID].baseStats.moveSpeed + DB.items.items[theItemID].bonusPerRank.moveSpeed * itemRank;
+        rankedStats.lifeDrain = DB.items.items[theItemID].baseStats.lifeDrain + DB.items.items[theItemID].bonusPerRank.lifeDrain * itemRank;
+        rankedStats.maxHealth = DB.items.items[theItemID].baseStats.maxHealth + DB.items.items[theItemID].bonusPerRank.maxHealth * itemRank;
+        rankedStats.noCooldownChance = DB.items.items[theItemID].baseStats.noCooldownChance + DB.items.items[theItemID].bonusPerRank.noCooldownChance * itemRank;
 
         // Fractional stats are multiplied by 100 to show as percents. For example, a bonusGold
         // base of 0.1 plus 0.05 per rank at rank 2 gives 0.2, which is passed to roundStat as 20.
-        if (tempPack.bonusGold > 0)
+        if (rankedStats.bonusGold > 0)
         {
-            if (theString != "(") theString += "/";
-            theString += "+" + roundStat(tempPack.bonusGold * 100, false) + "% Wealth";
+            if (details != "(") details += "/";
+            details += "+" + roundStat(rankedStats.bonusGold * 100, false) + "% Wealth";
         }
-        if (tempPack.bonusXP > 0)
+        if (rankedStats.bonusXP > 0)
         {
-            if (theString != "(") theString += "/";
-            theString += "+" + roundStat(tempPack.bonusXP * 100, false) + "% Knowledge";
+            if (details != "(") details += "/";
+            details += "+" + roundStat(rankedStats.bonusXP * 100, false) + "% Knowledge";
         }
-        if (tempPack.moveSpeed > 0)
+        if (rankedStats.moveSpeed > 0)
         {
-            if (theString != "(") theString += "/";
-            theString += "+" + roundStat(tempPack.moveSpeed * 100, false) + "% Move Speed";
+            if (details != "(") details += "/";
+            details += "+" + roundStat(rankedStats.moveSpeed * 100, false) + "% Move Speed";
         }
-        if (tempPack.lifeDrain > 0)
+        if (rankedStats.lifeDrain > 0)
         {
-            if (theString != "(") theString += "/";
-            theString += "+" + roundStat(tempPack.lifeDrain * 100, false) + "% Life Drain";
+            if (details != "(") details += "/";
+            details += "+" + roundStat(rankedStats.lifeDrain * 100, false) + "% Life Drain";
         }
-        if (tempPack.noCooldownChance > 0)
+        if (rankedStats.noCooldownChance > 0)
         {
-            if (theString != "(") theString += "/";
+            if (details != "(") details += "/";
             // Rewind, crit chance and deflection are passed to roundStat without scaling, unlike
             // the other percent stats.
-            theString += "+" + roundStat(tempPack.noCooldownChance, false) + "% Rewind";
+            details += "+" + roundStat(rankedStats.noCooldownChance, false) + "% Rewind";
         }
-        if (tempPack.bonusHealing > 0)
+        if (rankedStats.bonusHealing > 0)
         {
-            if (theString != "(") theString += "/";
-            theString += "+" + roundStat(tempPack.bonusHealing * 100, false) + "% Healing";
+            if (details != "(") details += "/";
+            details += "+" + roundStat(rankedStats.bonusHealing * 100, false) + "% Healing";
         }
-        if (tempPack.regen > 0)
+        if (rankedStats.regen > 0)
         {
-            if (theString != "(") theString += "/";
+            if (details != "(") details += "/";
             // Regen, health, armor and power are flat amounts, so they pass true to roundStat and
             // carry no percent sign.
-            theString += "+" + roundStat(tempPack.regen, true) + " Regen";
+            details += "+" + roundStat(rankedStats.regen, true) + " Regen";
         }
-        if (tempPack.abilityPower > 0)
+        if (rankedStats.abilityPower > 0)
         {
-            if (theString != "(") theString += "/";
-            theString += "+" + roundStat(tempPack.abilityPower * 100, false) + "% Skill Power";
+            if (details != "(") details += "/";
+            details += "+" + roundStat(rankedStats.abilityPower * 100, false) + "% Skill Power";
         }
-        if (tempPack.skillHaste > 0)
+        if (rankedStats.skillHaste > 0)
         {
-            if (theString != "(") theString += "/";
-            theString += "+" + roundStat(tempPack.skillHaste * 100, false) + "% Skill Haste";
+            if (details != "(") details += "/";
+            details += "+" + roundStat(rankedStats.skillHaste * 100, false) + "% Skill Haste";
         }
-        if (tempPack.haste > 0)
+        if (rankedStats.haste > 0)
         {
-            if (theString != "(") theString += "/";
-            theString += "+" + roundStat(tempPack.haste * 100, false) + "% Haste";
+            if (details != "(") details += "/";
+            details += "+" + roundStat(rankedStats.haste * 100, false) + "% Haste";
         }
-        if (tempPack.critPower > 0)
+        if (rankedStats.critPower > 0)
         {
-            if (theString != "(") theString += "/";
-            theString += "+" + roundStat(tempPack.critPower * 100, false) + "% Crit Power";
+            if (details != "(") details += "/";
+            details += "+" + roundStat(rankedStats.critPower * 100, false) + "% Crit Power";
         }
-        if (tempPack.critChance > 0)
+        if (rankedStats.critChance > 0)
         {
-            if (theString != "(") theString += "/";
-            theString += "+" + roundStat(tempPack.critChance, false) + "% Crit";
+            if (details != "(") details += "/";
+            details += "+" + roundStat(rankedStats.critChance, false) + "% Crit";
         }
-        if (tempPack.deflection > 0)
+        if (rankedStats.deflection > 0)
         {
-            if (theString != "(") theString += "/";
-            theString += "+" + roundStat(tempPack.deflection, false) + "% Deflection";
+            if (details != "(") details += "/";
+            details += "+" + roundStat(rankedStats.deflection, false) + "% Deflection";
         }
-        if (tempPack.maxHealth > 0)
+        if (rankedStats.maxHealth > 0)
         {
-            if (theString != "(") theString += "/";
-            theString += "+" + roundStat(tempPack.maxHealth, true) + " Health";
+            if (details != "(") details += "/";
+            details += "+" + roundStat(rankedStats.maxHealth, true) + " Health";
         }
-        if (tempPack.armor > 0)
+        if (rankedStats.armor > 0)
         {
-            if (theString != "(") theString += "/";
-            theString += "+" + roundStat(tempPack.armor, true) + " Armor";
+            if (details != "(") details += "/";
+            details += "+" + roundStat(rankedStats.armor, true) + " Armor";
         }
-        if (tempPack.weaponPower > 0)
+        if (rankedStats.weaponPower > 0)
         {
-            if (theString != "(") theString += "/";
-            theString += "+" + roundStat(tempPack.weaponPower, true) + " Power";
+            if (details != "(") details += "/";
+            details += "+" + roundStat(rankedStats.weaponPower, true) + " Power";
         }
 
         // The list order here is fixed and does not match the icon order in updateDescription.
-        theString += ")";
-        return theString;
+        details += ")";
+        return details;
     }
 }
