@@ -598,7 +598,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 				}
 				
 				itemSelectGlow.position = new Vector3(-100, 0, 0);
-				updateDescription(999, 0, -1);
+				updateDescription((int)itemID.empty, 0, -1);
 				
 				selectHero(-1);
 				

@@ -203,7 +203,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							}
 
 							itemSelectGlow.position = new Vector3(-100, 0, 0);
-							updateDescription(999,0,-1);
+							updateDescription((int)itemID.empty,0,-1);
 							selectHero(-1);
 							
 							menuState = "main";
@@ -249,7 +249,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							menuState = "equip";
 							selectHero(0);
 							deadenInput = 0.5f;
-							updateDescription(999,0,-1);
+							updateDescription((int)itemID.empty,0,-1);
 							mainButtonFlashers[1].color = new Color(1, 1, 1, 1);
 							subMenuLights[0].enabled = true;
 							subMenuLights[1].enabled = false;
@@ -310,7 +310,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							subMenuLights[3].enabled = false;
 							PlaySound(0);
 							itemSelectGlow.position = new Vector3(-100, 0, 0);
-							updateDescription(999,0,-1);
+							updateDescription((int)itemID.empty,0,-1);
 							UISliders[4].show = true;
 							UISliders[5].show = true;
 							UISliders[6].show = true;
@@ -343,7 +343,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							menuState = "talents";
 							PlaySound(0);
 							itemSelectGlow.position = new Vector3(-100, 0, 0);
-							updateDescription(999,0,-1);
+							updateDescription((int)itemID.empty,0,-1);
 							subMenuLights[0].enabled = false;
 							subMenuLights[1].enabled = true;
 							subMenuLights[2].enabled = false;
@@ -389,7 +389,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							subMenuLights[3].enabled = false;
 							updateInventory();
 							itemSelectGlow.position = new Vector3(-100, 0, 0);
-							updateDescription(999,0,-1);
+							updateDescription((int)itemID.empty,0,-1);
 							UISliders[5].show = false;
 							UISliders[6].show = false;
 							UISliders[13].show = false;
@@ -420,7 +420,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							menuState = "enchant";
 							PlaySound(0);
 							itemSelectGlow.position = new Vector3(-100, 0, 0);
-							updateDescription(999,0,-1);
+							updateDescription((int)itemID.empty,0,-1);
 							subMenuLights[0].enabled = false;
 							subMenuLights[1].enabled = false;
 							subMenuLights[2].enabled = false;
@@ -703,7 +703,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							// Hiding the select, remove and hire buttons while swiping stops them
 							// acting on a hero that is no longer centred.
 							draggingParty = 1;
-							updateDescription(999,0,-1);
+							updateDescription((int)itemID.empty,0,-1);
 							UISliders[23].show = false;
 							UISliders[24].show = false;
 							UISliders[25].show = false;
@@ -1315,7 +1315,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 						
 						PlaySound(3);
 						DB.gold += cachedGoldAmount;
-						updateDescription(999,0,-1);
+						updateDescription((int)itemID.empty,0,-1);
 					}
 
 					//check all icons

@@ -62,7 +62,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 		upgradeParticle.Play();
 		selectedPassive = -1;
 		itemSelectGlow.position = new Vector3(-100, 0, 0);
-		updateDescription(999, 0, -1);
+		updateDescription((int)itemID.empty, 0, -1);
 		descriptionTitle.text = "Talent Learned!";
 		learnTalentFlash.color = new Color(1f, 1f, 1f, 1f);
 		updateStats(DB.compileStats(DB.activeParty[selectedHeroSlot]), false);
@@ -87,7 +87,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 
 		selectedPassive = -1;
 		itemSelectGlow.position = new Vector3(-100, 0, 0);
-		updateDescription(999, 0, -1);
+		updateDescription((int)itemID.empty, 0, -1);
 
 		descriptionTitle.text = "Talent Forgotten";
 		descriptionBody.text = "";
