@@ -815,13 +815,13 @@ public partial class MainMenu : Photon.MonoBehaviour
 								{
 									dragMode = true;
 									updateDescription((int) grabbedItemID,grabbedItemRank,grabbedItemReturnPrice);
-									string tempString = DB.items.items[(int) grabbedItemID].icon;
+									string iconName = DB.items.items[(int) grabbedItemID].icon;
 									// An item with no icon name falls back to the "sword1" sprite.
-									if (tempString == string.Empty)
+									if (iconName == string.Empty)
 									{
-										tempString = "sword1";
+										iconName = "sword1";
 									}
-									draggedIconRend.sprite = (Sprite) Resources.Load<Sprite>("ItemIcons/"+tempString);
+									draggedIconRend.sprite = Resources.Load<Sprite>("ItemIcons/"+iconName);
 									
 									gearSlotHints();
 									
@@ -938,10 +938,10 @@ public partial class MainMenu : Photon.MonoBehaviour
 					bool fightTouchedBattle = false;
 					if (Physics.Raycast(ray, out hit, 25, questMask))
 					{
-						QuestPin fulHit = hit.transform.parent.parent.gameObject.GetComponent<QuestPin>();
+						QuestPin tappedPin = hit.transform.parent.parent.gameObject.GetComponent<QuestPin>();
 						// A fight starts only when the pin tapped is the one already locked on. A
 						// first tap on a pin selects it, and a second tap fights.
-						if (fulHit == closestPin)
+						if (tappedPin == closestPin)
 						{
 							fightTouchedBattle = true;
 							
@@ -1027,9 +1027,9 @@ public partial class MainMenu : Photon.MonoBehaviour
 				
 				// The slider X is rounded to the nearest card, and its negation is the hero index.
 				// For example, X = -4.4 rounds to -2, which selects hero 2.
-				float whichHero = partySlider.localPosition.x / 2.3f;
-				whichHero = Mathf.Round(whichHero);
-				highlightedHero = -(int) whichHero;
+				float nearestCard = partySlider.localPosition.x / 2.3f;
+				nearestCard = Mathf.Round(nearestCard);
+				highlightedHero = -(int) nearestCard;
 				// An index past the last hero wraps back to the first.
 				if (highlightedHero >= DB.heroes.heroes.Length)
 				{
@@ -1038,8 +1038,8 @@ public partial class MainMenu : Photon.MonoBehaviour
 				updateHeroDescription(highlightedHero);
 				// The rounded card index is turned back into a position. The slider then eases to
 				// a whole card instead of stopping between two.
-				whichHero *= 2.3f;
-				partySliderSnapPosition = new Vector3(whichHero, partySlider.localPosition.y, partySlider.localPosition.z);
+				nearestCard *= 2.3f;
+				partySliderSnapPosition = new Vector3(nearestCard, partySlider.localPosition.y, partySlider.localPosition.z);
 			}
 			
 			//party selection cycles
@@ -1166,9 +1166,9 @@ public partial class MainMenu : Photon.MonoBehaviour
 										// decrement must follow right after, or the hero keeps a
 										// free rank.
 										DB.heroes.heroes[currentHero].equipment[i].rank ++;
-										StatPack tempStats = DB.compileStats(DB.activeParty[selectedHeroSlot]);
+										StatPack upgradedStats = DB.compileStats(DB.activeParty[selectedHeroSlot]);
 										DB.heroes.heroes[currentHero].equipment[i].rank --;
-										updateStats(tempStats,true);
+										updateStats(upgradedStats,true);
 									}
 									//just reset the preview stats settings
 									else if (menuState == "enchant" && (DB.heroes.heroes[currentHero].equipment[i].id == itemID.empty))
@@ -1273,13 +1273,13 @@ public partial class MainMenu : Photon.MonoBehaviour
 					//if dropping an inventory item on the merchant, sell it
 					if (grabbedInv > -1 && Physics.Raycast(ray, out hit, 10, merchantMask))
 					{
-						int cachedGoldAmount = calculatePrice((int) grabbedItemID,grabbedItemRank,true);
+						int sellPrice = calculatePrice((int) grabbedItemID,grabbedItemRank,true);
 						// A return price of -1 means the item has no refund value, so it sells at
 						// the calculated price. Any other value is what was paid for it, so
 						// selling it back refunds exactly that amount.
 						if (grabbedItemReturnPrice > -1)
 						{
-							cachedGoldAmount = grabbedItemReturnPrice;
+							sellPrice = grabbedItemReturnPrice;
 						}
 						
 						//find empty slot in merchant inventory
@@ -1308,13 +1308,13 @@ public partial class MainMenu : Photon.MonoBehaviour
 							}
 							else
 							{
-								DB.merchant[destinationMerchant].returnPrice = cachedGoldAmount;
+								DB.merchant[destinationMerchant].returnPrice = sellPrice;
 							}
 						}
 						
 						
 						PlaySound(3);
-						DB.gold += cachedGoldAmount;
+						DB.gold += sellPrice;
 						updateDescription((int)itemID.empty,0,-1);
 					}
 
