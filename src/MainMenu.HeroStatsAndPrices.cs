@@ -107,10 +107,10 @@ public partial class MainMenu : Photon.MonoBehaviour {
 		mostRecentDescription = -1;
 		descriptionTitle.color = new Color (.324f, .261f, .152f);
 		enchantLevelText.text = string.Empty;
-		int heroID = (int)DB.activeParty [selectedHeroSlot];
+		int whichHero = (int)DB.activeParty [selectedHeroSlot];
 		if (activeSkill) {
 			// active skills
-			if (DB.heroes.heroes [heroID].talentPoints == 0 && skillSlot == 2) {
+			if (DB.heroes.heroes [whichHero].talentPoints == 0 && skillSlot == 2) {
 				// locked thingy
 				descriptionTitle.text = "???";
 				descriptionBody.text = string.Empty;
@@ -118,18 +118,18 @@ public partial class MainMenu : Photon.MonoBehaviour {
 				descriptionBodyTarget = "This ability cannot be learned yet.  Learn the previous skill in order to unlock.";
 			} else {
 				// unlocked
-				descriptionTitle.text = DB.heroes.heroes [heroID].coreSkills [skillSlot].name;
+				descriptionTitle.text = DB.heroes.heroes [whichHero].coreSkills [skillSlot].name;
 				descriptionBody.text = string.Empty;
 				descriptionBodyHead = 0;
-				descriptionBodyTarget = DB.heroes.heroes [heroID].coreSkills [skillSlot].description;
+				descriptionBodyTarget = DB.heroes.heroes [whichHero].coreSkills [skillSlot].description;
 				descriptionIcons [0].enabled = true;
 				descriptionIcons [0].sprite = statDefinitions [16].mySprite;
-				cooldownDisplay.text = DB.heroes.heroes [heroID].coreSkills [skillSlot].cooldown.ToString ();
+				cooldownDisplay.text = DB.heroes.heroes [whichHero].coreSkills [skillSlot].cooldown.ToString ();
 			}
 			// Only the next locked active can be bought: slot 1 at 0 talent points, slot 2 at 1.
-			if (DB.heroes.heroes [heroID].talentPoints == 0 && skillSlot == 1 || DB.heroes.heroes [heroID].talentPoints == 1 && skillSlot == 2) {
+			if (DB.heroes.heroes [whichHero].talentPoints == 0 && skillSlot == 1 || DB.heroes.heroes [whichHero].talentPoints == 1 && skillSlot == 2) {
 				UISliders [19].show = true;
-				int finalPrice = calculateSkillPrice (heroID);
+				int finalPrice = calculateSkillPrice (whichHero);
 				skillPriceText.text = finalPrice.ToString ();
 				if (finalPrice > DB.skillPoints) {
 					skillPriceText.color = new Color (1, .2f, .2f);
@@ -141,14 +141,14 @@ public partial class MainMenu : Photon.MonoBehaviour {
 			}
 		} else {
 			// passive skills
-			descriptionTitle.text = DB.heroes.heroes [heroID].talents [skillSlot].name;
+			descriptionTitle.text = DB.heroes.heroes [whichHero].talents [skillSlot].name;
 			descriptionBody.text = string.Empty;
 			descriptionBodyHead = 0;
-			descriptionBodyTarget = DB.heroes.heroes [heroID].talents [skillSlot].description;
-			if (!DB.heroes.heroes [heroID].talents [skillSlot].active) {
+			descriptionBodyTarget = DB.heroes.heroes [whichHero].talents [skillSlot].description;
+			if (!DB.heroes.heroes [whichHero].talents [skillSlot].active) {
 				// not learned
 				UISliders [19].show = true;
-				int finalPrice = calculateSkillPrice (heroID);
+				int finalPrice = calculateSkillPrice (whichHero);
 				skillPriceText.text = finalPrice.ToString ();
 				if (finalPrice > DB.skillPoints) {
 					skillPriceText.color = new Color (1, .2f, .2f);
@@ -182,10 +182,10 @@ public partial class MainMenu : Photon.MonoBehaviour {
 			while (internalTimer <= 0 && descriptionBodyHead < descriptionBodyTarget.Length) {
 				internalTimer++;
 				// At a space, the following word is appended on trial to measure the rendered
-				// width. The text is then rolled back to tempString and either the space or a line
+				// width. The text is then rolled back to textBeforeWord and either the space or a line
 				// break is kept.
 				if (descriptionBodyTarget [descriptionBodyHead].ToString () == " ") {
-					string tempString = descriptionBody.text;
+					string textBeforeWord = descriptionBody.text;
 					descriptionBody.text = descriptionBody.text + descriptionBodyTarget [descriptionBodyHead];
 					for (int i = descriptionBodyHead + 1; i < descriptionBodyTarget.Length; i++) {
 						if (descriptionBodyTarget [i].ToString () == " ") {
@@ -196,14 +196,14 @@ public partial class MainMenu : Photon.MonoBehaviour {
 					}
 					if (descriptionBodyRend.bounds.size.x > descriptionMaxWidth) {
 						// wordwrap
-						descriptionBody.text = tempString + "\n";
+						descriptionBody.text = textBeforeWord + "\n";
 						descriptionBodyHead++;
 						// The trinket details get a matching leading newline for each wrap in the
 						// body, so both fields keep the same number of lines.
 						trinketDetailsTarget = "\n" + trinketDetailsTarget;
 					} else {
 						// write next letter
-						descriptionBody.text = tempString + descriptionBodyTarget [descriptionBodyHead];
+						descriptionBody.text = textBeforeWord + descriptionBodyTarget [descriptionBodyHead];
 						descriptionBodyHead++;
 					}
 				} else {
@@ -557,17 +557,17 @@ public partial class MainMenu : Photon.MonoBehaviour {
 		}
 	}
 	
-	private void statColoring (int nextSlot, bool compare, float stat1, float stat2) {
+	private void statColoring (int nextSlot, bool compare, float newValue, float baselineValue) {
 		// An equal value or no comparison gives plain white text; a gain gives glow 0, a loss
 		// gives amber text with glow 1.
-		if (!compare || (compare && stat1 == stat2)) {
+		if (!compare || (compare && newValue == baselineValue)) {
 			statSlots [nextSlot].myText.color = new Color (1, 1, 1);
 			statSlots [nextSlot].underGlowActive = false;
-		} else if (compare && stat1 > stat2) {
+		} else if (compare && newValue > baselineValue) {
 			statSlots [nextSlot].myText.color = new Color (1, 1, 1);
 			statSlots [nextSlot].underGlowActive = true;
 			statSlots [nextSlot].underGlow.sprite = underGlowSprites [0];
-		} else if (compare && stat1 < stat2) {
+		} else if (compare && newValue < baselineValue) {
 			statSlots [nextSlot].myText.color = new Color (1, .76f, 0);
 			statSlots [nextSlot].underGlowActive = true;
 			statSlots [nextSlot].underGlow.sprite = underGlowSprites [1];
@@ -650,11 +650,11 @@ public partial class MainMenu : Photon.MonoBehaviour {
 			upgradeParticleTran.position = inventoryIcons [selectedBagSlot].transform.position + new Vector3 (0, 0, -1);
 			upgradeParticle.Play ();
 		} else if (selectedGearSlot > -1) {
-			int heroID = (int)DB.activeParty [selectedHeroSlot];
-			id = DB.heroes.heroes [heroID].equipment [selectedGearSlot].id;
-			currentRank = DB.heroes.heroes [heroID].equipment [selectedGearSlot].rank;
+			int whichHero = (int)DB.activeParty [selectedHeroSlot];
+			id = DB.heroes.heroes [whichHero].equipment [selectedGearSlot].id;
+			currentRank = DB.heroes.heroes [whichHero].equipment [selectedGearSlot].rank;
 			DB.crystals -= calculateUpgradePrice ((int)id, currentRank);
-			DB.heroes.heroes [heroID].equipment [selectedGearSlot].rank++;
+			DB.heroes.heroes [whichHero].equipment [selectedGearSlot].rank++;
 			// Compare is false, so the new stats are shown without better/worse glows.
 			updateStats (DB.compileStats (DB.activeParty [selectedHeroSlot]), false);
 			updateGear ();
