@@ -587,15 +587,15 @@ public partial class MainMenu : Photon.MonoBehaviour {
 			if (whatRank > 7) {
 				// The cast to int truncates, so fractional prices round down, including the
 				// quarter-price sell value.
-				finalPrice = (int)((float)finalPrice * multi * (1f + 0.3f * (whatRank - 7)));
+				finalPrice = (int)(finalPrice * multi * (1f + 0.3f * (whatRank - 7)));
 			} else {
-				finalPrice = (int)((float)finalPrice * multi);
+				finalPrice = (int)(finalPrice * multi);
 			}
 		} else {
 			// Non-trinkets use their item tier (1-based, so tier 1 reads priceTiers[0]) and add
 			// 30% per rank, e.g. rank 2 costs the tier price * 1.6. A tier of 0 would index -1.
 			finalPrice = DB.items.priceTiers [DB.items.items [whichItem].tier - 1];
-			finalPrice = (int)((float)finalPrice * multi * (1f + 0.3f * whatRank));
+			finalPrice = (int)(finalPrice * multi * (1f + 0.3f * whatRank));
 		}
 		return finalPrice;
 	}

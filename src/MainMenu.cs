@@ -302,9 +302,9 @@ public partial class MainMenu : Photon.MonoBehaviour {
 		currencyReadouts[0].text = DB.gold.ToString();
 		currencyReadouts[1].text = DB.crystals.ToString();
 		currencyReadouts[2].text = DB.skillPoints.ToString();
-		displayedGold = (float)DB.gold;
-		displayedCrystals = (float)DB.crystals;
-		displayedSkills = (float)DB.skillPoints;
+		displayedGold = DB.gold;
+		displayedCrystals = DB.crystals;
+		displayedSkills = DB.skillPoints;
 
 		// When the aspect ratio is wider than 1.6, such as 16:9 at 1.78, there is room for the top
 		// currency bar to stay visible all the time.
