@@ -73,7 +73,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 		int whichHero = (int)DB.activeParty[selectedHeroSlot];
 		PlaySound(5);
 		DB.heroes.heroes[whichHero].talentPoints--;
-		// The refund is computed only after the decrement above. Moving it above line 76 would
+		// The refund is computed only after the decrement above. Computing it earlier would
 		// price the refund at a different talentPoints count from the one learnTalent used.
 		int talentRefund = calculateSkillPrice(whichHero);
 		DB.skillPoints += talentRefund;
@@ -155,24 +155,24 @@ public partial class MainMenu : Photon.MonoBehaviour
 
 	int calculateHeroPrice()
 	{
-		int heroPriceScaleHead = 0;
+		int priceIndex = 0;
 
 		for(int i = 0; i < DB.heroes.heroes.Length; i++)
 		{
 			if(DB.heroes.heroes[i].unlocked == true)
 			{
-				heroPriceScaleHead++;
+				priceIndex++;
 			}
 		}
 
 		// The price depends on how many heroes are already unlocked. The index is clamped to the
 		// last entry, so with 5 unlocked heroes and 3 prices, hirePrices[2] is used.
-		if(heroPriceScaleHead >= DB.heroes.hirePrices.Length)
+		if(priceIndex >= DB.heroes.hirePrices.Length)
 		{
-			heroPriceScaleHead = DB.heroes.hirePrices.Length - 1;
+			priceIndex = DB.heroes.hirePrices.Length - 1;
 		}
 
-		return DB.heroes.hirePrices[heroPriceScaleHead];
+		return DB.heroes.hirePrices[priceIndex];
 	}
 
 	void emptyPartySlot()
