@@ -184,32 +184,32 @@ public partial class MainMenu : Photon.MonoBehaviour
 			unlearnTalentFlash.color = new Color(1,1,1,unlearnTalentFlash.color.a - (Time.deltaTime * 5));
 		
 
-		float tempFloat = 0;
+		float flasherAlpha = 0;
 		for(int i = 0; i < mainButtonFlashers.Length; i++)
 		{
 			if(mainButtonFlashers[i].color.a > 0)
 			{
-				tempFloat = mainButtonFlashers[i].color.a;
-				tempFloat -= Time.deltaTime * 3;
+				flasherAlpha = mainButtonFlashers[i].color.a;
+				flasherAlpha -= Time.deltaTime * 3;
 
 				mainButtonFlashers[i].color = new Color(mainButtonFlashers[i].color.r,mainButtonFlashers[i].color.g,
-				                                        mainButtonFlashers[i].color.b, tempFloat);
+				                                        mainButtonFlashers[i].color.b, flasherAlpha);
 			}
 		}
 		
 		// All chaser renderers share the offset read from the first one, so the array must have at
 		// least one element.
-		tempFloat = chaserLightsRend[0].material.mainTextureOffset.y;
+		float chaserOffset = chaserLightsRend[0].material.mainTextureOffset.y;
 		
-		tempFloat += Time.deltaTime;
+		chaserOffset += Time.deltaTime;
 		
 		// This keeps the scroll offset within 0 to 1 so it never grows without bound. The texture
 		// repeats, so the wrap is not visible.
-		if(tempFloat > 1)
-			tempFloat--;
+		if(chaserOffset > 1)
+			chaserOffset--;
 		
 		for(int i = 0; i < chaserLightsRend.Length; i++)
-			chaserLightsRend[i].material.mainTextureOffset = new Vector2(0, tempFloat);
+			chaserLightsRend[i].material.mainTextureOffset = new Vector2(0, chaserOffset);
 		
 		chaserLights.localScale = Vector3.Lerp(chaserLights.localScale, new Vector3(.2433033f, .2433033f, .2433033f), Time.deltaTime * 18); 		
 		itemSelectGlow.localScale = Vector3.Lerp(itemSelectGlow.localScale, new Vector3(1, 1, 1), Time.deltaTime * 15);
@@ -222,22 +222,22 @@ public partial class MainMenu : Photon.MonoBehaviour
 			// The stat list snaps to whole rows of 0.51 units. Ten rows fit in the panel, so the
 			// scroll is clamped to between 0 and (totalStatsShown - 10) * 0.51. With 14 stats, the
 			// maximum is 2.04.
-			float tempFloat1 = statSlider.localPosition.y / .51f;
-			tempFloat1 = Mathf.Round(tempFloat1);
+			float snappedY = statSlider.localPosition.y / .51f;
+			snappedY = Mathf.Round(snappedY);
 			
-			tempFloat1 *= .51f;
+			snappedY *= .51f;
 			
 			// With 10 or fewer stats there is nothing to scroll, so the list stays at the top.
-			if(tempFloat1 < 0 || totalStatsShown <= 10)
+			if(snappedY < 0 || totalStatsShown <= 10)
 			{
-				tempFloat1 = 0;
+				snappedY = 0;
 			}
-			else if(tempFloat1 > ((totalStatsShown - 10) * .51f))
+			else if(snappedY > ((totalStatsShown - 10) * .51f))
 			{
-				tempFloat1 = ((totalStatsShown - 10) * .51f);
+				snappedY = ((totalStatsShown - 10) * .51f);
 			}
 			
-			statSlider.localPosition = Vector3.Lerp(statSlider.localPosition, new Vector3(statSlider.localPosition.x, tempFloat1, statSlider.localPosition.z), Time.deltaTime * 12);
+			statSlider.localPosition = Vector3.Lerp(statSlider.localPosition, new Vector3(statSlider.localPosition.x, snappedY, statSlider.localPosition.z), Time.deltaTime * 12);
 		}
 		
 		for(int i = 0; i < statSlots.Length; i++)
@@ -415,11 +415,11 @@ public partial class MainMenu : Photon.MonoBehaviour
 		if(menuState == "talents")
 		{
 			// The active party entry is cast to an index into DB.heroes.heroes.
-			int tempHeroSlot = (int)DB.activeParty[selectedHeroSlot];
+			int whichHero = (int)DB.activeParty[selectedHeroSlot];
 			
 			// With fewer than 2 talent points the unlock option is swapped out. With 2 or more,
 			// slider 17 (the red "+") is shown.
-			if(DB.heroes.heroes[tempHeroSlot].talentPoints < 2)
+			if(DB.heroes.heroes[whichHero].talentPoints < 2)
 			{
 				UISliders[16].show2 = true;
 				UISliders[17].show = false;
@@ -435,7 +435,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 		{
 			// This point is the map's focus. Pins within 2.3 units can be locked on, and a pin
 			// opens once it is within 1.75 units.
-			Vector3 tempVect = new Vector3(0,0,4.454f);
+			Vector3 mapFocus = new Vector3(0,0,4.454f);
 			
 			// While squelchMapLockon is set, the previous closestPin is kept rather than searched
 			// again.
@@ -448,9 +448,9 @@ public partial class MainMenu : Photon.MonoBehaviour
 					// Pins with zone -1 are never candidates.
 					if(questPins[i].zone != -1)
 					{
-						if(Vector3.Distance(questPins[i].myTransform.position, tempVect) <= 2.3f)
+						if(Vector3.Distance(questPins[i].myTransform.position, mapFocus) <= 2.3f)
 						{
-							if(closestPin == null || (closestPin != null && Vector3.Distance(closestPin.myTransform.position, tempVect) > Vector3.Distance(questPins[i].myTransform.position, tempVect)))
+							if(closestPin == null || (closestPin != null && Vector3.Distance(closestPin.myTransform.position, mapFocus) > Vector3.Distance(questPins[i].myTransform.position, mapFocus)))
 							{
 								closestPin = questPins[i];
 							}
@@ -463,12 +463,12 @@ public partial class MainMenu : Photon.MonoBehaviour
 			{
 				// Shifting the map by the pin's negative x and y pulls that pin toward x = 0, y =
 				// 0, the focus point's x and y.
-				Vector3 tempVect2 = mapSlider.position + new Vector3(-closestPin.myTransform.position.x, -closestPin.myTransform.position.y, 0);
+				Vector3 pinCentredPosition = mapSlider.position + new Vector3(-closestPin.myTransform.position.x, -closestPin.myTransform.position.y, 0);
 				
-				mapSlider.position = Vector3.Lerp(mapSlider.position, tempVect2, 10 * Time.deltaTime);
+				mapSlider.position = Vector3.Lerp(mapSlider.position, pinCentredPosition, 10 * Time.deltaTime);
 			}
 			
-			if(closestPin != null && Vector3.Distance(closestPin.myTransform.position, tempVect) < 1.75f)
+			if(closestPin != null && Vector3.Distance(closestPin.myTransform.position, mapFocus) < 1.75f)
 			{
 				//if the pin is closed, reset and open it
 				if(!closestPin.isOpen)
@@ -560,7 +560,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 				{
 					// Any open pin that is not the current one, or that has drifted out to 1.75
 					// units or more, is closed. At most the closest pin stays open.
-					if(closestPin != questPins[i] || (closestPin == questPins[i] && Vector3.Distance(closestPin.myTransform.position, tempVect) >= 1.75f))
+					if(closestPin != questPins[i] || (closestPin == questPins[i] && Vector3.Distance(closestPin.myTransform.position, mapFocus) >= 1.75f))
 					{
 						questPins[i].close();
 					}
