@@ -250,10 +250,9 @@ public partial class MainMenu : Photon.MonoBehaviour {
             snapToRight[0].position = new Vector3(7.97f, snapToRight[0].position.y, snapToRight[0].position.z);
         }
 
-		float screenWidth = Screen.width;
 		// The drag threshold is 2.5% of the screen width, for example 48 px on a 1920-pixel-wide
 		// screen.
-		draggingThreshold = screenWidth * 0.025f;
+		draggingThreshold = Screen.width * 0.025f;
 	}
 
 	void Start () {
@@ -274,22 +273,22 @@ public partial class MainMenu : Photon.MonoBehaviour {
 		// a later step sets it back to 0.
 		if(DB.tutorialProgress == 100){
 			menuMode = -1;
-			GameObject tutorialD = Instantiate(Resources.Load("Tutorial/TutorialDialog2", typeof(GameObject))) as GameObject;
-			tutorialDialog = tutorialD.GetComponent<TutorialDialog> ();
+			GameObject dialogObject = Instantiate(Resources.Load("Tutorial/TutorialDialog2", typeof(GameObject))) as GameObject;
+			tutorialDialog = dialogObject.GetComponent<TutorialDialog> ();
 			tutorialDialog.textSpeed = textSpeed;
-			GameObject tutorialF = Instantiate(Resources.Load("Tutorial/Finger2", typeof(GameObject))) as GameObject;
-			tutorialFinger = tutorialF.GetComponent<Finger> ();
+			GameObject fingerObject = Instantiate(Resources.Load("Tutorial/Finger2", typeof(GameObject))) as GameObject;
+			tutorialFinger = fingerObject.GetComponent<Finger> ();
 			partyTutorialComplete = false;
 		} else if(DB.tutorialProgress == 200 || DB.tutorialProgress == 201){
 			menuMode = -1;
-			GameObject tutorialD = Instantiate(Resources.Load("Tutorial/TutorialDialog2", typeof(GameObject))) as GameObject;
-			tutorialDialog = tutorialD.GetComponent<TutorialDialog> ();
+			GameObject dialogObject = Instantiate(Resources.Load("Tutorial/TutorialDialog2", typeof(GameObject))) as GameObject;
+			tutorialDialog = dialogObject.GetComponent<TutorialDialog> ();
 			tutorialDialog.textSpeed = textSpeed;
-			GameObject tutorialF = Instantiate(Resources.Load("Tutorial/Finger2", typeof(GameObject))) as GameObject;
-			tutorialFinger = tutorialF.GetComponent<Finger> ();
+			GameObject fingerObject = Instantiate(Resources.Load("Tutorial/Finger2", typeof(GameObject))) as GameObject;
+			tutorialFinger = fingerObject.GetComponent<Finger> ();
 		} else if((DB.arenaTutorial == 0 && DB.level >= 12) || DB.thanksForPlaying == 1){
-			GameObject tutorialD = Instantiate(Resources.Load("Tutorial/TutorialDialog2", typeof(GameObject))) as GameObject;
-			tutorialDialog = tutorialD.GetComponent<TutorialDialog> ();
+			GameObject dialogObject = Instantiate(Resources.Load("Tutorial/TutorialDialog2", typeof(GameObject))) as GameObject;
+			tutorialDialog = dialogObject.GetComponent<TutorialDialog> ();
 			tutorialDialog.textSpeed = textSpeed;
 		}
 
@@ -366,12 +365,12 @@ public partial class MainMenu : Photon.MonoBehaviour {
 	void linkQuests(){
 		for(int i = 0; i < 6; i++){
 			for(int j = 0; j < DB.zones.zones[i].generatedQuests.Length; j++){
-				int map = DB.zones.zones[i].maps[DB.zones.zones[i].generatedQuests[j].map].questPin;
+				int pinIndex = DB.zones.zones[i].maps[DB.zones.zones[i].generatedQuests[j].map].questPin;
 				int level = DB.zones.zones[i].generatedQuests[j].level;
                 if(DB.zones.zones[i].generatedQuests[j].arena){
-				    questPins[map].activate(level, i, j, questIcons[6], DB.zones.zones[i].generatedQuests[j].boss, DB.zones.zones[i].generatedQuests[j].arena);
+				    questPins[pinIndex].activate(level, i, j, questIcons[6], DB.zones.zones[i].generatedQuests[j].boss, DB.zones.zones[i].generatedQuests[j].arena);
                 }else {
-                    questPins[map].activate(level, i, j, questIcons[(int)DB.zones.zones[i].generatedQuests[j].reward], DB.zones.zones[i].generatedQuests[j].boss, DB.zones.zones[i].generatedQuests[j].arena);
+                    questPins[pinIndex].activate(level, i, j, questIcons[(int)DB.zones.zones[i].generatedQuests[j].reward], DB.zones.zones[i].generatedQuests[j].boss, DB.zones.zones[i].generatedQuests[j].arena);
                 }
 			}
 		}
@@ -619,14 +618,14 @@ public partial class MainMenu : Photon.MonoBehaviour {
 		if(Input.GetKeyDown("l") && Application.platform == RuntimePlatform.WindowsEditor){
 					int zone = 6;
                     int quest = 0;
-                    int mapSpot = 0;
+                    int pullNumber = 0;
 					for(int k = 0; k < DB.zones.zones[zone].generatedQuests[quest].pulls.Length; k++){
 						if(DB.zones.zones[zone].generatedQuests[quest].pulls[k] == -1){
-							mapSpot = k;
+							pullNumber = k;
 							k = 10000;
 						}
 					}
-					photonView.RPC("StartQuest", PhotonTargets.All, new object[] {zone,quest,DB.zones.zones[zone].generatedQuests[quest].level,false,mapSpot,false});
+					photonView.RPC("StartQuest", PhotonTargets.All, new object[] {zone,quest,DB.zones.zones[zone].generatedQuests[quest].level,false,pullNumber,false});
 		}
 
 		for(int i = 0; i < UISliders.Length; i++){
