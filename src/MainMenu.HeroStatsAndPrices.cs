@@ -336,9 +336,9 @@ public partial class MainMenu : Photon.MonoBehaviour {
 			if (destinationInv > -1) {
 				// Gear slot 0 can never be emptied by dragging to an empty bag slot. Other gear
 				// slots can.
-				if (grabbedGear == 0 && DB.inventory [destinationInv].id == itemID.empty) {
+				if (grabbedGear == (int)ItemSlot.weapon && DB.inventory [destinationInv].id == itemID.empty) {
 					return false;
-				} else if (grabbedGear != 0 && DB.inventory [destinationInv].id == itemID.empty) {
+				} else if (grabbedGear != (int)ItemSlot.weapon && DB.inventory [destinationInv].id == itemID.empty) {
 					return true;
 				}
 				// Dropping onto an occupied bag slot is a swap, so the bag item has to be

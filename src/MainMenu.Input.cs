@@ -1378,7 +1378,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 								PlaySound(1);
 								// Slot 0 is the weapon slot here, so only that slot refreshes the
 								// hero's weapon sprite.
-								if (destinationGear == 0)
+								if (destinationGear == (int)ItemSlot.weapon)
 								{
 									updateSpriteWeapon(currentHero);
 								}
@@ -1398,7 +1398,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 								itemSelectGlow.localScale = new Vector3(1.4f, 1.4f, 1.4f);
 								itemSelectGlow.position = hit.transform.position + new Vector3(0, 0, -0.3f);
 								PlaySound(1);
-								if (grabbedGear == 0)
+								if (grabbedGear == (int)ItemSlot.weapon)
 								{
 									updateSpriteWeapon(currentHero);
 								}

@@ -348,7 +348,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 
         if (spriteGroup.weaponSprites.Length != 0)
         {
-            int weaponID = (int)DB.heroes.heroes[whichHero].equipment[0].id;
+            int weaponID = (int)DB.heroes.heroes[whichHero].equipment[(int)ItemSlot.weapon].id;
             GameObject weaponObject = null;
             SpriteRenderer weaponRenderer = null;
             weaponObject = (GameObject)Instantiate(Resources.Load("Weapons/" + DB.items.items[weaponID].prefab));
@@ -363,7 +363,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 
         if (spriteGroup.handleSprites.Length != 0)
         {
-            int weaponID = (int)DB.heroes.heroes[whichHero].equipment[0].id;
+            int weaponID = (int)DB.heroes.heroes[whichHero].equipment[(int)ItemSlot.weapon].id;
 
             if (DB.items.items[weaponID].hasHandle == true)
             {
