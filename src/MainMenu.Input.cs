@@ -203,7 +203,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							}
 
 							itemSelectGlow.position = new Vector3(-100, 0, 0);
-							updateDescription(999,0,-1);
+							updateDescription((int)itemID.empty,0,-1);
 							selectHero(-1);
 							
 							menuState = "main";
@@ -249,7 +249,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							menuState = "equip";
 							selectHero(0);
 							deadenInput = 0.5f;
-							updateDescription(999,0,-1);
+							updateDescription((int)itemID.empty,0,-1);
 							mainButtonFlashers[1].color = new Color(1, 1, 1, 1);
 							subMenuLights[0].enabled = true;
 							subMenuLights[1].enabled = false;
@@ -310,7 +310,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							subMenuLights[3].enabled = false;
 							PlaySound(0);
 							itemSelectGlow.position = new Vector3(-100, 0, 0);
-							updateDescription(999,0,-1);
+							updateDescription((int)itemID.empty,0,-1);
 							UISliders[4].show = true;
 							UISliders[5].show = true;
 							UISliders[6].show = true;
@@ -343,7 +343,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							menuState = "talents";
 							PlaySound(0);
 							itemSelectGlow.position = new Vector3(-100, 0, 0);
-							updateDescription(999,0,-1);
+							updateDescription((int)itemID.empty,0,-1);
 							subMenuLights[0].enabled = false;
 							subMenuLights[1].enabled = true;
 							subMenuLights[2].enabled = false;
@@ -389,7 +389,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							subMenuLights[3].enabled = false;
 							updateInventory();
 							itemSelectGlow.position = new Vector3(-100, 0, 0);
-							updateDescription(999,0,-1);
+							updateDescription((int)itemID.empty,0,-1);
 							UISliders[5].show = false;
 							UISliders[6].show = false;
 							UISliders[13].show = false;
@@ -420,7 +420,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							menuState = "enchant";
 							PlaySound(0);
 							itemSelectGlow.position = new Vector3(-100, 0, 0);
-							updateDescription(999,0,-1);
+							updateDescription((int)itemID.empty,0,-1);
 							subMenuLights[0].enabled = false;
 							subMenuLights[1].enabled = false;
 							subMenuLights[2].enabled = false;
@@ -703,7 +703,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							// Hiding the select, remove and hire buttons while swiping stops them
 							// acting on a hero that is no longer centred.
 							draggingParty = 1;
-							updateDescription(999,0,-1);
+							updateDescription((int)itemID.empty,0,-1);
 							UISliders[23].show = false;
 							UISliders[24].show = false;
 							UISliders[25].show = false;
@@ -815,13 +815,13 @@ public partial class MainMenu : Photon.MonoBehaviour
 								{
 									dragMode = true;
 									updateDescription((int) grabbedItemID,grabbedItemRank,grabbedItemReturnPrice);
-									string tempString = DB.items.items[(int) grabbedItemID].icon;
+									string iconName = DB.items.items[(int) grabbedItemID].icon;
 									// An item with no icon name falls back to the "sword1" sprite.
-									if (tempString == string.Empty)
+									if (iconName == string.Empty)
 									{
-										tempString = "sword1";
+										iconName = "sword1";
 									}
-									draggedIconRend.sprite = (Sprite) Resources.Load<Sprite>("ItemIcons/"+tempString);
+									draggedIconRend.sprite = Resources.Load<Sprite>("ItemIcons/"+iconName);
 									
 									gearSlotHints();
 									
@@ -898,7 +898,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 							if (validDestination(hit.transform))
 							{
 								itemSelectGlow.position = hit.transform.position + new Vector3(0, 0, -0.3f);
-								conItems();
+								previewDragStats();
 							}
 							else
 							{
@@ -938,10 +938,10 @@ public partial class MainMenu : Photon.MonoBehaviour
 					bool fightTouchedBattle = false;
 					if (Physics.Raycast(ray, out hit, 25, questMask))
 					{
-						QuestPin fulHit = hit.transform.parent.parent.gameObject.GetComponent<QuestPin>();
+						QuestPin tappedPin = hit.transform.parent.parent.gameObject.GetComponent<QuestPin>();
 						// A fight starts only when the pin tapped is the one already locked on. A
 						// first tap on a pin selects it, and a second tap fights.
-						if (fulHit == closestPin)
+						if (tappedPin == closestPin)
 						{
 							fightTouchedBattle = true;
 							
@@ -1027,9 +1027,9 @@ public partial class MainMenu : Photon.MonoBehaviour
 				
 				// The slider X is rounded to the nearest card, and its negation is the hero index.
 				// For example, X = -4.4 rounds to -2, which selects hero 2.
-				float whichHero = partySlider.localPosition.x / 2.3f;
-				whichHero = Mathf.Round(whichHero);
-				highlightedHero = -(int) whichHero;
+				float nearestCard = partySlider.localPosition.x / 2.3f;
+				nearestCard = Mathf.Round(nearestCard);
+				highlightedHero = -(int) nearestCard;
 				// An index past the last hero wraps back to the first.
 				if (highlightedHero >= DB.heroes.heroes.Length)
 				{
@@ -1038,8 +1038,8 @@ public partial class MainMenu : Photon.MonoBehaviour
 				updateHeroDescription(highlightedHero);
 				// The rounded card index is turned back into a position. The slider then eases to
 				// a whole card instead of stopping between two.
-				whichHero *= 2.3f;
-				partySliderSnapPosition = new Vector3(whichHero, partySlider.localPosition.y, partySlider.localPosition.z);
+				nearestCard *= 2.3f;
+				partySliderSnapPosition = new Vector3(nearestCard, partySlider.localPosition.y, partySlider.localPosition.z);
 			}
 			
 			//party selection cycles
@@ -1166,9 +1166,9 @@ public partial class MainMenu : Photon.MonoBehaviour
 										// decrement must follow right after, or the hero keeps a
 										// free rank.
 										DB.heroes.heroes[currentHero].equipment[i].rank ++;
-										StatPack tempStats = DB.compileStats(DB.activeParty[selectedHeroSlot]);
+										StatPack upgradedStats = DB.compileStats(DB.activeParty[selectedHeroSlot]);
 										DB.heroes.heroes[currentHero].equipment[i].rank --;
-										updateStats(tempStats,true);
+										updateStats(upgradedStats,true);
 									}
 									//just reset the preview stats settings
 									else if (menuState == "enchant" && (DB.heroes.heroes[currentHero].equipment[i].id == itemID.empty))
@@ -1273,13 +1273,13 @@ public partial class MainMenu : Photon.MonoBehaviour
 					//if dropping an inventory item on the merchant, sell it
 					if (grabbedInv > -1 && Physics.Raycast(ray, out hit, 10, merchantMask))
 					{
-						int cachedGoldAmount = calculatePrice((int) grabbedItemID,grabbedItemRank,true);
+						int sellPrice = calculatePrice((int) grabbedItemID,grabbedItemRank,true);
 						// A return price of -1 means the item has no refund value, so it sells at
 						// the calculated price. Any other value is what was paid for it, so
 						// selling it back refunds exactly that amount.
 						if (grabbedItemReturnPrice > -1)
 						{
-							cachedGoldAmount = grabbedItemReturnPrice;
+							sellPrice = grabbedItemReturnPrice;
 						}
 						
 						//find empty slot in merchant inventory
@@ -1308,14 +1308,14 @@ public partial class MainMenu : Photon.MonoBehaviour
 							}
 							else
 							{
-								DB.merchant[destinationMerchant].returnPrice = cachedGoldAmount;
+								DB.merchant[destinationMerchant].returnPrice = sellPrice;
 							}
 						}
 						
 						
 						PlaySound(3);
-						DB.gold += cachedGoldAmount;
-						updateDescription(999,0,-1);
+						DB.gold += sellPrice;
+						updateDescription((int)itemID.empty,0,-1);
 					}
 
 					//check all icons
@@ -1378,7 +1378,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 								PlaySound(1);
 								// Slot 0 is the weapon slot here, so only that slot refreshes the
 								// hero's weapon sprite.
-								if (destinationGear == 0)
+								if (destinationGear == (int)ItemSlot.weapon)
 								{
 									updateSpriteWeapon(currentHero);
 								}
@@ -1398,7 +1398,7 @@ public partial class MainMenu : Photon.MonoBehaviour
 								itemSelectGlow.localScale = new Vector3(1.4f, 1.4f, 1.4f);
 								itemSelectGlow.position = hit.transform.position + new Vector3(0, 0, -0.3f);
 								PlaySound(1);
-								if (grabbedGear == 0)
+								if (grabbedGear == (int)ItemSlot.weapon)
 								{
 									updateSpriteWeapon(currentHero);
 								}
